@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BillboardManager : MonoBehaviour
+{
+	void Update()
+	{
+		Billboarder.StaticUpdate();
+	}
+}

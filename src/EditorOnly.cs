@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EditorOnly : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+		DestroyImmediate(this.gameObject);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GarageCamera : MonoBehaviour
+{
+	public static GarageCamera self;
+	// Use this for initialization
+	void Awake () 
+	{
+		self = this;
+	}
+}

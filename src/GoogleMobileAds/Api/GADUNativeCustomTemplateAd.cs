@@ -1,0 +1,5 @@
+using GoogleMobileAds.Common;
+
+namespace GoogleMobileAds.Api
+{
+}

@@ -1,0 +1,4 @@
+namespace GoogleMobileAds.Common
+{
+    using GoogleMobileAds.Api;
+}

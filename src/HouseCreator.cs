@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[ExecuteInEditMode()]
+public class HouseCreator : MonoBehaviour {
+
+	public void UnwrapMesh(Mesh inMesh)
+	{
+		
+	}
+	
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class MarkerStorage
+{
+    public List<MarkerData> Data = new List<MarkerData>();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RaceWaypointManager : MonoBehaviour {
+
+	public RaceWaypointManager ()
+	{}
+}

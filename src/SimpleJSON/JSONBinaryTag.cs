@@ -1,0 +1,16 @@
+/*
+ * Tags for node kinds in a binary JSON encoding, numbered from 1.
+ */
+namespace SimpleJSON
+{
+    public enum JSONBinaryTag:int
+    {
+        Array = 1,
+        Class = 2,
+        Value = 3,
+        IntValue = 4,
+        DoubleValue = 5,
+        BoolValue = 6,
+        FloatValue = 7,
+    }
+}

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SimpleTrafficPoint : MonoBehaviour
+{
+	public  int loopGroup;
+	public int ID;
+
+	[HideInInspector]
+	public Transform _transform;
+
+	public string myName = "unset";
+
+	public float spawnChance = 1f;
+
+	public SimpleTrafficPoint.SpawnType spawnType = SimpleTrafficPoint.SpawnType.USE_CHANCE;
+
+	public int overrideSpawnType = -1;
+
+	public enum SpawnType
+	{
+		ALWAYS_SPAWN,
+		NEVER_SPAWN,
+		USE_CHANCE
+	}
+}
+
+public class SimpleTrafficSpawner : MonoBehaviour
+{
+	public static List<List<SimpleTrafficPoint>> pointList = new List<List<SimpleTrafficPoint>>();
+
+	public static List<SimpleTrafficPoint> simplePointList = new List<SimpleTrafficPoint>();
+
+	public static List<int> loopMax = new List<int>();
+
+	public int testGroup = 2;
+
+	public int testNode = 2;
+
+	public static SimpleTrafficSpawner self;
+
+	private float maxGroups = 20f;
+
+	public GameObject[] templateList;
+
+	public bool testMode;
+
+	private bool tickedOnce;
+
+	private Transform _parentiser;
+
+    public Transform parentiser
+    {
+        get
+        {
+                if (this._parentiser == null)
+                {
+                    this._parentiser = new GameObject("vehicle spawn parent").transform;
+                    this._parentiser.transform.position = Vector3.zero;
+                    this._parentiser.transform.localEulerAngles = Vector3.zero;
+                }
+            return this._parentiser;
+        }
+    }
+
+    private void LateUpdate()
+    {
+        if (GameManager.Instance == null || !GameManager.playerInGame)
+        {
+            return;
+        }
+        if (this.tickedOnce)
+        {
+            base.gameObject.SetActive(false);
+            return;
+        }
+        this.tickedOnce = true;
+        SimpleTrafficSpawner.pointList = new List<List<SimpleTrafficPoint>>();
+        SimpleTrafficSpawner.simplePointList = new List<SimpleTrafficPoint>();
+        SimpleTrafficSpawner.loopMax = new List<int>();
+        for (int i = 0; (float)i < this.maxGroups; i++)
+        {
+            SimpleTrafficSpawner.loopMax.Add(0);
+            SimpleTrafficSpawner.pointList.Add(new List<SimpleTrafficPoint>());
+        }
+        SimpleTrafficSpawner.self = this;
+        for (int j = 0; j < base.transform.childCount; j++)
+        {
+            Transform child = base.transform.GetChild(j);
+            SimpleTrafficPoint component = child.GetComponent<SimpleTrafficPoint>();
+            component._transform = component.transform;
+            int loopGroup = component.loopGroup;
+            SimpleTrafficSpawner.loopMax[loopGroup]++;
+            SimpleTrafficSpawner.simplePointList.Add(component);
+            SimpleTrafficSpawner.pointList[loopGroup].Add(null);
+        }
+        for (int k = 0; k < SimpleTrafficSpawner.simplePointList.Count; k++)
+        {
+            SimpleTrafficPoint simpleTrafficPoint = SimpleTrafficSpawner.simplePointList[k];
+            SimpleTrafficSpawner.pointList[simpleTrafficPoint.loopGroup][simpleTrafficPoint.ID] = simpleTrafficPoint;
+            bool parked = false;
+            bool flag = false;
+            if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.USE_CHANCE)
+            {
+                float value = UnityEngine.Random.value;
+                flag = (value <= simpleTrafficPoint.spawnChance);
+            }
+            if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.ALWAYS_SPAWN)
+            {
+                flag = true;
+            }
+            if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.NEVER_SPAWN)
+            {
+                flag = false;
+            }
+            if (simpleTrafficPoint.loopGroup == 0)
+            {
+                flag = true;
+            }
+            if (simpleTrafficPoint.loopGroup == 0)
+            {
+                parked = true;
+            }
+            if (this.testMode)
+            {
+                flag = (simpleTrafficPoint.loopGroup == this.testGroup && simpleTrafficPoint.ID == this.testNode);
+            }
+            if (SimpleTrafficSpawner.simplePointList[k].gameObject.transform.childCount > 0)
+            {
+                flag = true;
+            }
+            if (flag)
+            {
+                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.templateList[k % this.templateList.Length]);
+                gameObject.transform.position = simpleTrafficPoint._transform.position + simpleTrafficPoint._transform.up * 0.14f;
+                gameObject.transform.eulerAngles = simpleTrafficPoint._transform.eulerAngles;
+                gameObject.GetComponent<CVehicle>().forceMeshID = simpleTrafficPoint.overrideSpawnType;
+                gameObject.GetComponent<CVehicle>().parked = parked;
+                gameObject.GetComponent<CVehicle>().enabled = true;
+                AIHandler component2 = gameObject.GetComponent<AIHandler>();
+                component2.currentWaypoint = simpleTrafficPoint.ID;
+                component2.initialWaypoint = simpleTrafficPoint.ID;
+                component2.currentGroup = simpleTrafficPoint.loopGroup;
+                gameObject.name = "vspawn_" + k;
+                gameObject.transform.parent = parentiser;
+
+                if (SimpleTrafficSpawner.simplePointList[k].gameObject.transform.childCount > 0)
+                {
+                    SimpleTrafficSpawner.simplePointList[k].gameObject.transform.parent = gameObject.transform;
+                }
+            }
+        }
+    }
+
+    public static Vector3 posForWaypoint(int inGroup, int inPoint)
+    {
+        if (!SimpleTrafficSpawner.self.tickedOnce)
+        {
+            return Vector3.zero;
+        }
+        int num = SimpleTrafficSpawner.loopMax[inGroup] - 1;
+        int index = inPoint % num;
+        return SimpleTrafficSpawner.pointList[inGroup][index]._transform.position;
+    }
+
+    public static Vector3 GetRandomWaypointGroup(Vector3 originalPos, int inGroup, int recurseCount = 0)
+    {
+        if (SimpleTrafficSpawner.self == null)
+        {
+            return Vector3.zero;
+        }
+        int index = UnityEngine.Random.Range(0, SimpleTrafficSpawner.pointList[inGroup].Count);
+        Vector3 position = SimpleTrafficSpawner.pointList[inGroup][index]._transform.position;
+        if (Vector3.SqrMagnitude(originalPos - position) < 100f && recurseCount < 20)
+        {
+            return SimpleTrafficSpawner.GetRandomWaypointGroup(originalPos, inGroup, recurseCount + 1);
+        }
+        return SimpleTrafficSpawner.GetRandomWaypoint(originalPos, 0);
+    }
+
+    public static Vector3 GetRandomWaypoint(Vector3 originalPos, int recurseCount = 0)
+    {
+        if (SimpleTrafficSpawner.self == null)
+        {
+            return Vector3.zero;
+        }
+        int index = UnityEngine.Random.Range(0, SimpleTrafficSpawner.simplePointList.Count);
+        Vector3 position = SimpleTrafficSpawner.simplePointList[index]._transform.position;
+        if (Vector3.SqrMagnitude(originalPos - position) < 100f && recurseCount < 10)
+        {
+            return SimpleTrafficSpawner.GetRandomWaypoint(originalPos, recurseCount + 1);
+        }
+        return position;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WaypointTrigger : MonoBehaviour
+{
+	public	int		m_Index = 0;
+}
