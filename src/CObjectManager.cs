@@ -490,7 +490,7 @@ public class CObjectManager : MonoBehaviour
 			{
 				if(o.m_isCollectable)
 				{
-					if(o.m_state == CObject.CollectableState.state_ready)
+					if(o.m_state == CObject.PickupState.state_ready)
 					{
 						float distSqr = (o.transform.position - inSourceObject.transform.position).sqrMagnitude;
 

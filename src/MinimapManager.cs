@@ -354,6 +354,8 @@ public class MinimapManager : MonoBehaviour
 		icon_garage_flag_PSD,
 		ng_tex_car_team,
 		ng_tex_car_other,
-		ng_tex_car_contraband
+		ng_tex_car_contraband,
+		circle_green,
+		circle_red
 	}
 }

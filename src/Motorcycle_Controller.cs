@@ -5,7 +5,7 @@ using UnityEngine;
 public class Motorcycle_Controller : MonoBehaviour {
   
   public enum UNLOCKTYPE{
-    ALWAYS,
+    FREE,
     DISTANCE,
     NOS,
     NOSBLUE,

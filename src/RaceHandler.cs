@@ -12,7 +12,8 @@ public class RaceHandler : MonoBehaviour {
         INTRO,
         PLAYING,
         OUTRO,
-        EXITING
+        EXITING,
+        WAITING
     }
 
     public enum BONUSTYPE {

@@ -5,6 +5,7 @@
  */
 using UnityEngine;
 
+namespace BralaRa {
 public class RoadUVs {
 	/// <summary>
 	/// Each value's integer position picks its tile, row by row, so reordering shifts tiles.
@@ -115,4 +116,5 @@ public class RoadUVs {
 	}
 	
 	
+}
 }

@@ -1,0 +1,82 @@
+// The typed commands of the start: what a player's taps, presses, keys and tilts would be (sent as NGUI's
+// UICamera and Unity's input send them), the physics engine's reports, waiting, and looks at labels and prefs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+public static class Commands {
+	// Seconds of play after each command, so that what it started shows.
+	public static float settle = 1f;
+
+	public static bool Do(string line) {
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		GameObject target = w.Length > 1 && w[0] != "wait" && w[0] != "tilt" && w[0] != "key" ? Named(w[1]) : null;
+		switch (w[0]) {
+		case "click":
+			target?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			break;
+		case "press":
+			target?.SendMessage("OnPress", w[2] == "on", SendMessageOptions.DontRequireReceiver);
+			break;
+		case "key":
+			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+			break;
+		case "tilt":
+			Input.acceleration = new Vector3(Number(w[1]), 0f, 0f);
+			break;
+		case "trigger":
+			GameObject other = Named(w[2]);
+			if (target != null && other != null) {
+				Engine.ReportTrigger(target.GetComponent<Collider>(), other.GetComponentInChildren<Collider>());
+			}
+			break;
+		case "wait":
+			Wait(Number(w[1]));
+			return true;
+		case "labels":
+			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>()) {
+				if (label.enabled && !string.IsNullOrEmpty(label.text)) {
+					Console.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
+				}
+			}
+			return true;
+		case "prefs":
+			foreach (var pair in PlayerPrefs.All) {
+				Console.WriteLine("  " + pair.Key + " = " + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+			}
+			return true;
+		case "quit":
+			return false;
+		default:
+			Console.WriteLine("Unknown command: " + w[0]);
+			return true;
+		}
+		Wait(settle);
+		return true;
+	}
+
+	// Runs the frames of that many seconds of play.
+	public static void Wait(float seconds) {
+		int frames = (int)Math.Round(seconds / Engine.frameTime);
+		for (int i = 0; i < frames && !Engine.quitRequested; i++) {
+			Engine.Step();
+		}
+	}
+
+	// The active object of that name; where several are active, the one in the menu on top.
+	static GameObject Named(string name) {
+		List<GameObject> found = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(go => go.name == name).ToList();
+		if (found.Count == 0) {
+			Console.WriteLine("No active object named " + name);
+			return null;
+		}
+		LandenexMenu menu = LandenexManager.self != null ? LandenexManager.self.currentMenu : null;
+		return found.FirstOrDefault(go => menu != null && go.GetComponentInParent<LandenexMenu>() == menu) ?? found[0];
+	}
+
+	static float Number(string text) {
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+}
