@@ -42,6 +42,15 @@ public static class Commands {
 				}
 			}
 			return true;
+		case "look":
+			if (target != null) {
+				foreach (Transform child in target.transform) {
+					if (child.gameObject.activeSelf) {
+						Console.WriteLine("  " + child.name);
+					}
+				}
+			}
+			return true;
 		case "prefs":
 			foreach (var pair in PlayerPrefs.All) {
 				Console.WriteLine("  " + pair.Key + " = " + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));

@@ -9,7 +9,7 @@ public static class Program {
 		return Run(Console.In, Console.Out);
 	}
 
-	// Runs the game from its start until the commands end or the game quits.
+	// Runs the game from its start (half a second of play) until the commands end or the game quits.
 	public static int Run(TextReader input, TextWriter output) {
 		TextWriter console = Console.Out;
 		Console.SetOut(output);
@@ -17,7 +17,7 @@ public static class Program {
 			Engine.Reset();
 			Scenes.Register();
 			Engine.Boot();
-			Commands.Wait(3f);
+			Commands.Wait(0.5f);
 			string line;
 			while (!Engine.quitRequested && (line = input.ReadLine()) != null) {
 				line = line.Trim();

@@ -54,7 +54,9 @@ public static partial class Scenes {
 		for (int i = 0; i < vehicles.Length; i++) {
 			billing.ItemDetailsList.Add(new ItemDetails("bought_car_" + i, 0));
 		}
-		Obj("AdHandler").AddComponent<AdHandler>();
+		AdHandler ads = Obj("AdHandler").AddComponent<AdHandler>();
+		ads.bannerID = "ad-unit/banner";
+		ads.interstitialID = "ad-unit/interstitial";
 
 		GameObject music = Obj("Choons");
 		music.AddComponent<DontDestroyOnLoad>();
@@ -64,7 +66,7 @@ public static partial class Scenes {
 		choons.clipGarage = Clip("music_garage");
 		choons.clipGame = Clip("music_race");
 
-		GameObject root = Obj("UI Root");
+		GameObject root = Obj("UIRoot");
 		root.AddComponent<DontDestroyOnLoad>();
 		root.AddComponent<UIRoot>();
 		Rooter rooter = root.AddComponent<Rooter>();
@@ -86,14 +88,17 @@ public static partial class Scenes {
 		BuildSettings(menus);
 	}
 
+	// The measuring background and slider come first: the menu destroys all but its last child when it closes.
 	static void BuildDetect(GameObject menus) {
 		Landenex_Detect detect = Menu<Landenex_Detect>(menus, "landenex_detect");
 		GameObject m = detect.gameObject;
 		detect.materialSwitches = new Landenex_Detect.MattSwitch[0];
+		detect.backgroundScrollyBit = Obj("bg_scroll", m).AddComponent<UIWidget>();
 		detect.mySlider = Obj("slider_detect", m).AddComponent<UISlider>();
-		detect.detectingObject = Obj("detecting", m);
+		GameObject panel = Obj("panel", m);
+		detect.detectingObject = Obj("detecting", panel);
 		Label(detect.detectingObject, "txt_detecting", "Detecting device speed...");
-		detect.detectedObject = Obj("detected", m, false);
+		detect.detectedObject = Obj("detected", panel, false);
 		detect.detectedHi = Obj("detected_hi", detect.detectedObject);
 		Label(detect.detectedHi, "txt_hi", "Hi quality");
 		detect.detectedMed = Obj("detected_med", detect.detectedObject);
@@ -132,7 +137,7 @@ public static partial class Scenes {
 		garage.btn_buy = garage.buyButtonString.gameObject;
 		garage.txt_bought = Label(car, "txt_bought", "Bought!");
 		garage.txt_unlocked = Label(car, "txt_unlocked", "Unlocked!");
-		garage.txt_locked = Label(car, "txt_locked", "Locked");
+		garage.txt_locked = Label(car, "txt_locked");
 		garage.txt_flight_info = Label(car, "txt_flight_info");
 		garage.sub_cars = Obj("sub_cars", m, false);
 		Button(garage.sub_cars, "btn_cancelCar");
@@ -165,7 +170,9 @@ public static partial class Scenes {
 		cam.AddComponent<Camera>();
 		cam.AddComponent<Rigidbody>().isKinematic = true;
 		cam.AddComponent<CamSmoothFollow>();
-		cam.AddComponent<CamEffects>();
+		CamEffects effects = cam.AddComponent<CamEffects>();
+		effects.screenieScripts = effects.hiQualityScripts = effects.medQualityScripts = effects.lowQualityScripts = new Behaviour[0];
+		effects.hiQualityBoostScripts = effects.hiQualityDriftScripts = new Behaviour[0];
 
 		GameObject garage = Obj("xx_named_Garage_Container");
 		GameObject stage = Obj("garage", garage);

@@ -12,10 +12,16 @@ public class Landenex_Settings : LandenexMenu {
 	public override void safeUpdate() {
 	}
 
-	// The SetQuality, SetAccelerometer and SetSensitivity buttons on this menu handle their own clicks.
+	// The SetQuality, SetAccelerometer and SetSensitivity buttons on this menu handle their own clicks. The device
+	// check shows once, so from there the way on is the garage, as its yes button goes.
 	public override void buttonPressed(string inString) {
 		if (inString == "btn_back") {
-			LandenexManager.self.showLastMenu();
+			if (lastOpenedBy == "landenex_detect") {
+				popDown(false);
+				Screen_Manager.Instance.GotoGarage();
+			} else {
+				LandenexManager.self.showLastMenu();
+			}
 		}
 	}
 }

@@ -82,17 +82,17 @@ namespace UnityEngine {
 			DoLoad();
 		}
 
-		internal static AsyncOperation LoadScene(string name) {
+		internal static AsyncOperation LoadScene(string name, int frames = 1) {
 			int index = scenes.FindIndex(s => s.Key == name);
 			if (index < 0) {
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
 				return new AsyncOperation { done = true };
 			}
-			return LoadScene(index);
+			return LoadScene(index, frames);
 		}
-		internal static AsyncOperation LoadScene(int index) {
+		internal static AsyncOperation LoadScene(int index, int frames = 1) {
 			pendingLoadIndex = index;
-			pendingLoad = new AsyncOperation();
+			pendingLoad = new AsyncOperation { frames = frames, framesLeft = frames };
 			return pendingLoad;
 		}
 		internal static string SceneName(int index) { return index < scenes.Count ? scenes[index].Key : ""; }
@@ -111,6 +111,7 @@ namespace UnityEngine {
 			try {
 				scenes[index].Value();
 				loadedLevel = index;
+				Console.WriteLine("[engine] Loaded scene " + scenes[index].Key);
 			} finally {
 				buildingScene = false;
 				EndDeferred();
@@ -239,7 +240,7 @@ namespace UnityEngine {
 
 		static void LogException(Exception e) {
 			exceptionCount++;
-			Debug.Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
+			Debug.Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace, e.StackTrace);
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
@@ -373,7 +374,7 @@ namespace UnityEngine {
 				}
 			}
 			Input.EndFrame();
-			if (pendingLoad != null) {
+			if (pendingLoad != null && --pendingLoad.framesLeft <= 0) {
 				DoLoad();
 			}
 		}
@@ -414,10 +415,14 @@ namespace UnityEngine {
 		internal float resumeAt;
 		internal bool done;
 	}
+	// A scene load that takes its frames: a synchronous one completes at the end of the frame, an asynchronous
+	// one after a loading time, its progress rising meanwhile.
 	public class AsyncOperation : YieldInstruction {
 		internal bool done;
+		internal int frames = 1;
+		internal int framesLeft;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
+		public float progress { get { return done ? 1f : 0.9f * (frames - framesLeft) / frames; } }
 	}
 
 	public static class Time {
@@ -482,7 +487,7 @@ namespace UnityEngine {
 
 		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 		public static void LoadLevel(int index) { Engine.LoadScene(index); }
-		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadScene(name); }
+		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadScene(name, 25); }
 		public static void OpenURL(string url) { Debug.Log("Open URL: " + url); }
 		public static void Quit() {
 			Debug.Log("Application.Quit");

@@ -16,7 +16,7 @@ public sealed class GameRun : IDisposable {
 		File.Delete(prefsFile);
 	}
 
-	// Starts the game and types the commands; returns what it printed.
+	// Starts the game and types the commands; returns what it printed, in which no exception may stand.
 	public string Play(params string[] commands) {
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
 		var context = new GameContext();
@@ -24,6 +24,7 @@ public sealed class GameRun : IDisposable {
 			Assembly host = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 			var output = new StringWriter();
 			host.GetType("Program").GetMethod("Run").Invoke(null, new object[] { new StringReader(string.Join("\n", commands)), output });
+			Assert.DoesNotContain("Exception:", output.ToString());
 			return output.ToString();
 		} finally {
 			context.Unload();
