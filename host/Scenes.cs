@@ -86,7 +86,19 @@ public static partial class Scenes {
 		BuildDetect(menus);
 		BuildPurchase(menus);
 		BuildSettings(menus);
+		BootRace(root, rooter, menus);
+		BootBackScreen(root, rooter, menus);
+		BootDebug(root, rooter, menus);
 	}
+
+	// Each job's part of the scenes stands in a file of its own (Scenes.Race.cs and so on).
+	static partial void BootRace(GameObject root, Rooter rooter, GameObject menus);
+	static partial void BootBackScreen(GameObject root, Rooter rooter, GameObject menus);
+	static partial void BootDebug(GameObject root, Rooter rooter, GameObject menus);
+	static partial void LevelRace(VehicleManager cars);
+	static partial void LevelFreeRoam(VehicleManager cars);
+	static partial void LevelWorld(VehicleManager cars);
+	static partial void VehicleRace(GameObject car, Motorcycle_Controller controller);
 
 	// The measuring background and slider come first: the menu destroys all but its last child when it closes.
 	static void BuildDetect(GameObject menus) {
@@ -186,6 +198,9 @@ public static partial class Scenes {
 		foreach (object[] v in vehicles) {
 			cars.availableVehicles.Add(Vehicle((string)v[0], (Motorcycle_Controller.UNLOCKTYPE)v[1], (int)v[2]));
 		}
+		LevelRace(cars);
+		LevelFreeRoam(cars);
+		LevelWorld(cars);
 	}
 
 	static Motorcycle_Controller Vehicle(string name, Motorcycle_Controller.UNLOCKTYPE unlock, int value) {
@@ -206,6 +221,7 @@ public static partial class Scenes {
 		controller.myUnlockValue = value;
 		controller.simpleMapMarker = Obj("map_marker", car, false);
 		controller.hud_spawn_point = Obj("hud_spawn_point", car);
+		VehicleRace(car, controller);
 		return controller;
 	}
 
