@@ -1,5 +1,5 @@
 // The typed commands of the start: what a player's taps, presses, keys and tilts would be (sent as NGUI's
-// UICamera and Unity's input send them), the physics engine's reports, waiting, and looks at labels and prefs.
+// UICamera and Unity's input send them), the physics engine's reports, waiting, and looks at labels, bars, objects and prefs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -38,8 +38,13 @@ public static class Commands {
 		case "labels":
 			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>()) {
 				if (label.enabled && !string.IsNullOrEmpty(label.text)) {
-					Console.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | "));
+					Color c = label.color;
+					string colour = c == Color.white ? "" : string.Format(" [{0:X2}{1:X2}{2:X2}]", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255));
+					Console.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " | ") + colour);
 				}
+			}
+			foreach (UIProgressBar bar in UnityEngine.Object.FindObjectsOfType<UIProgressBar>()) {
+				Console.WriteLine("  " + bar.name + ": " + bar.value.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 			return true;
 		case "look":

@@ -9,7 +9,8 @@ public static class Program {
 		return Run(Console.In, Console.Out);
 	}
 
-	// Runs the game from its start (half a second of play) until the commands end or the game quits.
+	// Runs the game from its start (half a second of play) until the commands end or the game quits; as the
+	// player does when it closes, it then saves the PlayerPrefs.
 	public static int Run(TextReader input, TextWriter output) {
 		TextWriter console = Console.Out;
 		Console.SetOut(output);
@@ -29,6 +30,7 @@ public static class Program {
 					break;
 				}
 			}
+			PlayerPrefs.Save();
 		} finally {
 			Console.SetOut(console);
 		}

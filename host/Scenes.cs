@@ -19,16 +19,17 @@ public static partial class Scenes {
 		}
 	}
 
-	// The vehicles of the garage: name, unlock rule and the value it needs.
+	// The vehicles of the garage: name, unlock rule, the value it needs, and the garage's speed, acceleration and
+	// traction bars.
 	static readonly object[][] vehicles = {
-		new object[] { "Car_Starter", Motorcycle_Controller.UNLOCKTYPE.FREE, 0 },
-		new object[] { "Car_Cruiser", Motorcycle_Controller.UNLOCKTYPE.DISTANCE, 10000 },
-		new object[] { "Car_Courier", Motorcycle_Controller.UNLOCKTYPE.NOS, 5 },
-		new object[] { "Car_Bluebird", Motorcycle_Controller.UNLOCKTYPE.NOSBLUE, 3 },
-		new object[] { "Car_Greenback", Motorcycle_Controller.UNLOCKTYPE.NOSGREEN, 3 },
-		new object[] { "Car_Redline", Motorcycle_Controller.UNLOCKTYPE.NOSRED, 3 },
-		new object[] { "Car_Blackout", Motorcycle_Controller.UNLOCKTYPE.NOSBLACK, 3 },
-		new object[] { "Car_Champion", Motorcycle_Controller.UNLOCKTYPE.STARS, 6 },
+		new object[] { "Car_Starter", Motorcycle_Controller.UNLOCKTYPE.FREE, 0, 0.4f, 0.5f, 0.6f },
+		new object[] { "Car_Cruiser", Motorcycle_Controller.UNLOCKTYPE.DISTANCE, 10000, 0.6f, 0.4f, 0.5f },
+		new object[] { "Car_Courier", Motorcycle_Controller.UNLOCKTYPE.NOS, 5, 0.5f, 0.6f, 0.5f },
+		new object[] { "Car_Bluebird", Motorcycle_Controller.UNLOCKTYPE.NOSBLUE, 3, 0.7f, 0.5f, 0.4f },
+		new object[] { "Car_Greenback", Motorcycle_Controller.UNLOCKTYPE.NOSGREEN, 3, 0.5f, 0.7f, 0.6f },
+		new object[] { "Car_Redline", Motorcycle_Controller.UNLOCKTYPE.NOSRED, 3, 0.8f, 0.7f, 0.4f },
+		new object[] { "Car_Blackout", Motorcycle_Controller.UNLOCKTYPE.NOSBLACK, 3, 0.8f, 0.8f, 0.7f },
+		new object[] { "Car_Champion", Motorcycle_Controller.UNLOCKTYPE.STARS, 6, 0.9f, 0.9f, 0.9f },
 	};
 
 	// The first scene: managers and the persistent UI.
@@ -137,7 +138,7 @@ public static partial class Scenes {
 		Button(garage.sub_buttons, "btn_gotoLevels");
 		Button(garage.sub_buttons, "btn_settings");
 
-		GameObject car = Obj("car_panel", m);
+		GameObject car = Obj("car_info", m);
 		garage.infoLabel = Label(car, "txt_info");
 		garage.sliderSpeed = Obj("slider_speed", car).AddComponent<UISlider>();
 		garage.sliderAccel = Obj("slider_accel", car).AddComponent<UISlider>();
@@ -167,9 +168,24 @@ public static partial class Scenes {
 		Button(garage.sub_comingSoon, "gotoMain");
 	}
 
+	// Three rows of choices, each button a label that its script colours when chosen.
 	static void BuildSettings(GameObject menus) {
 		GameObject m = Menu<Landenex_Settings>(menus, "landenex_settings").gameObject;
+		string[] quality = { "Hi", "Med", "Low" };
+		string[] sensitivity = { "Low", "Mid", "High" };
+		for (int i = 0; i < 3; i++) {
+			Choice(m, "btn_quality_" + i, quality[i]).AddComponent<SetQuality>().qualityLevel = i;
+			Choice(m, "btn_sensitivity_" + i, sensitivity[i]).AddComponent<SetSensitivity>().mySensitivity = i;
+		}
+		Choice(m, "btn_tilt", "Tilt").AddComponent<SetAccelerometer>().setAccelerometer = true;
+		Choice(m, "btn_touch", "Touch").AddComponent<SetAccelerometer>().setAccelerometer = false;
 		Button(m, "btn_back");
+	}
+
+	static GameObject Choice(GameObject parent, string name, string text) {
+		GameObject go = Label(parent, name, text).gameObject;
+		go.AddComponent<BoxCollider>();
+		return go;
 	}
 
 	// The level: the garage, the vehicles, the cameras and the places the game finds by name.
@@ -196,7 +212,11 @@ public static partial class Scenes {
 
 		VehicleManager cars = Obj("VehicleManager").AddComponent<VehicleManager>();
 		foreach (object[] v in vehicles) {
-			cars.availableVehicles.Add(Vehicle((string)v[0], (Motorcycle_Controller.UNLOCKTYPE)v[1], (int)v[2]));
+			Motorcycle_Controller car = Vehicle((string)v[0], (Motorcycle_Controller.UNLOCKTYPE)v[1], (int)v[2]);
+			car._garageSliderSpeed = (float)v[3];
+			car._garageSliderAccel = (float)v[4];
+			car._garageSliderTraction = (float)v[5];
+			cars.availableVehicles.Add(car);
 		}
 		LevelRace(cars);
 		LevelFreeRoam(cars);

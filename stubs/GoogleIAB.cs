@@ -4,7 +4,8 @@
 // subscriptions) are reported supported and the listed items' data arrive with their prices; every purchase
 // is refused; nothing is ever owned, so consuming reports a failure. Like the plugin's callbacks, the answers
 // never come inside the call that asked: they are queued and delivered by the GoogleIABAgent component (on
-// a hidden object kept across scene loads) in its next Update.
+// a hidden object kept across scene loads) in its next Update; a refused purchase after the store's dialog,
+// which stays up for a couple of seconds.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,7 +26,13 @@ public class GoogleIAB {
 	bool initialized;
 	readonly List<string> skus = new List<string>();
 	readonly Dictionary<string, GoogleIABItem> items = new Dictionary<string, GoogleIABItem>();
-	readonly Queue<Action> answers = new Queue<Action>();
+	readonly List<KeyValuePair<float, Action>> answers = new List<KeyValuePair<float, Action>>();
+	// How long the store's purchase dialog stays up before its answer, in seconds.
+	public const float DialogTime = 2f;
+
+	void Answer(Action answer, float delay = 0f) {
+		answers.Add(new KeyValuePair<float, Action>(Time.realtimeSinceStartup + delay, answer));
+	}
 
 	// The plugin: made on first use, with its agent object. If the agent object has been destroyed (the
 	// player was reset), the plugin starts afresh.
@@ -54,12 +61,12 @@ public class GoogleIAB {
 				}
 			}
 		}
-		answers.Enqueue(() => {
+		Answer(() => {
 			initialized = true;
 			GoogleIABAgent.RaiseBillingSupported(true, ResponseOk);
 		});
-		answers.Enqueue(() => GoogleIABAgent.RaiseSubscriptionSupported(true, ResponseOk));
-		answers.Enqueue(() => {
+		Answer(() => GoogleIABAgent.RaiseSubscriptionSupported(true, ResponseOk));
+		Answer(() => {
 			foreach (string sku in listed) {
 				if (!skus.Contains(sku)) {
 					skus.Add(sku);
@@ -89,19 +96,21 @@ public class GoogleIAB {
 		} else {
 			reason = "Payment was declined.";
 		}
-		answers.Enqueue(() => GoogleIABAgent.RaisePurchaseFailed(productId, reason));
+		Answer(() => GoogleIABAgent.RaisePurchaseFailed(productId, reason), DialogTime);
 	}
 
 	// Asks the store to consume an owned item. Nothing is owned, so OnItemFailedToConsume follows.
 	public void Consume(string productId) {
-		answers.Enqueue(() => GoogleIABAgent.RaiseItemFailedToConsume(productId));
+		Answer(() => GoogleIABAgent.RaiseItemFailedToConsume(productId));
 	}
 
-	// Delivers the answers queued before this call (answers queued by the handlers wait for the next one).
+	// Delivers the answers that are due, in order (answers queued by the handlers wait for the next call).
 	internal void Deliver() {
-		int count = answers.Count;
-		for (int i = 0; i < count && answers.Count > 0; i++) {
-			answers.Dequeue()();
+		foreach (var answer in answers.ToArray()) {
+			if (answer.Key <= Time.realtimeSinceStartup) {
+				answers.Remove(answer);
+				answer.Value();
+			}
 		}
 	}
 }

@@ -19,27 +19,16 @@ namespace GoogleMobileAds.Api {
 
 	public class AdSize {
 		// A full-width banner whose height follows the screen.
-		public static readonly AdSize SmartBanner = new AdSize(true);
+		public static readonly AdSize SmartBanner = new AdSize("SmartBanner");
 
-		readonly int width;
-		readonly int height;
-		readonly bool isSmartBanner;
+		readonly string name;
 
-		public AdSize(int width, int height) {
-			this.width = width;
-			this.height = height;
+		AdSize(string name) {
+			this.name = name;
 		}
-
-		AdSize(bool isSmartBanner) {
-			this.isSmartBanner = isSmartBanner;
-		}
-
-		public int Width { get { return width; } }
-		public int Height { get { return height; } }
-		public bool IsSmartBanner { get { return isSmartBanner; } }
 
 		public override string ToString() {
-			return isSmartBanner ? "SmartBanner" : width + "x" + height;
+			return name;
 		}
 	}
 

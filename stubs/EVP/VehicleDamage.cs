@@ -10,12 +10,9 @@ namespace EVP {
 		public float minImpactSpeed = 3f;
 
 		float _damage;
-		int _impacts;
 
 		// The sum of the impact speeds above minImpactSpeed since the last repair.
 		public float damage { get { return _damage; } }
-		public int impactCount { get { return _impacts; } }
-		public bool isDamaged { get { return _damage > 0f; } }
 
 		void OnCollisionEnter(Collision collision) {
 			if (collision == null) {
@@ -24,13 +21,11 @@ namespace EVP {
 			float impact = collision.relativeVelocity.magnitude;
 			if (impact >= minImpactSpeed) {
 				_damage += impact - minImpactSpeed;
-				_impacts++;
 			}
 		}
 
 		public void Repair() {
 			_damage = 0f;
-			_impacts = 0;
 		}
 	}
 }

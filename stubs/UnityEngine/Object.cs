@@ -111,7 +111,10 @@ namespace UnityEngine {
 					}
 				}
 			}
-			return found.ToArray();
+			// As the engine does, the array's own type is the type asked for.
+			Array typed = Array.CreateInstance(type, found.Count);
+			Array.Copy(found.ToArray(), typed, found.Count);
+			return (Object[])typed;
 		}
 	}
 

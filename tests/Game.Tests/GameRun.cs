@@ -16,14 +16,15 @@ public sealed class GameRun : IDisposable {
 		File.Delete(prefsFile);
 	}
 
-	// Starts the game and types the commands; returns what it printed, in which no exception may stand.
-	public string Play(params string[] commands) {
+	// Starts the game and types the commands; returns what it printed, in which no exception may stand. A step
+	// that is an Action<Func<string, Type>> runs between two commands, given the game's types by name.
+	public string Play(params object[] steps) {
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
 		var context = new GameContext();
 		try {
 			Assembly host = context.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 			var output = new StringWriter();
-			host.GetType("Program").GetMethod("Run").Invoke(null, new object[] { new StringReader(string.Join("\n", commands)), output });
+			host.GetType("Program").GetMethod("Run").Invoke(null, new object[] { new Script(steps, context), output });
 			Assert.DoesNotContain("Exception:", output.ToString());
 			return output.ToString();
 		} finally {
@@ -31,13 +32,48 @@ public sealed class GameRun : IDisposable {
 		}
 	}
 
-	public string Prefs { get { return File.Exists(prefsFile) ? File.ReadAllText(prefsFile) : ""; } }
+	// The saved PlayerPrefs, one "key<TAB>type<TAB>value" a line; set before a start, they are what it finds.
+	public string Prefs {
+		get { return File.Exists(prefsFile) ? File.ReadAllText(prefsFile) : ""; }
+		set { File.WriteAllText(prefsFile, value); }
+	}
 
 	public void Dispose() {
 		File.Delete(prefsFile);
 	}
 
+	sealed class Script : TextReader {
+		readonly Queue<object> steps;
+		readonly GameContext context;
+
+		public Script(object[] steps, GameContext context) {
+			this.steps = new Queue<object>(steps);
+			this.context = context;
+		}
+
+		public override string ReadLine() {
+			while (steps.Count > 0) {
+				object step = steps.Dequeue();
+				if (step is string command) {
+					return command;
+				}
+				((Action<Func<string, Type>>)step)(context.Type);
+			}
+			return null;
+		}
+	}
+
 	sealed class GameContext : AssemblyLoadContext {
+		public Type Type(string name) {
+			foreach (Assembly a in Assemblies) {
+				Type t = a.GetType(name);
+				if (t != null) {
+					return t;
+				}
+			}
+			return null;
+		}
+
 		static readonly HashSet<string> own = new HashSet<string> { "Host", "Game", "Stubs" };
 
 		public GameContext() : base(true) { }
