@@ -11,7 +11,11 @@ public static partial class Scenes {
 		Engine.RegisterScene("scene_TheCrazy", BuildLevel);
 		foreach (string name in new[] { "puff_source", "puff_source_red", "cone_source", "mine_source",
 			"weapon_missile", "weapon_cannon", "weapon_stopsign", "weapon_oilslick" }) {
-			Engine.RegisterResource(name, Engine.NewPrefab(name));
+			GameObject prefab = Engine.NewPrefab(name);
+			if (name.StartsWith("puff")) {
+				prefab.AddComponent<Puff>();
+			}
+			Engine.RegisterResource(name, prefab);
 		}
 		for (int i = 0; i <= 4; i++) {
 			Engine.RegisterResource("package_" + i + "_new", Engine.NewPrefab("package_" + i + "_new"));
