@@ -1,5 +1,6 @@
 // The typed commands of the start: what a player's taps, presses, keys and tilts would be (sent as NGUI's
-// UICamera and Unity's input send them), the physics engine's reports, waiting, and looks at labels and prefs.
+// UICamera and Unity's input send them), the physics engine's reports, waiting, and looks at labels and prefs;
+// the immediate-mode GUI's buttons by their text, and the road builder's editor part.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +13,7 @@ public static class Commands {
 
 	public static bool Do(string line) {
 		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		GameObject target = w.Length > 1 && w[0] != "wait" && w[0] != "tilt" && w[0] != "key" ? Named(w[1]) : null;
+		GameObject target = w.Length > 1 && !new[] { "wait", "tilt", "key", "tap", "gui", "road" }.Contains(w[0]) ? Named(w[1]) : null;
 		switch (w[0]) {
 		case "click":
 			target?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
@@ -26,6 +27,21 @@ public static class Commands {
 		case "tilt":
 			Input.acceleration = new Vector3(Number(w[1]), 0f, 0f);
 			break;
+		case "tap":
+			Input.Tap(new Vector3(Number(w[1]), Number(w[2]), 0f));
+			break;
+		case "gui":
+			if (w.Length == 1) {
+				foreach (string text in Engine.gui.Distinct()) {
+					Console.WriteLine("  " + text.Replace("\n", " | "));
+				}
+				return true;
+			}
+			Engine.guiPress = line.Substring(4).Trim();
+			break;
+		case "road":
+			Road(w.Skip(1).Select(Number).ToArray());
+			return true;
 		case "trigger":
 			GameObject other = Named(w[2]);
 			if (target != null && other != null) {
@@ -64,6 +80,38 @@ public static class Commands {
 		}
 		Wait(settle);
 		return true;
+	}
+
+	// What the editor does for the road builder: an MCRoad on a new object from the first point to the second
+	// (from the last road's end when one point is given: a linked section), Reset when it is added, updateAll
+	// as a field changes; then each road's meshes with their vertex and triangle counts.
+	static BralaRa.MCRoad lastRoad;
+
+	static void Road(float[] p) {
+		var road = new GameObject("road").AddComponent<BralaRa.MCRoad>();
+		if (p.Length == 3) {
+			road.lastRoad = lastRoad;
+			lastRoad.nextRoad = road;
+			road.worldStartPos = lastRoad.worldEndPos;
+		} else {
+			road.worldStartPos = new Vector3(p[0], p[1], p[2]);
+		}
+		road.worldEndPos = new Vector3(p[p.Length - 3], p[p.Length - 2], p[p.Length - 1]);
+		road.SendMessage("Reset");
+		road.updateAll();
+		if (road.lastRoad != null) {
+			road.updateIDs();
+		}
+		lastRoad = road;
+		while (road.lastRoad != null) {
+			road = road.lastRoad;
+		}
+		for (BralaRa.MCRoad r = road; r != null; r = r.nextRoad) {
+			foreach (MeshFilter filter in r.GetComponentsInChildren<MeshFilter>()) {
+				Console.WriteLine("  " + r.name + ": " + filter.sharedMesh.name + " " + filter.sharedMesh.vertices.Length + " vertices, "
+					+ filter.sharedMesh.triangles.Length / 3 + " triangles");
+			}
+		}
 	}
 
 	// Runs the frames of that many seconds of play.
