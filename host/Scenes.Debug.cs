@@ -1,5 +1,9 @@
-// The debug part of the scenes: the debug console and the debug buttons (in the settings menu).
+// The debug part of the scenes: the debug console and the debug buttons (in the settings menu); in the level
+// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap and the GPS.
+using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.AI;
 
 public static partial class Scenes {
 	static partial void BootDebug(GameObject root, Rooter rooter, GameObject menus) {
@@ -12,5 +16,61 @@ public static partial class Scenes {
 			Button(buttons, name).targetObject = debug;
 		}
 		Obj("btn_debugclear", buttons).AddComponent<DebugClear>();
+	}
+
+	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block.
+	static readonly float[][] trafficPoints = {
+		new[] { 0f, 0f, 30f, 20f }, new[] { 1f, 0f, 60f, 60f }, new[] { 1f, 1f, 60f, 140f },
+		new[] { 1f, 2f, 140f, 140f }, new[] { 1f, 3f, 140f, 60f },
+	};
+
+	static partial void LevelWorld(VehicleManager cars) {
+		Obj("CObjectManager").AddComponent<CObjectManager>();
+		SimpleTrafficSpawner spawner = Obj("SimpleTrafficSpawner").AddComponent<SimpleTrafficSpawner>();
+		foreach (float[] p in trafficPoints) {
+			SimpleTrafficPoint point = Obj("traffic_point", spawner.gameObject).AddComponent<SimpleTrafficPoint>();
+			point.loopGroup = (int)p[0];
+			point.ID = (int)p[1];
+			point.transform.position = new Vector3(p[2], 0f, p[3]);
+		}
+		spawner.templateList = new[] { TrafficCar("traffic_van"), TrafficCar("traffic_taxi") };
+
+		MinimapManager minimap = Obj("MinimapManager").AddComponent<MinimapManager>();
+		minimap.MinimapContainer = Obj("minimap_container", minimap.gameObject);
+		minimap.IconTemplate = Engine.NewPrefab("minimap_icon");
+		minimap.IconTemplate.AddComponent<UISprite>();
+		minimap.MarkerSpriteNames = Enum.GetNames(typeof(MinimapManager.MarkerSprites)).ToList();
+		MinimapCamera mapCam = Obj("MinimapCamera").AddComponent<MinimapCamera>();
+		mapCam.SelfCamera = mapCam.gameObject.AddComponent<Camera>();
+
+		GameObject gps = Obj("PlayerGPS");
+		gps.AddComponent<NavMeshAgent>();
+		PlayerGPSHandler handler = gps.AddComponent<PlayerGPSHandler>();
+		handler.GPSTrail = gps.AddComponent<LineRenderer>();
+		handler.dotSource = Obj("gps_dot", gps);
+		handler.dotSource.AddComponent<MeshRenderer>();
+	}
+
+	// A traffic car: the vehicle model driven by the AI through the controller, shown and hidden by CVehicle.
+	static GameObject TrafficCar(string name) {
+		GameObject car = Engine.NewPrefab(name);
+		car.AddComponent<Rigidbody>();
+		car.AddComponent<BoxCollider>();
+		EVP.VehicleController vehicle = car.AddComponent<EVP.VehicleController>();
+		vehicle.wheels = new[] { "wheel_fl", "wheel_fr", "wheel_rl", "wheel_rr" }.Select(w => Obj(w, car))
+			.Select(w => new EVP.Wheel { wheelTransform = w.transform, wheelCollider = w.AddComponent<WheelCollider>() }).ToArray();
+		Motorcycle_Controller controller = car.AddComponent<Motorcycle_Controller>();
+		controller.isAI = true;
+		controller.simpleMapMarker = Obj("map_marker", car, false);
+		controller.hud_spawn_point = Obj("hud_spawn_point", car);
+		AIHandler ai = car.AddComponent<AIHandler>();
+		ai.NavAgent = car.AddComponent<NavMeshAgent>();
+		CVehicle cv = car.AddComponent<CVehicle>();
+		cv.enabled = false;
+		cv.allQualityScripts = cv.lowQualityScripts = cv.highQualityScripts = new Behaviour[0];
+		cv.lowQualityObjects = cv.highQualityObjects = new GameObject[0];
+		cv.hiMeshFilters = cv.loMeshFilters = new MeshFilter[0];
+		cv.hiSharedMeshes = cv.loSharedMeshes = new[] { new Mesh { name = name + "_body" } };
+		return car;
 	}
 }

@@ -159,10 +159,7 @@ public class AIHandler : MonoBehaviour
         GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
         InitialPosition = transform.position;
         InitialRotation = transform.localEulerAngles;
-        if (aggressiveDriving)
-        {
-            _myController = GetComponent<Motorcycle_Controller>();
-        }
+        _myController = GetComponent<Motorcycle_Controller>();
 
         CarControlScript = GetComponent<EVP.VehicleController>();
 
