@@ -13,7 +13,8 @@ public static class Commands {
 
 	public static bool Do(string line) {
 		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		GameObject target = w.Length > 1 && !new[] { "wait", "tilt", "key", "tap", "gui", "road" }.Contains(w[0]) ? Named(w[1]) : null;
+		GameObject target = w.Length > 1 && !new[] { "wait", "tilt", "key", "tap", "gui", "road" }.Contains(w[0])
+			? Named(w[0] == "look" ? line.Substring(5).Trim() : w[1]) : null;
 		switch (w[0]) {
 		case "click":
 			target?.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
