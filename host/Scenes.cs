@@ -57,7 +57,7 @@ public static partial class Scenes {
 
 		IAB_Manager billing = Obj("IAB_Manager").AddComponent<IAB_Manager>();
 		for (int i = 0; i < vehicles.Length; i++) {
-			billing.ItemDetailsList.Add(new ItemDetails("bought_car_" + i, 0));
+			billing.ItemDetailsList.Add(new ItemDetails("bought_car_" + (i + 1), 0));
 		}
 		AdHandler ads = Obj("AdHandler").AddComponent<AdHandler>();
 		ads.bannerID = "ad-unit/banner";

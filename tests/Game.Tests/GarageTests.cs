@@ -43,7 +43,7 @@ public class GarageTests {
 			string run = game.Play(Then("click next", "click btn_buy", "click btn_buy", "labels", "click back_error", "wait 2", "click btn_buy", "wait 2", "labels"));
 			Assert.Contains("txt_error: Purchase Error! You cannot start a new purchase while already in an active purchase!", run);
 			Assert.Contains("txt_error: Purchase Failed! Payment was declined.", run);
-			Assert.DoesNotContain("bought_car_1", game.Prefs);
+			Assert.DoesNotContain("bought_car_2", game.Prefs);
 		}
 	}
 
@@ -64,7 +64,7 @@ public class GarageTests {
 			string run = game.Play("wait 4", "click btn_yes", "click next", "click btn_buy", (Action<Func<string, Type>>)(type => {
 				object billing = type("IAB_Manager").GetField("Instance").GetValue(null);
 				object receipt = Activator.CreateInstance(type("GoogleIABReceipt"));
-				type("GoogleIABReceipt").GetField("sku").SetValue(receipt, "bought_car_1");
+				type("GoogleIABReceipt").GetField("sku").SetValue(receipt, "bought_car_2");
 				type("GoogleIABReceipt").GetField("developerPayload").SetValue(receipt, type("IAB_Manager").GetMethod("GetActiveDeveloperPayload").Invoke(billing, null));
 				var completed = (Delegate)type("GoogleIABAgent").GetField("OnPurchaseCompleted", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 				completed.DynamicInvoke(receipt);
@@ -72,7 +72,7 @@ public class GarageTests {
 			Assert.Contains("  sub_bought\n", run);
 			Assert.Contains("txt_error: You already have this!", run);
 			Assert.Contains("txt_info: Unlocked!", run);
-			Assert.Contains("bought_bought_car_1\tint\t1", game.Prefs);
+			Assert.Contains("bought_bought_car_2\tint\t1", game.Prefs);
 			Assert.Contains("cached_vehicle_id\tint\t1", game.Prefs);
 		}
 	}
