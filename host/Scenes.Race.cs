@@ -126,6 +126,15 @@ public static partial class Scenes {
 				go.AddComponent<UILabel>();
 			}
 		}
+		foreach (mobileHUD_handler.hudButtons b in new[] { mobileHUD_handler.hudButtons.nos, mobileHUD_handler.hudButtons.backward }) {
+			GameObject go = Obj(b + "_large", hud);
+			go.AddComponent<BoxCollider>();
+			mobileHUD_handler large = go.AddComponent<mobileHUD_handler>();
+			large.curButton = b;
+			large.largeButton = true;
+		}
+		Button(hud, "global_select");
+		Button(hud, "btn_levelend").targetObject = GameObject.Find("GameManager");
 		NosButton nos = Obj("btn_nos", hud).AddComponent<NosButton>();
 		nos.gameObject.AddComponent<BoxCollider>();
 		nos.ringSprite = Obj("nos_ring", nos.gameObject).AddComponent<UISprite>();

@@ -22,7 +22,7 @@ public class NosButton : MonoBehaviour
 
         if (Motorcycle_Controller.playerCar != null && RaceManager.currentRace != null && RaceManager.currentRace.myState == RaceHandler.RaceState.PLAYING)
         {
-            fuelNum = (int)Motorcycle_Controller.playerCar.boostFuel * 3;
+            fuelNum = (int)(Motorcycle_Controller.playerCar.boostFuel * 3);
 
             if (fuelNum > 0)
             {

@@ -22,4 +22,45 @@ public class RaceTests {
 			Assert.EndsWith("> look Menus\n  landenex_purchase\n", run);
 		}
 	}
+
+	// The laps: the player steers round the loop by tilt, and the physics engine reports each lap trigger passed.
+	static string[] Laps(int laps) {
+		return Enumerable.Range(0, laps * 8).Select(i => "trigger x_race_" + (i + 1) % 8 + " Car_Starter(Clone)").ToArray();
+	}
+
+	[Fact]
+	public void ARaceCountsDownLapsToTheResultsThenRetriesAndCloses() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play(new[] { "click btn_notutorial", "click vs0", "click btn_play", "labels", "tilt 0.05", "wait 4", "labels",
+				"wait 2.5", "labels", "look MobileHUD" }.Concat(Laps(1)).Concat(new[] { "labels" }).Concat(Laps(2))
+				.Concat(new[] { "look Menus", "wait 3", "look landenex_eval", "click btn_eval_retry", "look Menus", "wait 9", "press exit on",
+				"click btn_eval_close" }).ToArray()));
+			Assert.Contains("txt_title: [ffff88]01[-] : Circuit 1!\n  txt_description: :star::star::star: - Finish [ffff60]Top 3[-]", run);
+			Assert.Contains("txt_line1: [F83636]2[-]\n  txt_line2: [F83636]3[-]", run);
+			Assert.Contains("txt_line3: [88FFFFFF]GO[-]", run);
+			Assert.Contains("txt_lap: LAP 1/3\n  txt_pos: POS ", run);
+			Assert.Contains("  speedometer\n", run);
+			Assert.Contains("txt_lap: LAP 2/3", run);
+			Assert.Contains("lastlap", run);
+			Assert.Contains("> look Menus\n  landenex_eval\n", run);
+			Assert.Contains("  panel_race\n  img_start", run);
+			Assert.Contains("> look Menus\n  landenex_missionstart\n", run);
+			Assert.Contains("MissionMode? False\nAnalytics screen: Garage", run);
+			// The bonus star (no crash) is won; a top-3 place gives the first three stars that it earns and unlocks race 2.
+			Assert.Contains("race_circuit0_star_4\tint\t1", game.Prefs);
+			Assert.Equal(game.Prefs.Contains("race_circuit0_star_3\tint\t1"), game.Prefs.Contains("raceunlocked_1\tint\t1"));
+		}
+	}
+
+	[Fact]
+	public void TheHudExitCancelsTheRaceToResultsWithNoStarsAndNoUnlock() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9", "press exit on", "look Menus", "wait 3",
+				"look panel_race"));
+			Assert.Contains("> look Menus\n  landenex_eval\n", run);
+			Assert.Contains("  star_run_off_1\n  star_run_off_2\n  star_run_off_3\n  star_run_off_4\n  star_all_off_1\n", run);
+			Assert.DoesNotContain("race_circuit0", game.Prefs);
+			Assert.DoesNotContain("raceunlocked_1", game.Prefs);
+		}
+	}
 }
