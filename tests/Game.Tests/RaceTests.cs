@@ -63,4 +63,17 @@ public class RaceTests {
 			Assert.DoesNotContain("raceunlocked_1", game.Prefs);
 		}
 	}
+
+	[Fact]
+	public void TheDrivingHudDrivesSwitchesTheCameraResetsAndAsksToLeave() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9", "press forward on", "labels",
+				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot"));
+			Assert.Contains("speedometer: 100 km/h", run);
+			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
+			Assert.Contains("txt_line1: GO!", run);
+			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
+			Assert.EndsWith("> look UIRoot\n  MobileHUD\n  Menus\n", run);
+		}
+	}
 }
