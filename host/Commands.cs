@@ -51,7 +51,8 @@ public static class Commands {
 			if (target != null) {
 				foreach (Transform child in target.transform) {
 					if (child.gameObject.activeSelf) {
-						Console.WriteLine("  " + child.name);
+						UITexture picture = child.GetComponent<UITexture>();
+						Console.WriteLine("  " + child.name + (picture != null && picture.mainTexture != null ? ": " + picture.mainTexture.name : ""));
 					}
 				}
 			}

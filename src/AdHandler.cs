@@ -15,6 +15,7 @@ public class AdHandler : MonoBehaviour {
 	private static bool _bannerIsShowing = false;
 	private static bool _bannerIsReady = false;
 	public static bool lastWasBig = false;
+	private static bool lastWasTop = true;
 	private static bool adShouldShow = false;
 
 	private static bool isEnabled = true;
@@ -30,6 +31,7 @@ public class AdHandler : MonoBehaviour {
 		self = this;
 		DontDestroyOnLoad(this.gameObject);
 		client_inter = new InterstitialClient();
+		client_banner = new BannerClient();
 	}
 
 	public static bool showInterstitialIfReady() {
@@ -86,6 +88,20 @@ public class AdHandler : MonoBehaviour {
 		if(!isEnabled) {
 			return;
 		}
+
+		if(!_bannerIsReady || lastWasTop != top) {
+			lastWasTop = top;
+			client_banner.CreateBannerView(self.bannerID, GoogleMobileAds.Api.AdSize.SmartBanner, top ? GoogleMobileAds.Api.AdPosition.Top : GoogleMobileAds.Api.AdPosition.Bottom);
+			client_banner.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().Build());
+			_bannerIsReady = true;
+		}
+		adShouldShow = doShow;
+		_bannerIsShowing = doShow;
+		if(doShow) {
+			client_banner.ShowBannerView();
+		} else {
+			client_banner.HideBannerView();
+		}
 	}
 
 	public static void hideAdvert() {
@@ -96,6 +112,7 @@ public class AdHandler : MonoBehaviour {
 		quickDebug("Hiding banner ad.");
 		adShouldShow = false;
 		_bannerIsShowing = false;
+		client_banner.HideBannerView();
 	}
 	
 	public static void destroyAdvertAndPreload() {

@@ -23,7 +23,7 @@ public class Backscreen_Manager : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		if(!StateManager.backscreenAvailable){
+		if(!StateManager.backscreenAvailable && !windowState){
 			return;
 		}
 		if(Input.GetKeyDown(KeyCode.Escape)){

@@ -1,0 +1,41 @@
+using Xunit;
+
+public class BackScreenTests {
+	[Fact]
+	public void BackKeyOpensTheQuitDialogWhoseButtonsAnswer() {
+		using (var game = new GameRun()) {
+			string run = game.Play("wait 4", "click btn_yes", "key Escape", "look UIRoot", "click backscreen_rate",
+				"key Escape", "look UIRoot", "key Escape", "click backscreen_no", "look UIRoot", "key Escape", "click backscreen_yes", "look UIRoot");
+			Assert.Contains("> key Escape\nAnalytics event: Backscreen / Opened backscreen /  / 0\nBanner ad hidden", run);
+			Assert.Contains("> look UIRoot\n  BackScreen\n  Menus\n", run);
+			Assert.Contains("Open URL: http://play.google.com/store/apps/details?id=com.example.stuntracer", run);
+			Assert.Contains("Return to game (Hardware btn) /  / 0\nBanner ad shown (ad-unit/banner, SmartBanner, Top).\n> look UIRoot\n  Menus\n", run);
+			Assert.Contains("Backscreen / Return to game /  / 0\nBanner ad shown (ad-unit/banner, SmartBanner, Top).\n> look UIRoot\n  Menus\n", run);
+			Assert.EndsWith("Backscreen / Quit /  / 0\nApplication.Quit\n", run);
+		}
+	}
+
+	[Fact]
+	public void EachMenuPlacesTheBannerAndAPurchaseHidesIt() {
+		using (var game = new GameRun()) {
+			string[] commands = { "wait 4", "click btn_yes", "click btn_settings", "click btn_back" };
+			string run = game.Play(commands);
+			int settings = run.IndexOf("> click btn_settings"), back = run.IndexOf("> click btn_back");
+			Assert.InRange(run.IndexOf("Banner ad shown (ad-unit/banner, SmartBanner, Bottom)."), settings, back);
+			Assert.Contains("Banner ad shown (ad-unit/banner, SmartBanner, Top).", run.Substring(back));
+			game.Prefs = "bought_one_thing\tint\t1\n";
+			Assert.DoesNotContain("Banner ad shown", game.Play(commands));
+		}
+	}
+
+	[Fact]
+	public void HouseAdShowsTheBannerItHoldsAndATapOpensIt() {
+		using (var game = new GameRun()) {
+			string run = game.Play("wait 4", "click btn_yes", "look landenex_purchase", "click ias_advert", "key Escape", "look BackScreen", "click backscreen_ias");
+			Assert.Contains("  ias_advert\n> click ias_advert\n> key Escape", run);
+			Assert.Contains("  backscreen_ias: ias_banner\n> click backscreen_ias\n"
+				+ "Analytics event: IAS Clicks / com.example.stuntracer (backscreen) / market://details?id=com.example.other / 0\n"
+				+ "Open URL: market://details?id=com.example.other\n", run);
+		}
+	}
+}
