@@ -38,4 +38,11 @@ public class BackScreenTests {
 				+ "Open URL: market://details?id=com.example.other\n", run);
 		}
 	}
+
+	[Fact]
+	public void AnalyticsLogsTheScreensTheGameShows() {
+		using (var game = new GameRun()) {
+			Assert.Contains("> click btn_yes\nbtn_yes\nAnalytics screen: Garage\n", game.Play("wait 4", "click btn_yes"));
+		}
+	}
 }
