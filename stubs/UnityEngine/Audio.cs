@@ -1,7 +1,7 @@
 // Stands in for Unity's audio API (part of the UnityEngine stand-in in stubs/; no renderer, no physics solver,
-// no sound): a source that plays logs "Play sound: <clip name>" through Debug.Log and counts as playing until
-// it is stopped, paused or disabled, or its clip's length has passed (when the clip has a length and does not
-// loop). The listener's spectrum is silence.
+// no sound): a source that plays logs "Play sound: <clip name>" through Debug.Log (a pause of a playing one logs
+// "Pause sound: <clip name>") and counts as playing until it is stopped, paused or disabled, or its clip's length
+// has passed (when the clip has a length and does not loop). The listener's spectrum is silence.
 
 namespace UnityEngine {
 
@@ -43,7 +43,12 @@ namespace UnityEngine {
 			playing = true;
 			startedAt = Time.time;
 		}
-		public void Pause() { playing = false; }
+		public void Pause() {
+			if (isPlaying) {
+				Debug.Log("Pause sound: " + clip.name);
+			}
+			playing = false;
+		}
 		public void Stop() { playing = false; }
 
 		// A source starts playing its clip when it becomes enabled if playOnAwake is set, and stops when disabled.

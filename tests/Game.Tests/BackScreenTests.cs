@@ -45,4 +45,11 @@ public class BackScreenTests {
 			Assert.Contains("> click btn_yes\nbtn_yes\nAnalytics screen: Garage\n", game.Play("wait 4", "click btn_yes"));
 		}
 	}
+
+	[Fact]
+	public void MusicPlaysTheGarageClipUnderTheMenus() {
+		using (var game = new GameRun()) {
+			Assert.Contains("Play sound: music_garage\n", game.Play("wait 4", "click btn_yes"));
+		}
+	}
 }
