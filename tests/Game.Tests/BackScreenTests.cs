@@ -52,4 +52,40 @@ public class BackScreenTests {
 			Assert.Contains("Play sound: music_garage\n", game.Play("wait 4", "click btn_yes"));
 		}
 	}
+	// In play: free roam from the race select (the race branch's menus and HUD).
+	static readonly string[] toPlay = { "wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay" };
+
+	static string[] InPlay(params string[] commands) {
+		return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(toPlay, commands));
+	}
+
+	[Fact]
+	public void InPlayTheCountdownShowsAnInterstitialBetweenTheLoadingScreen() {
+		using (var game = new GameRun()) {
+			string run = game.Play(InPlay("wait 121", "labels", "look UIRoot", "wait 3", "look UIRoot", "wait 181"));
+			Assert.Contains("> click btn_freeplay\nPause sound: music_garage\n", run);
+			Assert.Contains("  txt_line1: Ad loading...\n  txt_line2: Ad in 1...\n  txt_line3: [88FFFFFF]Ad in 2...[-]\n> look UIRoot\n  LoadingAd\n", run);
+			Assert.Contains("> wait 3\nInterstitial ad shown (ad-unit/interstitial).\n> look UIRoot\n  MobileHUD\n", run);
+			Assert.EndsWith("> wait 181\nLoading interstitial..\nInterstitial ad shown (ad-unit/interstitial).\n", run);
+		}
+	}
+
+	[Fact]
+	public void TheCountdownWaitsOutTheBackScreenAndStopsAfterAPurchase() {
+		using (var game = new GameRun()) {
+			string run = game.Play(InPlay("key Escape", "wait 130", "key Escape", "wait 125"));
+			Assert.DoesNotContain("Interstitial ad shown", run.Substring(0, run.IndexOf("Return to game (Hardware btn)")));
+			Assert.Contains("Interstitial ad shown", run);
+			game.Prefs = "bought_one_thing\tint\t1\n";
+			Assert.DoesNotContain("Ad in", game.Play(InPlay("wait 130")));
+		}
+	}
+
+	[Fact]
+	public void BeforeARaceAReadyInterstitialShowsAndTheRaceClipPlays() {
+		using (var game = new GameRun()) {
+			string run = game.Play("wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click vs0", "click btn_play", "wait 3", "wait 8");
+			Assert.Contains("> wait 3\nInterstitial ad shown (ad-unit/interstitial).\n> wait 8\nPlay sound: music_race\n", run);
+		}
+	}
 }
