@@ -114,6 +114,7 @@ public static partial class Scenes {
 	// The driving HUD: the buttons (mobileHUD_handler), the NOS ring, the lines, lap and place of the Instructor, the
 	// screen overlays, and the pause objects with the steering choice.
 	static void BuildHud(GameObject hud) {
+		var touchOnly = new List<GameObject>();
 		foreach (mobileHUD_handler.hudButtons b in new[] { mobileHUD_handler.hudButtons.forward, mobileHUD_handler.hudButtons.backward,
 			mobileHUD_handler.hudButtons.left, mobileHUD_handler.hudButtons.right, mobileHUD_handler.hudButtons.handbrake,
 			mobileHUD_handler.hudButtons.handbrake_tilt, mobileHUD_handler.hudButtons.reset, mobileHUD_handler.hudButtons.camera,
@@ -122,6 +123,9 @@ public static partial class Scenes {
 			GameObject go = Obj(b.ToString(), hud);
 			go.AddComponent<BoxCollider>();
 			go.AddComponent<mobileHUD_handler>().curButton = b;
+			if (b >= mobileHUD_handler.hudButtons.backward && b <= mobileHUD_handler.hudButtons.handbrake || b == mobileHUD_handler.hudButtons.nos) {
+				touchOnly.Add(go);
+			}
 			if (b == mobileHUD_handler.hudButtons.speedometer) {
 				go.AddComponent<UILabel>();
 			}
@@ -196,7 +200,7 @@ public static partial class Scenes {
 			go.AddComponent<SetAccelerometer>().setAccelerometer = tilt;
 		}
 		instructor.hideyStuff = new[] { pause };
-		instructor.touchOnlyObjects = new GameObject[0];
+		instructor.touchOnlyObjects = touchOnly.ToArray();
 		lines.SetActive(true);
 	}
 

@@ -94,12 +94,14 @@ public static partial class Scenes {
 		BootRace(root, rooter, menus);
 		BootBackScreen(root, rooter, menus);
 		BootDebug(root, rooter, menus);
+		BootFreeRoam(root, rooter, menus);
 	}
 
 	// Each job's part of the scenes stands in a file of its own (Scenes.Race.cs and so on).
 	static partial void BootRace(GameObject root, Rooter rooter, GameObject menus);
 	static partial void BootBackScreen(GameObject root, Rooter rooter, GameObject menus);
 	static partial void BootDebug(GameObject root, Rooter rooter, GameObject menus);
+	static partial void BootFreeRoam(GameObject root, Rooter rooter, GameObject menus);
 	static partial void LevelRace(VehicleManager cars);
 	static partial void LevelFreeRoam(VehicleManager cars);
 	static partial void LevelWorld(VehicleManager cars);

@@ -122,7 +122,9 @@ namespace EVP {
 				angle *= 1f + (Clamp(steeringLimitFactor, 0f, 1f) - 1f) * t;
 			}
 			currentSteerAngle = angle;
-			float yawRate = forwardSpeed * (float)Math.Tan(angle * Mathf.Deg2Rad) / Wheelbase();
+			// The tyres' grip bounds the turn: the sideways acceleration speed * yaw rate stays under tireFriction * g.
+			float grip = Math.Max(0f, tireFriction) * Gravity / Math.Max(Math.Abs(forwardSpeed), 1f);
+			float yawRate = Clamp(forwardSpeed * (float)Math.Tan(angle * Mathf.Deg2Rad) / Wheelbase(), -grip, grip);
 			Vector3 angular = rb.angularVelocity;
 			rb.angularVelocity = angular - up * Vector3.Dot(angular, up) + up * yawRate;
 		}
