@@ -27,6 +27,7 @@ public static partial class Scenes {
 		select.panels = new[] { levels, race, tutorial };
 		Button(levels, "btn_back");
 		Button(levels, "btn_freeplay");
+		Button(levels, "btn_options");
 		Button(levels, "btn_tutorial_panel");
 
 		select.initialSpacer = Obj("grid", levels).AddComponent<ButtonSpacer>();

@@ -38,6 +38,29 @@ public class GarageTests {
 	}
 
 	[Fact]
+	public void RaceStarsOpenTheStarVehicle() {
+		using (var game = new GameRun()) {
+			game.Prefs = "race_circuit0_star_1\tint\t1\nrace_circuit0_star_2\tint\t1\nrace_circuit0_star_3\tint\t1\nrace_circuit0_star_4\tint\t1\nrace_circuit1_star_1\tint\t1\n";
+			Assert.Contains("txt_info: Earn [DFC960]6[-][E5E500] stars[-]:star: to unlock. ([DFC960]5[-]/[DFC960]6[-])", game.Play(Then("click prev", "labels")));
+			game.Prefs += "race_circuit1_star_2\tint\t1\n";
+			Assert.Contains("txt_info: Unlocked!", game.Play(Then("click prev", "labels")));
+		}
+	}
+
+	[Fact]
+	public void TheGarageLeadsToRacesComingSoonAndSettingsAndBack() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Then("click btn_gotoLevels", "labels", "click gotoMain", "look landenex_purchase", "click btn_gotoRaces", "look Menus",
+				"click btn_notutorial", "click btn_options", "look Menus", "click btn_back", "look Menus"));
+			Assert.Contains("txt_comingsoon: More levels coming soon!", run);
+			Assert.Contains("> look landenex_purchase\n  txt_connecting\n  sub_buttons\n", run);
+			Assert.Contains("> look Menus\n  landenex_select\n> click btn_notutorial", run);
+			Assert.Contains("> look Menus\n  landenex_settings\n", run);
+			Assert.EndsWith("> look Menus\n  landenex_select\n", run);
+		}
+	}
+
+	[Fact]
 	public void TheUnpaidStoreRefusesAPurchaseAndASecondWhileOneIsPending() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Then("click next", "click btn_buy", "click btn_buy", "labels", "click back_error", "wait 2", "click btn_buy", "wait 2", "labels"));
