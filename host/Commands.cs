@@ -104,7 +104,7 @@ public static class Commands {
 			road.worldStartPos = new Vector3(p[0], p[1], p[2]);
 		}
 		road.worldEndPos = new Vector3(p[p.Length - 3], p[p.Length - 2], p[p.Length - 1]);
-		road.SendMessage("Reset");
+		road.SendMessage("Reset", SendMessageOptions.RequireReceiver);
 		road.updateAll();
 		if (road.lastRoad != null) {
 			road.updateIDs();

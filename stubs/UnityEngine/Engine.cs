@@ -33,7 +33,6 @@ namespace UnityEngine {
 		// The length of one frame, in real seconds.
 		public static float frameTime = 0.02f;
 		public static bool quitRequested;
-		public static int exceptionCount;
 		// What OnGUI drew in the last frame: the texts of its labels and buttons, and a button pressed for the next frame.
 		public static readonly List<string> gui = new List<string>();
 		public static string guiPress;
@@ -67,7 +66,6 @@ namespace UnityEngine {
 			buildingScene = false;
 			loadedLevel = 0;
 			quitRequested = false;
-			exceptionCount = 0;
 			gui.Clear();
 			guiPress = null;
 			Time.Reset();
@@ -95,7 +93,6 @@ namespace UnityEngine {
 			pendingLoad = new AsyncOperation { frames = frames, framesLeft = frames };
 			return pendingLoad;
 		}
-		internal static string SceneName(int index) { return index < scenes.Count ? scenes[index].Key : ""; }
 
 		static void DoLoad() {
 			AsyncOperation op = pendingLoad;
@@ -239,7 +236,6 @@ namespace UnityEngine {
 		}
 
 		static void LogException(Exception e) {
-			exceptionCount++;
 			Debug.Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace, e.StackTrace);
 		}
 
@@ -483,7 +479,6 @@ namespace UnityEngine {
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static int loadedLevel { get { return Engine.loadedLevel; } }
-		public static string loadedLevelName { get { return Engine.SceneName(Engine.loadedLevel); } }
 
 		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 		public static void LoadLevel(int index) { Engine.LoadScene(index); }
@@ -526,7 +521,6 @@ namespace UnityEngine {
 		public static IEnumerable<KeyValuePair<string, object>> All { get { return store.OrderBy(p => p.Key, StringComparer.Ordinal); } }
 
 		public static bool HasKey(string key) { return store.ContainsKey(key); }
-		public static void DeleteKey(string key) { store.Remove(key); }
 		public static void DeleteAll() { store.Clear(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return store.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
@@ -565,18 +559,15 @@ namespace UnityEngine {
 
 	public enum KeyCode { None = 0, Escape = 27, E = 101, J = 106, N = 110, S = 115, W = 119 }
 
-	// Fed by the host: keys pressed for one frame, axes, the accelerometer and taps at a screen position.
+	// Fed by the host: keys pressed for one frame, the accelerometer and taps at a screen position.
 	public static class Input {
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static bool mouseUp;
-		static bool mouseHeld;
 
 		public static Vector3 acceleration { get; set; }
 		public static Vector3 mousePosition { get; set; }
 
 		public static void PressKey(KeyCode key) { down.Add(key); }
-		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 		public static void Tap(Vector3 position) {
 			mousePosition = position;
 			mouseUp = true;
@@ -584,9 +575,11 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return Mathf.Sign(GetAxis(axisName)) * (GetAxis(axisName) == 0f ? 0f : 1f); }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+		// No joystick or keyboard axes on the device.
+		public static float GetAxis(string axisName) { return 0f; }
+		public static float GetAxisRaw(string axisName) { return 0f; }
+		// A tap is down and up within a frame: no button is held.
+		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 
 		internal static void EndFrame() {
@@ -595,10 +588,8 @@ namespace UnityEngine {
 		}
 		internal static void Reset() {
 			EndFrame();
-			axes.Clear();
 			acceleration = Vector3.zero;
 			mousePosition = Vector3.zero;
-			mouseHeld = false;
 		}
 	}
 

@@ -66,12 +66,6 @@ namespace UnityEngine {
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			return (T)Instantiate((Object)original, position, rotation);
-		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return Clone(original, t => { t.position = position; t.rotation = rotation; });
-		}
 		public static Object Instantiate(Object original) { return Clone(original, null); }
 
 		static Object Clone(Object original, Action<Transform> place) {
@@ -93,9 +87,7 @@ namespace UnityEngine {
 			return copy.components[index];
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type type) {
 			var found = new List<Object>();
 			foreach (GameObject go in GameObject.all.ToArray()) {
@@ -127,19 +119,14 @@ namespace UnityEngine {
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
 		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			owner.BroadcastMessage(methodName, value, options);
-		}
 
 		// The physics engine's part for built-in components (rigid bodies, vehicles): called in each fixed step.
 		internal virtual void EngineFixedStep(float dt) { }
@@ -185,7 +172,6 @@ namespace UnityEngine {
 				}
 			}
 		}
-		public bool isActiveAndEnabled { get { return _enabled && owner.activeInHierarchy; } }
 
 		// Called when this behaviour becomes live (enabled on an active object): Awake once, then OnEnable.
 		internal virtual void Activate() {
@@ -223,9 +209,6 @@ namespace UnityEngine {
 		internal override void OnEngineDisable() { Engine.Call(this, "OnDisable"); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class GameObject : Object {
@@ -242,11 +225,6 @@ namespace UnityEngine {
 			_transform = new Transform();
 			Attach(_transform);
 			all.Add(this);
-		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) {
-				AddComponent(t);
-			}
 		}
 
 		public Transform transform { get { return _transform; } }
@@ -298,9 +276,6 @@ namespace UnityEngine {
 			}
 			return default(T);
 		}
-		public Component GetComponent(Type type) {
-			return components.FirstOrDefault(type.IsInstanceOfType);
-		}
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
@@ -329,7 +304,6 @@ namespace UnityEngine {
 
 		public bool CompareTag(string tag) { return this.tag == tag; }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
@@ -343,11 +317,6 @@ namespace UnityEngine {
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			foreach (MonoBehaviour m in GetComponentsInChildren<MonoBehaviour>()) {
-				Engine.Call(m, methodName, value, true);
-			}
-		}
 
 		public static GameObject Find(string name) {
 			foreach (GameObject go in all) {
@@ -357,8 +326,6 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			return all.Where(go => go.tag == tag && go.live).ToArray();
 		}

@@ -120,7 +120,6 @@ namespace UnityEngine {
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
 		public Vector3 InverseTransformVector(Vector3 v) {
 			Vector3 s = lossyScale;
 			Vector3 local = Quaternion.Inverse(rotation) * v;
@@ -146,8 +145,6 @@ namespace UnityEngine {
 				rotation = q * rotation;
 			}
 		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 	}
