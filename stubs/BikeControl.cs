@@ -193,10 +193,10 @@ public class BikeControl : MonoBehaviour {
 		float brake;
 		float handbrake;
 		if (isAI) {
-			accel = Clamp(AI_ACCEL, -1f, 1f);
-			steer = Clamp(AI_STEER, -1f, 1f);
-			brake = Clamp(AI_BRAKE, 0f, 1f);
-			handbrake = Clamp(AI_HANDBRAKE, 0f, 1f);
+			accel = Mathf.Clamp(AI_ACCEL, -1f, 1f);
+			steer = Mathf.Clamp(AI_STEER, -1f, 1f);
+			brake = Mathf.Clamp(AI_BRAKE, 0f, 1f);
+			handbrake = Mathf.Clamp(AI_HANDBRAKE, 0f, 1f);
 			isForwardDown = accel > 0f;
 		} else {
 			// Backward brakes while the bike rolls forward, and drives it in reverse once it has stopped.
@@ -230,15 +230,15 @@ public class BikeControl : MonoBehaviour {
 		if (throttle != 0f) {
 			float target = throttle * (throttle > 0f ? s.maxSpeed : s.maxReverseSpeed);
 			float rate = Math.Abs(throttle) * Math.Max(0f, s.bikePower) / mass;
-			forwardSpeed = MoveTowards(forwardSpeed, target, rate * dt);
+			forwardSpeed = EVP.VehicleController.MoveTowards(forwardSpeed, target, rate * dt);
 		} else if (brake <= 0f && handbrake <= 0f) {
-			forwardSpeed = MoveTowards(forwardSpeed, 0f, Math.Max(0f, s.rollingDeceleration) * dt);
+			forwardSpeed = EVP.VehicleController.MoveTowards(forwardSpeed, 0f, Math.Max(0f, s.rollingDeceleration) * dt);
 		}
 		float brakeAmount = Math.Max(brake, handbrake);
 		if (brakeAmount > 0f) {
-			forwardSpeed = MoveTowards(forwardSpeed, 0f, brakeAmount * Math.Max(0f, s.brakePower) / mass * dt);
+			forwardSpeed = EVP.VehicleController.MoveTowards(forwardSpeed, 0f, brakeAmount * Math.Max(0f, s.brakePower) / mass * dt);
 		}
-		sideSpeed = MoveTowards(sideSpeed, 0f, Math.Max(0f, s.grip) * Gravity * dt);
+		sideSpeed = EVP.VehicleController.MoveTowards(sideSpeed, 0f, Math.Max(0f, s.grip) * Gravity * dt);
 
 		float slip = Math.Max(Math.Abs(sideSpeed), handbrake * Math.Abs(forwardSpeed));
 		skidValue = skidReferenceSpeed > 0f ? slip / skidReferenceSpeed : 0f;
@@ -260,16 +260,5 @@ public class BikeControl : MonoBehaviour {
 			}
 		}
 		return s.wheelbase > 0.1f ? s.wheelbase : 1.5f;
-	}
-
-	static float Clamp(float value, float min, float max) {
-		return value < min ? min : value > max ? max : value;
-	}
-
-	static float MoveTowards(float current, float target, float maxDelta) {
-		if (Math.Abs(target - current) <= maxDelta) {
-			return target;
-		}
-		return current + Math.Sign(target - current) * maxDelta;
 	}
 }

@@ -93,8 +93,8 @@ namespace EVP {
 			float sideSpeed = Vector3.Dot(velocity, right);
 			float upSpeed = Vector3.Dot(velocity, up);
 
-			float throttle = Clamp(throttleInput, -1f, 1f);
-			float brake = Math.Max(Clamp(brakeInput, 0f, 1f), Clamp(handbrakeInput, 0f, 1f));
+			float throttle = Mathf.Clamp(throttleInput, -1f, 1f);
+			float brake = Math.Max(Mathf.Clamp(brakeInput, 0f, 1f), Mathf.Clamp(handbrakeInput, 0f, 1f));
 
 			// Throttle: the speed moves towards the throttle's share of the top speed, at the motor's rate.
 			if (throttle != 0f) {
@@ -116,15 +116,15 @@ namespace EVP {
 			rb.velocity = forward * forwardSpeed + right * sideSpeed + up * upSpeed;
 
 			// Steering: a bicycle model, yaw rate = speed * tan(angle) / wheelbase, about the body's up axis.
-			float angle = Clamp(steerInput, -1f, 1f) * maxSteerAngle;
+			float angle = Mathf.Clamp(steerInput, -1f, 1f) * maxSteerAngle;
 			if (steeringLimit && maxSpeedForward > 0f) {
-				float t = Clamp(Math.Abs(forwardSpeed) / maxSpeedForward, 0f, 1f);
-				angle *= 1f + (Clamp(steeringLimitFactor, 0f, 1f) - 1f) * t;
+				float t = Mathf.Clamp(Math.Abs(forwardSpeed) / maxSpeedForward, 0f, 1f);
+				angle *= 1f + (Mathf.Clamp(steeringLimitFactor, 0f, 1f) - 1f) * t;
 			}
 			currentSteerAngle = angle;
 			// The tyres' grip bounds the turn: the sideways acceleration speed * yaw rate stays under tireFriction * g.
 			float grip = Math.Max(0f, tireFriction) * Gravity / Math.Max(Math.Abs(forwardSpeed), 1f);
-			float yawRate = Clamp(forwardSpeed * (float)Math.Tan(angle * Mathf.Deg2Rad) / Wheelbase(), -grip, grip);
+			float yawRate = Mathf.Clamp(forwardSpeed * (float)Math.Tan(angle * Mathf.Deg2Rad) / Wheelbase(), -grip, grip);
 			Vector3 angular = rb.angularVelocity;
 			rb.angularVelocity = angular - up * Vector3.Dot(angular, up) + up * yawRate;
 		}
@@ -151,11 +151,8 @@ namespace EVP {
 			return wheelbase > 0.1f ? wheelbase : DefaultWheelbase;
 		}
 
-		static float Clamp(float value, float min, float max) {
-			return value < min ? min : value > max ? max : value;
-		}
 
-		static float MoveTowards(float current, float target, float maxDelta) {
+		internal static float MoveTowards(float current, float target, float maxDelta) {
 			if (Math.Abs(target - current) <= maxDelta) {
 				return target;
 			}
