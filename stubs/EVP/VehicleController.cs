@@ -151,7 +151,6 @@ namespace EVP {
 			return wheelbase > 0.1f ? wheelbase : DefaultWheelbase;
 		}
 
-
 		internal static float MoveTowards(float current, float target, float maxDelta) {
 			if (Math.Abs(target - current) <= maxDelta) {
 				return target;
