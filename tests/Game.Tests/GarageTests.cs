@@ -34,6 +34,7 @@ public class GarageTests {
 			Assert.Contains("cached_vehicle_id\tint\t1", game.Prefs);
 			Assert.Contains("txt_info: Collect [DFC960]3[-][6464DF] blue [-]packages to unlock. ([DFC960]2[-]/[DFC960]3[-])", run);
 			Assert.Equal(2, run.Split("txt_info: Unlocked!").Length - 1);
+			Assert.Contains("Car_Cruiser(Clone)", game.Play(Then("look garage")));
 		}
 	}
 
