@@ -18,10 +18,10 @@ public static partial class Scenes {
 		Obj("btn_debugclear", buttons).AddComponent<DebugClear>();
 	}
 
-	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block.
+	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block ahead of the start, in the camera's view.
 	static readonly float[][] trafficPoints = {
-		new[] { 0f, 0f, 30f, 20f }, new[] { 1f, 0f, 60f, 60f }, new[] { 1f, 1f, 60f, 140f },
-		new[] { 1f, 2f, 140f, 140f }, new[] { 1f, 3f, 140f, 60f },
+		new[] { 0f, 0f, 30f, 20f }, new[] { 1f, 0f, 10f, 30f }, new[] { 1f, 1f, 10f, 80f },
+		new[] { 1f, 2f, 60f, 80f }, new[] { 1f, 3f, 60f, 30f },
 	};
 
 	static partial void LevelWorld(VehicleManager cars) {
@@ -54,7 +54,7 @@ public static partial class Scenes {
 	// A traffic car: the vehicle model driven by the AI through the controller, shown and hidden by CVehicle.
 	static GameObject TrafficCar(string name) {
 		GameObject car = Engine.NewPrefab(name);
-		car.AddComponent<Rigidbody>();
+		car.AddComponent<Rigidbody>().mass = 1200f;
 		car.AddComponent<BoxCollider>();
 		EVP.VehicleController vehicle = car.AddComponent<EVP.VehicleController>();
 		vehicle.wheels = new[] { "wheel_fl", "wheel_fr", "wheel_rl", "wheel_rr" }.Select(w => Obj(w, car))

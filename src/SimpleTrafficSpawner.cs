@@ -159,7 +159,7 @@ public class SimpleTrafficSpawner : MonoBehaviour
         {
             return Vector3.zero;
         }
-        int num = SimpleTrafficSpawner.loopMax[inGroup] - 1;
+        int num = SimpleTrafficSpawner.loopMax[inGroup];
         int index = inPoint % num;
         return SimpleTrafficSpawner.pointList[inGroup][index]._transform.position;
     }

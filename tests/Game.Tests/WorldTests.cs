@@ -1,0 +1,36 @@
+using System;
+using System.Linq;
+using Xunit;
+
+public class WorldTests {
+	static readonly string[] toFreeRoam = { "wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay" };
+
+	// A step that reads a traffic car of the running game, shown or not, with its AI.
+	static Action<Func<string, Type>> Car(int k, Action<dynamic, dynamic> read, string script = "AIHandler") {
+		return type => {
+			dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vehicle spawn parent" })).transform.Find("vspawn_" + k);
+			read(car.position, car.gameObject.GetComponent(type(script)));
+		};
+	}
+
+	static string At(dynamic v) {
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", (float)v.x, (float)v.y, (float)v.z);
+	}
+
+	// The traffic is placed on the loop's points and the parking spot; cars in the camera's view beyond 50 m show,
+	// nearer ones do not pop in; each drives on to its next point (to the loop's last point too); a race puts them back.
+	[Fact]
+	public void TrafficDrivesItsLoopShowsInViewAndARaceResetsIt() {
+		using (var game = new GameRun()) {
+			string moved = "", reset = "", parked = "";
+			string run = game.Play(toFreeRoam.Concat(new object[] { "look vehicle spawn parent", "wait 3",
+				Car(0, (at, cv) => parked = cv.parked + " " + At(at), "CVehicle"),
+				Car(3, (at, ai) => moved = (at.z > 85f) + " to " + At(ai.StoredDestination)),
+				"press exit on", "click vs0", "click btn_play", Car(3, (at, ai) => reset = At(at)) }).ToArray());
+			Assert.Contains("> look vehicle spawn parent\n  vspawn_2\n  vspawn_3\n  vspawn_4\n>", run);
+			Assert.Equal("True (30.0, 0.1, 20.0)", parked);
+			Assert.Equal("True to (60.0, 0.0, 30.0)", moved);
+			Assert.Equal("(60.0, 0.1, 80.0)", reset);
+		}
+	}
+}
