@@ -1,5 +1,5 @@
 // The debug part of the scenes: the debug console and the debug buttons (in the settings menu); in the level
-// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap and the GPS.
+// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap (with an icon at each race) and the GPS.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -42,6 +42,9 @@ public static partial class Scenes {
 		minimap.MarkerSpriteNames = Enum.GetNames(typeof(MinimapManager.MarkerSprites)).ToList();
 		MinimapCamera mapCam = Obj("MinimapCamera").AddComponent<MinimapCamera>();
 		mapCam.SelfCamera = mapCam.gameObject.AddComponent<Camera>();
+		foreach (RaceHandler race in UnityEngine.Object.FindObjectsOfType<RaceHandler>()) {
+			race.gameObject.AddComponent<MinimapIcon>();
+		}
 
 		GameObject gps = Obj("PlayerGPS");
 		gps.AddComponent<NavMeshAgent>();

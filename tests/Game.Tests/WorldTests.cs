@@ -33,4 +33,22 @@ public class WorldTests {
 			Assert.Equal("(60.0, 0.1, 80.0)", reset);
 		}
 	}
+
+	// Each race has an always-visible marker; far off, it stands at the minimap's edge (120) in its direction from the
+	// camera, with the off-screen sprite at 0.74 scale; a race's start clears the markers.
+	[Fact]
+	public void RaceMarkersClampToTheMinimapEdgeAndARaceClearsThem() {
+		using (var game = new GameRun()) {
+			var seen = new System.Collections.Generic.List<string>();
+			Action<Func<string, Type>> markers = type => {
+				seen.Add(string.Join(" ", ((System.Collections.IEnumerable)((dynamic)type("UnityEngine.GameObject").GetMethod("Find")
+					.Invoke(null, new object[] { "minimap_container" })).transform).Cast<dynamic>()
+					.Select(t => At(t.localPosition) + " " + t.GetComponent(type("UISprite")).spriteName + " " + ((float)t.localScale.x).ToString("0.00"))));
+			};
+			game.Play(toFreeRoam.Concat(new object[] { markers, "press exit on", "click vs0", "click btn_play", markers }).ToArray());
+			Assert.StartsWith("(0.0, 120.0, 120.0) DefaultOffScreen 0.74 (53.7, 107.3, 107.3) DefaultOffScreen 0.74 ", seen[0]);
+			Assert.Equal(12, seen[0].Split("DefaultOffScreen").Length - 1);
+			Assert.Equal("", seen[1]);
+		}
+	}
 }
