@@ -1,5 +1,5 @@
 // The debug part of the scenes: the debug console and the debug buttons (in the settings menu); in the level
-// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap and the GPS.
+// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap (with an icon at each race) and the GPS.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -18,10 +18,10 @@ public static partial class Scenes {
 		Obj("btn_debugclear", buttons).AddComponent<DebugClear>();
 	}
 
-	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block.
+	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block ahead of the start, in the camera's view.
 	static readonly float[][] trafficPoints = {
-		new[] { 0f, 0f, 30f, 20f }, new[] { 1f, 0f, 60f, 60f }, new[] { 1f, 1f, 60f, 140f },
-		new[] { 1f, 2f, 140f, 140f }, new[] { 1f, 3f, 140f, 60f },
+		new[] { 0f, 0f, 30f, 20f }, new[] { 1f, 0f, 10f, 30f }, new[] { 1f, 1f, 10f, 80f },
+		new[] { 1f, 2f, 60f, 80f }, new[] { 1f, 3f, 60f, 30f },
 	};
 
 	static partial void LevelWorld(VehicleManager cars) {
@@ -42,6 +42,9 @@ public static partial class Scenes {
 		minimap.MarkerSpriteNames = Enum.GetNames(typeof(MinimapManager.MarkerSprites)).ToList();
 		MinimapCamera mapCam = Obj("MinimapCamera").AddComponent<MinimapCamera>();
 		mapCam.SelfCamera = mapCam.gameObject.AddComponent<Camera>();
+		foreach (RaceHandler race in UnityEngine.Object.FindObjectsOfType<RaceHandler>()) {
+			race.gameObject.AddComponent<MinimapIcon>();
+		}
 
 		GameObject gps = Obj("PlayerGPS");
 		gps.AddComponent<NavMeshAgent>();
@@ -54,7 +57,7 @@ public static partial class Scenes {
 	// A traffic car: the vehicle model driven by the AI through the controller, shown and hidden by CVehicle.
 	static GameObject TrafficCar(string name) {
 		GameObject car = Engine.NewPrefab(name);
-		car.AddComponent<Rigidbody>();
+		car.AddComponent<Rigidbody>().mass = 1200f;
 		car.AddComponent<BoxCollider>();
 		EVP.VehicleController vehicle = car.AddComponent<EVP.VehicleController>();
 		vehicle.wheels = new[] { "wheel_fl", "wheel_fr", "wheel_rl", "wheel_rr" }.Select(w => Obj(w, car))
