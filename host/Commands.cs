@@ -49,6 +49,17 @@ public static class Commands {
 				Engine.ReportTrigger(target.GetComponent<Collider>(), other.GetComponentInChildren<Collider>());
 			}
 			break;
+		case "collide":
+			GameObject hit = Named(w[2]);
+			if (target != null && hit != null) {
+				Engine.ReportCollision(target.GetComponentInChildren<Collider>(), hit.GetComponentInChildren<Collider>(), new Vector3(0f, 0f, Number(w[3])));
+			}
+			break;
+		case "ground":
+			foreach (WheelCollider wheel in target?.GetComponentsInChildren<WheelCollider>() ?? new WheelCollider[0]) {
+				wheel.grounded = w[2] == "on";
+			}
+			break;
 		case "wait":
 			Wait(Number(w[1]));
 			return true;
