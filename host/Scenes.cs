@@ -21,6 +21,7 @@ public static partial class Scenes {
 			Engine.RegisterResource("package_" + i + "_new", Engine.NewPrefab("package_" + i + "_new"));
 			Engine.RegisterResource("package_" + i + "_collected", Engine.NewPrefab("package_" + i + "_collected"));
 		}
+		PrefabsFreeRoam();
 	}
 
 	// The vehicles of the garage: name, unlock rule, the value it needs, and the garage's speed, acceleration and
@@ -102,6 +103,7 @@ public static partial class Scenes {
 	static partial void BootBackScreen(GameObject root, Rooter rooter, GameObject menus);
 	static partial void BootDebug(GameObject root, Rooter rooter, GameObject menus);
 	static partial void BootFreeRoam(GameObject root, Rooter rooter, GameObject menus);
+	static partial void PrefabsFreeRoam();
 	static partial void LevelRace(VehicleManager cars);
 	static partial void LevelFreeRoam(VehicleManager cars);
 	static partial void LevelWorld(VehicleManager cars);
@@ -232,7 +234,7 @@ public static partial class Scenes {
 	static Motorcycle_Controller Vehicle(string name, Motorcycle_Controller.UNLOCKTYPE unlock, int value) {
 		GameObject car = Engine.NewPrefab(name);
 		car.AddComponent<Rigidbody>();
-		car.AddComponent<BoxCollider>();
+		Obj("Collider", car).AddComponent<BoxCollider>();
 		EVP.VehicleController vehicle = car.AddComponent<EVP.VehicleController>();
 		var wheels = new List<EVP.Wheel>();
 		foreach (string w in new[] { "wheel_fl", "wheel_fr", "wheel_rl", "wheel_rr" }) {

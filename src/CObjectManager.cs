@@ -156,7 +156,7 @@ public class CObjectManager : MonoBehaviour
 
 		}
 
-		if(gridStateChanged)
+		if(gridStateChanged || doTick)
 		{
 			List<CObject> arr2 = CObjectManager.gridObjects[inGrid];
 
@@ -168,7 +168,12 @@ public class CObjectManager : MonoBehaviour
 					i--;
 					continue;
 				}
-				bool hitMe = arr2[i].showMesh(inVal, true);
+				bool hitMe = !gridStateChanged || arr2[i].showMesh(inVal, true);
+
+				if(canTick && doTick && hitMe)
+				{
+					arr2[i].Tick();
+				}
 			}
 		}
 

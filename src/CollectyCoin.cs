@@ -308,7 +308,8 @@ public class CollectyCoin : MonoBehaviour
 			}
 			else
 			{
-				GetComponent<Collider>().enabled = false;
+				if(GetComponent<Collider>() != null)
+					GetComponent<Collider>().enabled = false;
 				subObject = PoolManager.make("package_" + myGroup + "_new");
 				subObject.transform.parent = nosParent;
 				subObject.transform.position = this.transform.position + Vector3.up;
@@ -395,8 +396,10 @@ public class CollectyCoin : MonoBehaviour
 					{
 						Puff.makeManyPuffs(myZombie.transform.position + Vector3.up*0.5f, true);
 					}
-					
-					despawnRespawn();
+					else
+					{
+						despawnRespawn();
+					}
 				}
 				
 				Instructor.flash(" ", false);

@@ -1066,6 +1066,7 @@ public class Motorcycle_Controller : MonoBehaviour {
         GameObject startObj = GameObject.Find(Screen_Manager.currentlyStunt ? "start_stunt" : "start_drift");
         transform.rotation = startObj.transform.rotation;
         transform.position = startObj.transform.position;
+        sendToCamera(true);
       }
     }
     

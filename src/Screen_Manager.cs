@@ -287,6 +287,10 @@ public class Screen_Manager : MonoBehaviour
 	}
     void Update () 
 	{
+        if (loadInFrames > -1)
+        {
+            loadInFrames -= Time.deltaTime;
+        }
         if (debugTimer > 0)
         {
             debugTimer -= Time.fixedDeltaTime;

@@ -26,7 +26,7 @@ namespace UnityEngine {
 		// Velocity changes from AddForce and friends, applied at the next fixed step as Unity does.
 		Vector3 pendingVelocity;
 		Vector3 pendingAngular;
-		// Targets of MovePosition/MoveRotation, reached at the next fixed step.
+		// Targets of a kinematic body's MovePosition and of MoveRotation, reached at the next fixed step.
 		bool hasMovePosition;
 		Vector3 movePosition;
 		bool hasMoveRotation;
@@ -97,7 +97,12 @@ namespace UnityEngine {
 			AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
 		}
 
+		// A body that is not kinematic is teleported at once, as Unity does.
 		public void MovePosition(Vector3 position) {
+			if (!isKinematic) {
+				transform.position = position;
+				return;
+			}
 			movePosition = position;
 			hasMovePosition = true;
 		}

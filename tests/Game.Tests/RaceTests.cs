@@ -73,7 +73,7 @@ public class RaceTests {
 			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
 			Assert.Contains("txt_line1: GO!", run);
 			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
-			Assert.EndsWith("> look UIRoot\n  MobileHUD\n  Menus\n", run);
+			Assert.EndsWith("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n", run);
 		}
 	}
 }

@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class FreeRoamTests {
+	const string Car = " Car_Starter(Clone)";
+
+	static object[] Play(params object[] steps) {
+		return new object[] { "wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay" }.Concat(steps).ToArray();
+	}
+
+	// Prints where the object of that name is, to the metre: the physics engine's part that no command shows.
+	static Action<Func<string, Type>> Where(string name) {
+		return type => {
+			dynamic at = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name })).transform.position;
+			Console.WriteLine("  " + name + " at " + Math.Round((double)at.x) + " " + Math.Round((double)at.y) + " " + Math.Round((double)at.z));
+		};
+	}
+
+	static int Count(string run, string text) {
+		return Regex.Matches(run, Regex.Escape(text)).Count;
+	}
+
+	[Fact]
+	public void PackagesAreCountedInTheirGroupsAndStayCollectedAfterARestart() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("trigger package_a" + Car, "labels", "trigger package_blue" + Car, "labels"));
+			Assert.Contains("txt_line1:   [DFC960]1[-][FFFFFF] of [-][DFC960]3[-]\n  txt_line2:  Packages:", run);
+			Assert.Contains("txt_line2:  [6464DF]Blue Packages[-]:", run);
+			Assert.Contains("collected_coin_release_package_a\tint\t1", game.Prefs);
+			Assert.Contains("highest_nos_cache\tint\t1", game.Prefs);
+			Assert.Contains("highest_nos_cache1\tint\t1", game.Prefs);
+			run = game.Play(Play("look !_NOSParent", "trigger package_a" + Car));
+			Assert.Contains("  package_0_collected\n  package_0_new\n  package_0_new\n  package_1_collected\n", run);
+			Assert.DoesNotContain("CC_Trig", run);
+		}
+	}
+
+	// The cone is spent for 8 s, the boost pad, launch pad and portal fire again on the next pass (the portal
+	// takes the car back to the start of the road).
+	[Fact]
+	public void PadsConesLaunchPadsAndPortalsFireAndRearm() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("trigger cone" + Car, "trigger cone" + Car, "trigger boost_pad" + Car, "labels", "wait 1",
+				"trigger launch_pad" + Car, Where(Car.Trim()), "trigger portal" + Car, Where(Car.Trim()), "wait 1",
+				"trigger launch_pad" + Car, Where(Car.Trim()), "trigger portal" + Car, Where(Car.Trim()),
+				"trigger cone" + Car, "trigger boost_pad" + Car));
+			Assert.Equal(2, Count(run, "Play sound: snd_popcone"));
+			Assert.Equal(2, Count(run, "Play sound: snd_weap_rocket"));
+			Assert.Contains("txt_combo: Boost x 1", run);
+			Assert.Equal(2, Count(run, "  Car_Starter(Clone) at 0 0 46\n"));
+			Assert.Equal(2, Regex.Matches(run, @"Car_Starter\(Clone\) at 0 ([89]|1\d) \d+\n").Count);
+		}
+	}
+
+	// A mine fires once; the goal keeps the fewest hits.
+	[Fact]
+	public void TheMinefieldCountsHitsToTheGoalAndKeepsTheFewest() {
+		using (var game = new GameRun()) {
+			string[] field = { "wait 5", "trigger minefield_start" + Car, "labels", "look Mine_Parent", "trigger mine_source" + Car,
+				"trigger mine_source" + Car,
+				"trigger minefield_goal" + Car, "labels" };
+			string run = game.Play(Play(new[] { "trigger minefield_goal" + Car, "labels" }.Concat(field).ToArray()));
+			Assert.Contains("txt_line1: Please start a new game at the other side!", run);
+			Assert.Contains("txt_line1: Avoid hidden mines - reach the [40EE40]goal ramp[-]! ", run);
+			Assert.Contains("> look Mine_Parent\n" + string.Concat(Enumerable.Repeat("  mine_source\n", 10)) + ">", run);
+			Assert.Equal(1, Count(run, "Hit a mine!"));
+			Assert.Contains("txt_line1: [FFFFFF]Score: [-][40EE40]1[-][FFFFFF] hits![-][FFFFFF]  Best: [-][40EE40]1[-]\n  txt_line2: [40EE40]New Record![-]", run);
+			Assert.Contains("best_mine_score\tint\t1", game.Prefs);
+			run = game.Play(Play(field));
+			Assert.Contains("Best: [-][40EE40]1[-]\n  txt_line2: [40EE40]Finished![-]", run);
+		}
+	}
+
+	// All wheels off the ground make a jump; a boost and the jump make a combo that ends when idle; the launch pad
+	// gives big air, a record that is kept.
+	[Fact]
+	public void JumpsAndBigAirShowTheirDistancesAndCombosBuildThenEnd() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("trigger boost_pad" + Car, "ground" + Car + " off", "labels", "ground" + Car + " on", "wait 2", "labels",
+				"trigger launch_pad" + Car, "ground" + Car + " off", "labels", "ground" + Car + " on", "wait 0.2", "labels"));
+			Assert.Contains("txt_combo: Boost x 1 h [DFC960]Jump 27.22m[-]", run);
+			Assert.Contains("txt_combo_score: 100.00 + 27.22", run);
+			Assert.Contains("txt_jump: Best Jump: [DFC960]0.00[-]m", run);
+			Assert.Contains("Most Flips: [DFC960]0[-]\n  txt_combo_score: 100.00 + 27.78\n> trigger launch_pad", run);
+			Assert.Matches(@"txt_air: Big Air: \[DFC960\]\d\d\.\d\d\[-\]m", run);
+			Assert.Contains("txt_air: [DFC960]New Record![-]", run);
+			Assert.Matches("best_stunt_val_1\tfloat\t\\d\\d\\.", game.Prefs);
+		}
+	}
+
+	// The knocked-out zombie comes back knocked out when next seen, and after a restart.
+	[Fact]
+	public void AZombieWalksToThePlayerAndIsKnockedOutThePlaneSmashesAndTheSirensToggle() {
+		using (var game = new GameRun()) {
+			string zombie = "Zombie_Group_3_woo!";
+			string run = game.Play(Play(Where(zombie), "wait 1", Where(zombie), "collide " + zombie + Car + " 10", "look !_NOSParent",
+				"wait 3", "trigger portal" + Car, "look !_NOSParent",
+				"trigger plane_trigger_left" + Car, "trigger plane_trigger_middle" + Car, "look plane",
+				"press btn_siren on", "look police_car", "press btn_siren on", "look police_car"));
+			Assert.Contains("Zombie_Group_3_woo! at 4 1 80\n", run);
+			Assert.Matches(@"Zombie_Group_3_woo! at 3 1 7\d\n", run);
+			Assert.Contains("  Zombie_Group_3_woo!_knockingout\n", run);
+			Assert.Contains("collected_coin_release_package_green\tint\t1", game.Prefs);
+			Assert.Contains("  Zombie_Group_3_woo!_knockedout\n> trigger plane_trigger_left", run);
+			Assert.Contains("> look plane\n  right_wing\n  plane_trigger_left", run);
+			Assert.Contains("Play sound: snd_siren\n", run);
+			Assert.Contains("> look police_car\n  light_red\n  light_blue\n", run);
+			Assert.EndsWith("> look police_car\n", run);
+			run = game.Play(Play("look !_NOSParent"));
+			Assert.Contains("  Zombie_Group_3_woo!_knockedout\n", run);
+		}
+	}
+}
