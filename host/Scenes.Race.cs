@@ -171,9 +171,9 @@ public static partial class Scenes {
 		instructor.boostText2 = Label(lines, "txt_boost2_tilt", "Tap again for a double boost!").gameObject;
 		instructor.boostText2_Touch = Label(lines, "txt_boost2_touch", "Press NOS again for a double boost!").gameObject;
 		instructor.driftText = Label(lines, "txt_drift_tilt", "Hold the brake to drift!").gameObject;
-		instructor.driftText_Touch = Label(lines, "txt_drift_touch", "Hold the handbrake to drift!").gameObject;
+		instructor.driftText_Touch = Label(lines, "txt_drift_touch", "Hold the brake to drift!").gameObject;
 		instructor.driftText2 = Label(lines, "txt_drift2_tilt", "Hold the brake longer!").gameObject;
-		instructor.driftText2_Touch = Label(lines, "txt_drift2_touch", "Hold the handbrake longer!").gameObject;
+		instructor.driftText2_Touch = Label(lines, "txt_drift2_touch", "Hold the brake longer!").gameObject;
 		foreach (GameObject hint in new[] { instructor.boostText, instructor.boostText_Touch, instructor.boostText2, instructor.boostText2_Touch,
 			instructor.driftText, instructor.driftText_Touch, instructor.driftText2, instructor.driftText2_Touch }) {
 			hint.SetActive(false);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -49,6 +50,29 @@ public class RaceTests {
 			// The bonus star (no crash) is won; a top-3 place gives the first three stars that it earns and unlocks race 2.
 			Assert.Contains("race_circuit0_star_4\tint\t1", game.Prefs);
 			Assert.Equal(game.Prefs.Contains("race_circuit0_star_3\tint\t1"), game.Prefs.Contains("raceunlocked_1\tint\t1"));
+		}
+	}
+
+	static string[] Triggers(params int[] points) {
+		return points.Select(i => "trigger x_race_" + i + " Car_Starter(Clone)").ToArray();
+	}
+
+	// The tutorial stops time at each prompt until the player answers it: a tap on the screen boosts, a second tap while
+	// boosting double-boosts, the brake drifts; after the second drift it ends in its results.
+	[Fact]
+	public void TheTutorialPromptsBoostAndDriftInSlowMotionThenShowsItsResults() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_tutorial", "tilt 0.05", "wait 7").Concat(Triggers(1, 2, 3)).Concat(new object[] { "look instructor",
+				(Action<Func<string, Type>>)(type => Console.WriteLine("time scale " + Math.Round((float)type("UnityEngine.Time").GetProperty("timeScale").GetValue(null), 2))),
+				"press nos_large on", "look instructor" }).Concat(Triggers(4, 5)).Concat(new[] { "look instructor", "press nos_large on",
+				"press nos_large on" }).Concat(Triggers(6, 7)).Concat(new[] { "look instructor", "press backward_large on", "press backward_large off" })
+				.Concat(Triggers(0, 1, 2, 3, 4, 5, 6, 7)).Concat(new[] { "look instructor", "press backward_large on", "wait 3", "labels" }).ToArray());
+			Assert.Contains("> look instructor\n  drift_bg\n  txt_boost_tilt\ntime scale 0\n", run);
+			Assert.Contains("> press nos_large on\ndoneboostexample1\n", run);
+			Assert.Contains("  txt_boost2_tilt\n> press nos_large on\n> press nos_large on\ndoneboostexample2\n", run);
+			Assert.Contains("  txt_drift_tilt\n> press backward_large on\ndonedriftexample1\n", run);
+			Assert.Contains("  txt_drift2_tilt\n> press backward_large on\ndonedriftexample2\n", run);
+			Assert.Contains("txt_tutorial_done: Tutorial complete!", run);
 		}
 	}
 
