@@ -204,13 +204,17 @@ public static partial class Scenes {
 		lines.SetActive(true);
 	}
 
-	// Asks whether to leave the level: each button sends its method to the GameManager.
+	// Asks whether to leave the level: each button sends its methods to the GameManager; "no" closes the dialog and the
+	// return button's state (StateManager's) that btn_levelend opened.
 	static void BuildConfirmLevelEnd(GameObject confirm) {
 		Label(confirm, "txt_confirm", "Leave the level?");
-		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "GotoMainMenu" }, new[] { "btn_confirm_no", "hideLastPrefab" } }) {
+		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "GotoMainMenu" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
 			GameObject go = Obj(b[0], confirm);
 			go.AddComponent<BoxCollider>();
-			go.AddComponent<Click_Handler>().onClick.Add(new EventDelegate { methodName = b[1] });
+			Click_Handler click = go.AddComponent<Click_Handler>();
+			for (int i = 1; i < b.Length; i++) {
+				click.onClick.Add(new EventDelegate { methodName = b[i] });
+			}
 		}
 	}
 

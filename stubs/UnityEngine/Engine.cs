@@ -185,7 +185,7 @@ namespace UnityEngine {
 
 		internal static void QueueDestroy(Object obj, float at) { destroyQueue.Add(new KeyValuePair<Object, float>(obj, at)); }
 
-		// Sends a Unity message by reflection: the most derived declaration wins, private ones included.
+		// Sends a Unity message by reflection: the most derived declaration wins, private and static ones included.
 		internal static bool Call(MonoBehaviour m, string name, object value = null, bool hasValue = false) {
 			MethodInfo[] found = Find(m.GetType(), name);
 			if (found.Length == 0) {
@@ -227,7 +227,7 @@ namespace UnityEngine {
 			}
 			found = new MethodInfo[0];
 			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-				MethodInfo[] here = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				MethodInfo[] here = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(mi => mi.Name == name && mi.GetParameters().Length <= 1 && !mi.IsGenericMethod).ToArray();
 				if (here.Length > 0) {
 					found = here;
