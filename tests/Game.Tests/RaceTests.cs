@@ -76,6 +76,24 @@ public class RaceTests {
 		}
 	}
 
+	// With touch controls, the left and right buttons steer the car (it starts facing +x; a second of left faces it
+	// towards +z, one of right turns it past +x), the handbrake stops it.
+	[Fact]
+	public void TouchButtonsSteerTheCarAndTheHandbrakeStopsIt() {
+		Action<Func<string, Type>> heading = type => {
+			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
+			Console.WriteLine("facing z " + (int)Math.Round(car.transform.forward.z * 100));
+		};
+		using (var game = new GameRun()) {
+			game.Prefs = "usingAccelerometer\tint\t0\n";
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9").Concat(new object[] { heading,
+				"press left on", heading, "press left off", "press right on", "wait 1", heading, "press right off", "press handbrake on", "labels" }).ToArray());
+			int[] h = System.Text.RegularExpressions.Regex.Matches(run, @"facing z (-?\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+			Assert.True(h[0] == 0 && h[1] > 90 && h[2] < 0, string.Join(" ", h));
+			Assert.Contains("speedometer: 0 km/h", run);
+		}
+	}
+
 	[Fact]
 	public void TheHudExitCancelsTheRaceToResultsWithNoStarsAndNoUnlock() {
 		using (var game = new GameRun()) {
