@@ -172,9 +172,9 @@ public static partial class Scenes {
 		instructor.boostText2 = Label(lines, "txt_boost2_tilt", "Tap again for a double boost!").gameObject;
 		instructor.boostText2_Touch = Label(lines, "txt_boost2_touch", "Press NOS again for a double boost!").gameObject;
 		instructor.driftText = Label(lines, "txt_drift_tilt", "Hold the brake to drift!").gameObject;
-		instructor.driftText_Touch = Label(lines, "txt_drift_touch", "Hold the handbrake to drift!").gameObject;
+		instructor.driftText_Touch = Label(lines, "txt_drift_touch", "Hold the brake to drift!").gameObject;
 		instructor.driftText2 = Label(lines, "txt_drift2_tilt", "Hold the brake longer!").gameObject;
-		instructor.driftText2_Touch = Label(lines, "txt_drift2_touch", "Hold the handbrake longer!").gameObject;
+		instructor.driftText2_Touch = Label(lines, "txt_drift2_touch", "Hold the brake longer!").gameObject;
 		foreach (GameObject hint in new[] { instructor.boostText, instructor.boostText_Touch, instructor.boostText2, instructor.boostText2_Touch,
 			instructor.driftText, instructor.driftText_Touch, instructor.driftText2, instructor.driftText2_Touch }) {
 			hint.SetActive(false);
@@ -205,13 +205,17 @@ public static partial class Scenes {
 		lines.SetActive(true);
 	}
 
-	// Asks whether to leave the level: each button sends its method to the GameManager.
+	// Asks whether to leave the level: each button sends its methods to the GameManager; "no" closes the dialog and the
+	// return button's state (StateManager's) that btn_levelend opened.
 	static void BuildConfirmLevelEnd(GameObject confirm) {
 		Label(confirm, "txt_confirm", "Leave the level?");
-		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "GotoMainMenu" }, new[] { "btn_confirm_no", "hideLastPrefab" } }) {
+		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "GotoMainMenu" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
 			GameObject go = Obj(b[0], confirm);
 			go.AddComponent<BoxCollider>();
-			go.AddComponent<Click_Handler>().onClick.Add(new EventDelegate { methodName = b[1] });
+			Click_Handler click = go.AddComponent<Click_Handler>();
+			for (int i = 1; i < b.Length; i++) {
+				click.onClick.Add(new EventDelegate { methodName = b[i] });
+			}
 		}
 	}
 

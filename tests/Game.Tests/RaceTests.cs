@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -52,6 +53,47 @@ public class RaceTests {
 		}
 	}
 
+	static string[] Triggers(params int[] points) {
+		return points.Select(i => "trigger x_race_" + i + " Car_Starter(Clone)").ToArray();
+	}
+
+	// The tutorial stops time at each prompt until the player answers it: a tap on the screen boosts, a second tap while
+	// boosting double-boosts, the brake drifts; after the second drift it ends in its results.
+	[Fact]
+	public void TheTutorialPromptsBoostAndDriftInSlowMotionThenShowsItsResults() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_tutorial", "tilt 0.05", "wait 7").Concat(Triggers(1, 2, 3)).Concat(new object[] { "look instructor",
+				(Action<Func<string, Type>>)(type => Console.WriteLine("time scale " + Math.Round((float)type("UnityEngine.Time").GetProperty("timeScale").GetValue(null), 2))),
+				"press nos_large on", "look instructor" }).Concat(Triggers(4, 5)).Concat(new[] { "look instructor", "press nos_large on",
+				"press nos_large on" }).Concat(Triggers(6, 7)).Concat(new[] { "look instructor", "press backward_large on", "press backward_large off" })
+				.Concat(Triggers(0, 1, 2, 3, 4, 5, 6, 7)).Concat(new[] { "look instructor", "press backward_large on", "wait 3", "labels" }).ToArray());
+			Assert.Contains("> look instructor\n  drift_bg\n  txt_boost_tilt\ntime scale 0\n", run);
+			Assert.Contains("> press nos_large on\ndoneboostexample1\n", run);
+			Assert.Contains("  txt_boost2_tilt\n> press nos_large on\n> press nos_large on\ndoneboostexample2\n", run);
+			Assert.Contains("  txt_drift_tilt\n> press backward_large on\ndonedriftexample1\n", run);
+			Assert.Contains("  txt_drift2_tilt\n> press backward_large on\ndonedriftexample2\n", run);
+			Assert.Contains("txt_tutorial_done: Tutorial complete!", run);
+		}
+	}
+
+	// With touch controls, the left and right buttons steer the car (it starts facing +x; a second of left faces it
+	// towards +z, one of right turns it past +x), the handbrake stops it.
+	[Fact]
+	public void TouchButtonsSteerTheCarAndTheHandbrakeStopsIt() {
+		Action<Func<string, Type>> heading = type => {
+			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
+			Console.WriteLine("facing z " + (int)Math.Round(car.transform.forward.z * 100));
+		};
+		using (var game = new GameRun()) {
+			game.Prefs = "usingAccelerometer\tint\t0\n";
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9").Concat(new object[] { heading,
+				"press left on", heading, "press left off", "press right on", "wait 1", heading, "press right off", "press handbrake on", "labels" }).ToArray());
+			int[] h = System.Text.RegularExpressions.Regex.Matches(run, @"facing z (-?\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+			Assert.True(h[0] == 0 && h[1] > 90 && h[2] < 0, string.Join(" ", h));
+			Assert.Contains("speedometer: 0 km/h", run);
+		}
+	}
+
 	[Fact]
 	public void TheHudExitCancelsTheRaceToResultsWithNoStarsAndNoUnlock() {
 		using (var game = new GameRun()) {
@@ -68,12 +110,15 @@ public class RaceTests {
 	public void TheDrivingHudDrivesSwitchesTheCameraResetsAndAsksToLeave() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9", "press forward on", "labels",
-				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot"));
+				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot", "click btn_levelend",
+				"look ConfirmLevelEnd", "click btn_confirm_yes"));
 			Assert.Contains("speedometer: 100 km/h", run);
 			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
 			Assert.Contains("txt_line1: GO!", run);
 			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
-			Assert.EndsWith("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n", run);
+			// "no" closes the dialog and lets it open again; "yes" leaves the level for the first scene.
+			Assert.Contains("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n> click btn_levelend\nPause sound: music_race\n> look ConfirmLevelEnd\n  txt_confirm\n", run);
+			Assert.Contains("> click btn_confirm_yes\nBanner ad hidden (ad-unit/banner, SmartBanner, Top).\n[engine] Loaded scene scene_Main\n", run);
 		}
 	}
 }
