@@ -3,6 +3,7 @@ using System.Linq;
 using Xunit;
 
 public class WorldTests {
+	// In touch mode the car waits for its pedal, so the camera that follows it stays at the start.
 	static readonly string[] toFreeRoam = { "wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay" };
 
 	// A step that reads a traffic car of the running game, shown or not, with its AI.
@@ -22,12 +23,13 @@ public class WorldTests {
 	[Fact]
 	public void TrafficDrivesItsLoopShowsInViewAndARaceResetsIt() {
 		using (var game = new GameRun()) {
+			game.Prefs = "usingAccelerometer\tint\t0\n";
 			string moved = "", reset = "", parked = "";
 			string run = game.Play(toFreeRoam.Concat(new object[] { "look vehicle spawn parent", "wait 3",
 				Car(0, (at, cv) => parked = cv.parked + " " + At(at), "CVehicle"),
 				Car(3, (at, ai) => moved = (at.z > 85f) + " to " + At(ai.StoredDestination)),
 				"press exit on", "click vs0", "click btn_play", Car(3, (at, ai) => reset = At(at)) }).ToArray());
-			Assert.Contains("> look vehicle spawn parent\n  vspawn_2\n  vspawn_3\n  vspawn_4\n>", run);
+			Assert.Contains("> look vehicle spawn parent\n  vspawn_2\n  vspawn_3\n>", run);
 			Assert.Equal("True (30.0, 0.1, 20.0)", parked);
 			Assert.Equal("True to (60.0, 0.0, 30.0)", moved);
 			Assert.Equal("(60.0, 0.1, 80.0)", reset);
@@ -39,6 +41,7 @@ public class WorldTests {
 	[Fact]
 	public void RaceMarkersClampToTheMinimapEdgeAndARaceClearsThem() {
 		using (var game = new GameRun()) {
+			game.Prefs = "usingAccelerometer\tint\t0\n";
 			var seen = new System.Collections.Generic.List<string>();
 			Action<Func<string, Type>> markers = type => {
 				seen.Add(string.Join(" ", ((System.Collections.IEnumerable)((dynamic)type("UnityEngine.GameObject").GetMethod("Find")
@@ -46,7 +49,7 @@ public class WorldTests {
 					.Select(t => At(t.localPosition) + " " + t.GetComponent(type("UISprite")).spriteName + " " + ((float)t.localScale.x).ToString("0.00"))));
 			};
 			game.Play(toFreeRoam.Concat(new object[] { markers, "press exit on", "click vs0", "click btn_play", markers }).ToArray());
-			Assert.StartsWith("(0.0, 120.0, 120.0) DefaultOffScreen 0.74 (53.7, 107.3, 107.3) DefaultOffScreen 0.74 ", seen[0]);
+			Assert.StartsWith("(0.0, 120.0, 120.0) DefaultOffScreen 0.74 (54.8, 106.7, 106.7) DefaultOffScreen 0.74 ", seen[0]);
 			Assert.Equal(12, seen[0].Split("DefaultOffScreen").Length - 1);
 			Assert.Equal("", seen[1]);
 		}
