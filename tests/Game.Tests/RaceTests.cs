@@ -109,12 +109,13 @@ public class RaceTests {
 	[Fact]
 	public void TheDrivingHudDrivesSwitchesTheCameraResetsAndAsksToLeave() {
 		using (var game = new GameRun()) {
-			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9", "press forward on", "labels",
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "press changecontrols on", "labels", "press changecontrols on", "press forward on", "labels",
 				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot", "click btn_levelend",
 				"look ConfirmLevelEnd", "click btn_confirm_yes"));
 			Assert.Contains("speedometer: 100 km/h", run);
 			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
 			Assert.Contains("txt_line1: GO!", run);
+			Assert.Equal(1, run.Split("txt_paused: Paused").Length - 1);
 			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
 			// "no" closes the dialog and lets it open again; "yes" leaves the level for the first scene.
 			Assert.Contains("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n> click btn_levelend\nPause sound: music_race\n> look ConfirmLevelEnd\n  txt_confirm\n", run);
