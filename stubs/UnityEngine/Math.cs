@@ -660,52 +660,27 @@ namespace UnityEngine {
 	}
 
 	public struct Rect {
-		float m_X;
-		float m_Y;
-		float m_Width;
-		float m_Height;
+		public float x, y, width, height;
 
 		public Rect(float x, float y, float width, float height) {
-			m_X = x;
-			m_Y = y;
-			m_Width = width;
-			m_Height = height;
+			this.x = x;
+			this.y = y;
+			this.width = width;
+			this.height = height;
 		}
-
-		public float x { get { return m_X; } set { m_X = value; } }
-		public float y { get { return m_Y; } set { m_Y = value; } }
-		public float width { get { return m_Width; } set { m_Width = value; } }
-		public float height { get { return m_Height; } set { m_Height = value; } }
 	}
 
+	// A key of a curve, with flat tangents.
 	public struct Keyframe {
-		float m_Time;
-		float m_Value;
-		float m_InTangent;
-		float m_OutTangent;
+		public float time, value;
 
-		// Flat tangents.
 		public Keyframe(float time, float value) {
-			m_Time = time;
-			m_Value = value;
-			m_InTangent = 0f;
-			m_OutTangent = 0f;
+			this.time = time;
+			this.value = value;
 		}
-
-		public Keyframe(float time, float value, float inTangent, float outTangent) {
-			m_Time = time;
-			m_Value = value;
-			m_InTangent = inTangent;
-			m_OutTangent = outTangent;
-		}
-
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float value { get { return m_Value; } set { m_Value = value; } }
-		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
 	}
 
-	// Hermite curve through its keys (sorted by time); held at the first/last value outside them.
+	// A Hermite curve through its keys (sorted by time), flat at each key; held at the first/last value outside them.
 	public class AnimationCurve {
 		readonly Keyframe[] m_Keys;
 
@@ -736,18 +711,9 @@ namespace UnityEngine {
 			if (dt <= 0f) {
 				return k1.value;
 			}
-			// An infinite tangent means a step: hold the left key's value.
-			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) {
-				return k0.value;
-			}
 			float s = (time - k0.time) / dt;
-			float s2 = s * s;
-			float s3 = s2 * s;
-			float h00 = 2f * s3 - 3f * s2 + 1f;
-			float h10 = s3 - 2f * s2 + s;
-			float h01 = -2f * s3 + 3f * s2;
-			float h11 = s3 - s2;
-			return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+			float h01 = s * s * (3f - 2f * s);
+			return k0.value + h01 * (k1.value - k0.value);
 		}
 	}
 }
