@@ -44,8 +44,6 @@ public class BikeControl : MonoBehaviour {
 
 	// The player's bike (the one that is not AI).
 	public static BikeControl Instance;
-	// The bike last handed to the camera by sendToCamera.
-	public static Transform cameraTarget;
 
 	public BikeSetting bikeSetting = new BikeSetting();
 	public BikeWheels bikeWheels = new BikeWheels();
@@ -161,9 +159,8 @@ public class BikeControl : MonoBehaviour {
 		skidValue = 0f;
 	}
 
-	// Makes this bike the one the camera follows.
+	// The camera scripts are the game's: handing the bike to them is Motorcycle_Controller's part.
 	public void sendToCamera() {
-		cameraTarget = transform;
 	}
 
 	internal override void EngineFixedStep(float dt) {

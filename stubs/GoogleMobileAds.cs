@@ -85,7 +85,6 @@ namespace GoogleMobileAds.Android {
 		bool shown;
 
 		public bool IsLoaded { get { return loaded; } }
-		public bool IsShown { get { return shown; } }
 
 		// The position is the game's own GoogleMobileAds.Api.AdPosition (declared in src/, which this library
 		// cannot reference), so it is taken as any enum value.

@@ -43,7 +43,6 @@ namespace UnityEngine.AI {
 		// With no path the status reads complete, as in Unity.
 		NavMeshPath current = Straight(null);
 		// The cost of each of the 32 areas (1 unless set).
-		float[] layerCosts;
 
 		public float speed { get; set; } = 3.5f;
 		public float radius { get; set; } = 0.5f;
@@ -74,19 +73,8 @@ namespace UnityEngine.AI {
 		}
 		public void ResetPath() { current = Straight(null); }
 		public void Resume() { isStopped = false; }
-		public void SetLayerCost(int layer, float cost) {
-			if (layer < 0 || layer >= 32) {
-				return;
-			}
-			if (layerCosts == null) {
-				layerCosts = new float[32];
-				for (int i = 0; i < 32; i++) {
-					layerCosts[i] = 1f;
-				}
-			}
-			layerCosts[layer] = cost;
-		}
-		public float GetLayerCost(int layer) { return layerCosts == null || layer < 0 || layer >= 32 ? 1f : layerCosts[layer]; }
+		// A straight path crosses no areas, so there is no cost to weigh.
+		public void SetLayerCost(int layer, float cost) { }
 
 		static NavMeshPath Straight(Vector3[] points) {
 			var p = new NavMeshPath();

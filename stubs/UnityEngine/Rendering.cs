@@ -484,7 +484,6 @@ namespace UnityEngine {
 		public static int masterTextureLimit { get; set; }
 		public static int vSyncCount { get; set; } = 1;
 
-		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
 	}
