@@ -48,7 +48,7 @@ public static partial class Scenes {
 	static partial void LevelFreeRoam(VehicleManager cars) {
 		foreach (Motorcycle_Controller car in cars.availableVehicles) {
 			CarMain main = car.GetComponent<CarMain>();
-			main.simpleStunts = main.combosEnabled = true;
+			main.combosEnabled = !(main.simpleStunts = car == cars.availableVehicles[0]);
 		}
 		foreach (object[] p in new[] { new object[] { "package_a", 0, 40f }, new object[] { "package_b", 0, 70f },
 			new object[] { "package_c", 0, 100f }, new object[] { "package_blue", 1, 60f }, new object[] { "package_red", 2, 90f },

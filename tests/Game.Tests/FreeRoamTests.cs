@@ -48,7 +48,6 @@ public class FreeRoamTests {
 				"trigger cone" + Car, "trigger boost_pad" + Car));
 			Assert.Equal(2, Count(run, "Play sound: snd_popcone"));
 			Assert.Equal(2, Count(run, "Play sound: snd_weap_rocket"));
-			Assert.Contains("txt_combo: Boost x 1", run);
 			Assert.Equal(2, Count(run, "  Car_Starter(Clone) at 0 0 46\n"));
 			Assert.Equal(2, Regex.Matches(run, @"Car_Starter\(Clone\) at 0 ([89]|1\d) \d+\n").Count);
 		}
@@ -73,20 +72,44 @@ public class FreeRoamTests {
 		}
 	}
 
-	// All wheels off the ground make a jump; a boost and the jump make a combo that ends when idle; the launch pad
-	// gives big air, a record that is kept.
+	// Pitches the car to that angle, as the physics engine would turn it in the air.
+	static Action<Func<string, Type>> Pitch(float angle) {
+		return type => {
+			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() });
+			car.transform.eulerAngles = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), angle, 0f, 0f);
+		};
+	}
+
+	// The starter car does simple stunts only: the launch pad's jump with a flip in the air sets all three records.
 	[Fact]
-	public void JumpsAndBigAirShowTheirDistancesAndCombosBuildThenEnd() {
+	public void TheStarterCarsJumpBigAirAndFlipSetRecords() {
 		using (var game = new GameRun()) {
-			string run = game.Play(Play("trigger boost_pad" + Car, "ground" + Car + " off", "labels", "ground" + Car + " on", "wait 2", "labels",
-				"trigger launch_pad" + Car, "ground" + Car + " off", "labels", "ground" + Car + " on", "wait 0.2", "labels"));
+			string run = game.Play(Play("wait 3", "trigger launch_pad" + Car, "ground" + Car + " off", "wait 0.5", Pitch(90f), "wait 0.05",
+				Pitch(135f), "wait 0.05", Pitch(180f), "wait 0.05", "labels", Pitch(0f), "ground" + Car + " on", "wait 0.2", "labels", "wait 0.5", "labels"));
+			Assert.Matches(@"txt_jump: Jump: \[DFC960\]\d\d\.\d\d\[-\]m\n  txt_air: Big Air: \[DFC960\]\d\d\.\d\d\[-\]m\n  txt_flips: Flip: x\[DFC960\]1\[-\]\n> ground", run);
+			foreach (string label in new[] { "txt_jump", "txt_air", "txt_flips" }) {
+				Assert.Contains(label + ": [DFC960]New Record![-]", run);
+			}
+			Assert.Matches("best_stunt_val_0\tfloat\t\\d\\d\\.", game.Prefs);
+			Assert.Matches("best_stunt_val_1\tfloat\t\\d+\\.", game.Prefs);
+			Assert.Contains("best_stunt_val_2\tfloat\t1\n", game.Prefs);
+			Assert.DoesNotContain("txt_combo:", run);
+		}
+	}
+
+	// Another car does combos only: a boost and a jump build a combo that ends when idle.
+	[Fact]
+	public void AnotherCarsBoostAndJumpBuildACombo() {
+		using (var game = new GameRun()) {
+			game.Prefs = "cached_vehicle_id\tint\t1\n";
+			string car = " Car_Cruiser(Clone)";
+			string run = game.Play(Play("trigger boost_pad" + car, "ground" + car + " off", "labels", "ground" + car + " on", "wait 1", "labels",
+				"wait 1.5", "labels"));
 			Assert.Contains("txt_combo: Boost x 1 h [DFC960]Jump 27.22m[-]", run);
-			Assert.Contains("txt_combo_score: 100.00 + 27.22", run);
-			Assert.Contains("txt_jump: Best Jump: [DFC960]0.00[-]m", run);
-			Assert.Contains("Most Flips: [DFC960]0[-]\n  txt_combo_score: 100.00 + 27.78\n> trigger launch_pad", run);
-			Assert.Matches(@"txt_air: Big Air: \[DFC960\]\d\d\.\d\d\[-\]m", run);
-			Assert.Contains("txt_air: [DFC960]New Record![-]", run);
-			Assert.Matches("best_stunt_val_1\tfloat\t\\d\\d\\.", game.Prefs);
+			Assert.Contains("txt_combo: Boost x 1 g Jump 27.78m[DFC960][-] [FFFFFF]\n  txt_combo_score: 100.00 + 27.78\n> wait 1.5", run);
+			Assert.EndsWith("Most Flips: [DFC960]0[-]\n  txt_combo_score: 100.00 + 27.78\n", run);
+			Assert.DoesNotContain("best_stunt_val", game.Prefs);
+			Assert.DoesNotContain("txt_jump: Jump:", run);
 		}
 	}
 
