@@ -96,11 +96,34 @@ public static partial class Scenes {
 			trigger.isBody = part == "middle";
 		}
 
+		Mission("mission_0", 0, new Vector3(-20f, 0f, 10f));
+
 		policeSirens police = Obj("police_car").AddComponent<policeSirens>();
 		police.transform.position = new Vector3(-8f, 0f, 20f);
 		police.lights = new[] { Obj("light_red", police.gameObject, false), Obj("light_blue", police.gameObject, false) };
 		police.siren = police.gameObject.AddComponent<AudioSource>();
 		police.siren.clip = Clip("snd_siren");
+	}
+
+	// A mission as its handler finds it: its start, end and person points, the targets and the contraband's dummies.
+	static MissionHandler Mission(string name, int number, Vector3 at) {
+		MissionHandler mission = Obj(name).AddComponent<MissionHandler>();
+		mission.transform.position = at;
+		mission.myName = name;
+		mission.missionNumber = number;
+		Obj("endpoint", mission.gameObject);
+		Obj("startpoint", mission.gameObject);
+		CStartPlayer person = Obj("personpoint", mission.gameObject).AddComponent<CStartPlayer>();
+		person.gameObject.AddComponent<CapsuleCollider>().isTrigger = true;
+		person.gameObject.AddComponent<Animation>();
+		person.spinnyBit = Obj("spinny", person.gameObject);
+		mission.playerTarget = Obj("player_target", mission.gameObject).AddComponent<MissionTarget>();
+		mission.aiTarget = Obj("ai_target", mission.gameObject).AddComponent<MissionTarget>();
+		mission.aiTarget.isFriendly = false;
+		mission.dummy_contra = Obj("dummy_contra", mission.gameObject);
+		mission.dummy_dropoff_friendly = Obj("dummy_dropoff_friendly", mission.gameObject);
+		mission.dummy_dropoff_other = Obj("dummy_dropoff_other", mission.gameObject);
+		return mission;
 	}
 
 	// An object of the road at (x, 0, z) with a trigger and the component T.

@@ -25,14 +25,15 @@ public class FreeRoamTests {
 	[Fact]
 	public void PackagesAreCountedInTheirGroupsAndStayCollectedAfterARestart() {
 		using (var game = new GameRun()) {
-			string run = game.Play(Play("trigger package_a" + Car, "labels", "trigger package_blue" + Car, "labels"));
+			string run = game.Play(Play("trigger package_a" + Car, "labels", "trigger package_b" + Car, "labels", "trigger package_blue" + Car, "labels"));
 			Assert.Contains("txt_line1:   [DFC960]1[-][FFFFFF] of [-][DFC960]3[-]\n  txt_line2:  Packages:", run);
+			Assert.Contains("txt_line1:   [DFC960]2[-][FFFFFF] of [-][DFC960]3[-]\n  txt_line2:  Packages:", run);
 			Assert.Contains("txt_line2:  [6464DF]Blue Packages[-]:", run);
 			Assert.Contains("collected_coin_release_package_a\tint\t1", game.Prefs);
-			Assert.Contains("highest_nos_cache\tint\t1", game.Prefs);
+			Assert.Contains("highest_nos_cache\tint\t2", game.Prefs);
 			Assert.Contains("highest_nos_cache1\tint\t1", game.Prefs);
 			run = game.Play(Play("look !_NOSParent", "trigger package_a" + Car));
-			Assert.Contains("  package_0_collected\n  package_0_new\n  package_0_new\n  package_1_collected\n", run);
+			Assert.Contains("  package_0_collected\n  package_0_collected\n  package_0_new\n  package_1_collected\n", run);
 			Assert.DoesNotContain("CC_Trig", run);
 		}
 	}
