@@ -49,6 +49,7 @@ public static partial class Scenes {
 		GameObject gps = Obj("PlayerGPS");
 		gps.AddComponent<NavMeshAgent>();
 		PlayerGPSHandler handler = gps.AddComponent<PlayerGPSHandler>();
+		handler.DrawLines = true;
 		handler.GPSTrail = gps.AddComponent<LineRenderer>();
 		handler.dotSource = Obj("gps_dot", gps);
 		handler.dotSource.AddComponent<MeshRenderer>();

@@ -96,7 +96,7 @@ public static partial class Scenes {
 			trigger.isBody = part == "middle";
 		}
 
-		Mission("mission_0", 0, new Vector3(-20f, 0f, 10f));
+		Mission("mission_0", 0, new Vector3(-24f, 0f, 33f));
 
 		policeSirens police = Obj("police_car").AddComponent<policeSirens>();
 		police.transform.position = new Vector3(-8f, 0f, 20f);

@@ -54,4 +54,31 @@ public class WorldTests {
 			Assert.Equal("", seen[1]);
 		}
 	}
+
+	// A mission's start hands its handler to the GPS (nothing in the game starts one yet, so the step does): as the car
+	// moves, the route is drawn from it to the mission's target 20 m up, with dots every 10 m from the car along it.
+	[Fact]
+	public void TheGPSDrawsTheRouteToTheMissionWithADotEvery10m() {
+		using (var game = new GameRun()) {
+			game.Prefs = "usingAccelerometer\tint\t0\n";
+			string line = "";
+			float[] gaps = null;
+			Func<string, Type> types = null;
+			Func<string, dynamic> find = name => types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
+			game.Play(toFreeRoam.Concat(new object[] { "press handbrake on", "wait 1", (Action<Func<string, Type>>)(type => {
+					types = type;
+					dynamic gps = type("PlayerGPSHandler").GetField("self").GetValue(null);
+					gps.beginMission(find("mission_0").GetComponent(type("MissionHandler")));
+				}), "press handbrake off", "press forward on", "wait 0.5", "press forward off", "press handbrake on", "wait 8", (Action<Func<string, Type>>)(type => {
+					line = string.Join(" ", ((System.Collections.IEnumerable)find("PlayerGPS").GetComponent(type("UnityEngine.LineRenderer")).positions).Cast<dynamic>().Select(p => At(p)));
+					dynamic car = find("Car_Starter(Clone)").transform.position;
+					var dots = new[] { car }.Concat(((System.Collections.IEnumerable)type("UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
+						.Invoke(null, new object[] { type("UnityEngine.MeshRenderer") })).Cast<dynamic>().Where(r => r.name == "gps_dot(Clone)" && r.enabled)
+						.Select(r => r.transform.position)).ToArray();
+					gaps = dots.Skip(1).Select((d, i) => (float)Math.Sqrt(Math.Pow((float)d.x - (float)dots[i].x, 2) + Math.Pow((float)d.z - (float)dots[i].z, 2))).ToArray();
+				}) }).ToArray());
+			Assert.Equal("(0.0, 20.5, 123.3) (-24.0, 20.0, 33.0)", line);
+			Assert.True(gaps.Length == 10 && gaps.Take(9).All(g => Math.Abs(g - 10f) < 0.1f), string.Join(" ", gaps));
+		}
+	}
 }
