@@ -3,7 +3,6 @@ using System.Linq;
 using Xunit;
 
 public class WorldTests {
-	// In touch mode the car waits for its pedal, so the camera that follows it stays at the start.
 	static readonly string[] toFreeRoam = { "wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay" };
 
 	// A step that reads a traffic car of the running game, shown or not, with its AI.
@@ -23,7 +22,6 @@ public class WorldTests {
 	[Fact]
 	public void TrafficDrivesItsLoopShowsInViewAndARaceResetsIt() {
 		using (var game = new GameRun()) {
-			game.Prefs = "usingAccelerometer\tint\t0\n";
 			string moved = "", reset = "", parked = "";
 			string run = game.Play(toFreeRoam.Concat(new object[] { "look vehicle spawn parent", "wait 3",
 				Car(0, (at, cv) => parked = cv.parked + " " + At(at), "CVehicle"),
@@ -41,7 +39,6 @@ public class WorldTests {
 	[Fact]
 	public void RaceMarkersClampToTheMinimapEdgeAndARaceClearsThem() {
 		using (var game = new GameRun()) {
-			game.Prefs = "usingAccelerometer\tint\t0\n";
 			var seen = new System.Collections.Generic.List<string>();
 			Action<Func<string, Type>> markers = type => {
 				seen.Add(string.Join(" ", ((System.Collections.IEnumerable)((dynamic)type("UnityEngine.GameObject").GetMethod("Find")
