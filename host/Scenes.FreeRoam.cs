@@ -103,6 +103,7 @@ public static partial class Scenes {
 		police.lights = new[] { Obj("light_red", police.gameObject, false), Obj("light_blue", police.gameObject, false) };
 		police.siren = police.gameObject.AddComponent<AudioSource>();
 		police.siren.clip = Clip("snd_siren");
+		police.siren.playOnAwake = false;
 	}
 
 	// A mission as its handler finds it: its start, end and person points, the targets and the contraband's dummies.

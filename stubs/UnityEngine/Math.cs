@@ -158,6 +158,11 @@ namespace UnityEngine {
 		public override int GetHashCode() {
 			return HashCode.Combine(x, y, z);
 		}
+
+		// As the engine prints a vector in the log: one decimal each.
+		public override string ToString() {
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+		}
 	}
 
 	public struct Vector4 {
