@@ -68,6 +68,14 @@ public class DebugTests {
 		Near(1.25, 0.875, uv[2]);
 	}
 
+	[Fact]
+	public void CrashLoggerLogsAResetCarThroughAnalytics() {
+		using (var game = new GameRun()) {
+			string run = game.Play("wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click btn_freeplay", "press reset on");
+			Assert.Contains("> press reset on\nAnalytics event: CarRestoredNormal0 / ||[[0.00||0.50||", run);
+		}
+	}
+
 	static void Near(double x, double y, Vector2 v) {
 		Assert.Equal(x, v.x, 4);
 		Assert.Equal(y, v.y, 4);
