@@ -241,8 +241,6 @@ namespace UnityEngine {
 		readonly Vector3 _relativeVelocity;
 		readonly ContactPoint[] _contacts;
 
-		internal Collision(Collider other, Vector3 relativeVelocity) : this(null, other, relativeVelocity) { }
-
 		// self is the receiver's collider: the contact's thisCollider. Its normal points from the other
 		// collider towards it (up when unknown or coincident).
 		internal Collision(Collider self, Collider other, Vector3 relativeVelocity) {
