@@ -54,7 +54,7 @@ public class Landenex_MissionStart : LandenexMenu
 			MissionManager.currentMission.refreshStart ();
 		}
 		
-		if (MissionStarter.currentMisison != null) {
+		if (MissionManager.currentMission != null) {
 			if (charsCopied <= MissionStarter.currentMisison.missionText.Length && Time.time > lastUpdateTime+minUpdateTime) {
 				string val = string.Empty;
 				for (int i = 0; i < charsCopied; ++ i) {

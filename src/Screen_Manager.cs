@@ -110,6 +110,7 @@ public class Screen_Manager : MonoBehaviour
 		{
 			CObjectManager.RestoreStuff ();
 			GameManager.Instance.removeAllPrefabs();
+			firstTime = true;
 			
 			log_garage();
                         
