@@ -7,6 +7,7 @@ public static partial class Scenes {
 	// A loop of 8 waypoints, turning right from the start, that a car at full speed drives in about 9 s.
 	const int RaceWaypoints = 8;
 	const float RaceRadius = 40f;
+	const float RaceLaneWidth = 4f;
 
 	static partial void BootRace(GameObject root, Rooter rooter, GameObject menus) {
 		BuildSelect(menus);
@@ -205,11 +206,11 @@ public static partial class Scenes {
 		lines.SetActive(true);
 	}
 
-	// Asks whether to leave the level: each button sends its methods to the GameManager; "no" closes the dialog and the
-	// return button's state (StateManager's) that btn_levelend opened.
+	// Asks whether to leave the level: each button sends its methods to the GameManager; both close the dialog and the
+	// return button's state (StateManager's) that btn_levelend opened, and "yes" goes to the garage.
 	static void BuildConfirmLevelEnd(GameObject confirm) {
 		Label(confirm, "txt_confirm", "Leave the level?");
-		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "GotoMainMenu" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
+		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "hideLastPrefab", "returnButtonClosed", "GotoGarage" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
 			GameObject go = Obj(b[0], confirm);
 			go.AddComponent<BoxCollider>();
 			Click_Handler click = go.AddComponent<Click_Handler>();
@@ -267,10 +268,14 @@ public static partial class Scenes {
 			for (int i = 0; i <= RaceWaypoints; i++) {
 				float a = i * 2f * Mathf.PI / RaceWaypoints;
 				Vector3 at = new Vector3(Mathf.Sin(a) * RaceRadius, 0f, (Mathf.Cos(a) - 1f) * RaceRadius);
-				RaceWaypoint point = Obj("waypoint_" + i, go).AddComponent<RaceWaypoint>();
-				point.transform.localPosition = at;
-				point.m_Index = i;
-				point.myParent = race;
+				// Left (outside of the loop), centre and right, as RaceWaypoint's locations name them.
+				for (int l = 0; l < 3; l++) {
+					RaceWaypoint point = Obj("waypoint_" + i + "_" + l, go).AddComponent<RaceWaypoint>();
+					point.transform.localPosition = at + new Vector3(Mathf.Sin(a), 0f, Mathf.Cos(a)) * (1 - l) * RaceLaneWidth;
+					point.m_Index = i;
+					point.m_Location = (RaceWaypoint.WaypointLocation)l;
+					point.myParent = race;
+				}
 				if (i < RaceWaypoints) {
 					RaceWaypointTrigger trigger = Obj("x_race_" + i, triggers).AddComponent<RaceWaypointTrigger>();
 					trigger.myIndex = i;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class RaceTests {
@@ -24,18 +26,21 @@ public class RaceTests {
 		}
 	}
 
-	// The laps: the player steers round the loop by tilt, and the physics engine reports each lap trigger passed.
-	static string[] Laps(int laps) {
-		return Enumerable.Range(0, laps * 8).Select(i => "trigger x_race_" + (i + 1) % 8 + " Car_Starter(Clone)").ToArray();
+	// The laps: the player steers round the loop by tilt, and the physics engine reports each lap trigger passed; after
+	// each, the player's progress in the race (waypoints passed, with the part to the next) that its place is ranked by.
+	static IEnumerable<object> Laps(int laps) {
+		Action<Func<string, Type>> progress = type =>
+			Console.WriteLine("progress " + (int)((List<float>)type("RaceManager").GetField("_distance_for_competitor").GetValue(null))[0]);
+		return Enumerable.Range(0, laps * 8).SelectMany(i => new object[] { "trigger x_race_" + (i + 1) % 8 + " Car_Starter(Clone)", progress });
 	}
 
 	[Fact]
 	public void ARaceCountsDownLapsToTheResultsThenRetriesAndCloses() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play(new[] { "click btn_notutorial", "click vs0", "click btn_play", "labels", "tilt 0.05", "wait 4", "labels",
-				"wait 2.5", "labels", "look MobileHUD" }.Concat(Laps(1)).Concat(new[] { "labels" }).Concat(Laps(2))
+				"wait 2.5", "labels", "look MobileHUD" }).Concat<object>(Laps(1)).Concat(new[] { "labels" }).Concat(Laps(2))
 				.Concat(new[] { "look Menus", "wait 3", "look landenex_eval", "click btn_eval_retry", "look Menus", "wait 9", "press exit on",
-				"click btn_eval_close" }).ToArray()));
+				"click btn_eval_close" }).ToArray());
 			Assert.Contains("txt_title: [ffff88]01[-] : Circuit 1!\n  txt_description: :star::star::star: - Finish [ffff60]Top 3[-]", run);
 			Assert.Contains("txt_line1: [F83636]2[-]\n  txt_line2: [F83636]3[-]", run);
 			Assert.Contains("txt_line3: [88FFFFFF]GO[-]", run);
@@ -43,6 +48,8 @@ public class RaceTests {
 			Assert.Contains("  speedometer\n", run);
 			Assert.Contains("txt_lap: LAP 2/3", run);
 			Assert.Contains("lastlap", run);
+			int[] progress = Regex.Matches(run, @"progress (\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+			Assert.True(progress.Length == 24 && progress.Select((p, i) => p > i).All(b => b), string.Join(" ", progress));
 			Assert.Contains("> look Menus\n  landenex_eval\n", run);
 			Assert.Contains("  panel_race\n  img_start", run);
 			Assert.Contains("> look Menus\n  landenex_missionstart\n", run);
@@ -76,20 +83,20 @@ public class RaceTests {
 		}
 	}
 
-	// With touch controls, the left and right buttons steer the car (it starts facing +x; a second of left faces it
-	// towards +z, one of right turns it past +x), the handbrake stops it.
+	// With touch controls, the left and right buttons steer the car (in free roam, away from a race's wrong-way correction,
+	// it starts facing +z; a second of left faces it towards -x, then right turns it past +z), the handbrake stops it.
 	[Fact]
 	public void TouchButtonsSteerTheCarAndTheHandbrakeStopsIt() {
 		Action<Func<string, Type>> heading = type => {
 			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
-			Console.WriteLine("facing z " + (int)Math.Round(car.transform.forward.z * 100));
+			Console.WriteLine("facing x " + (int)Math.Round(car.transform.forward.x * 100));
 		};
 		using (var game = new GameRun()) {
 			game.Prefs = "usingAccelerometer\tint\t0\n";
-			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 9").Concat(new object[] { heading,
+			string run = game.Play(Play("click btn_notutorial", "click btn_freeplay", "press forward on", "wait 3").Concat(new object[] { heading,
 				"press left on", heading, "press left off", "press right on", "wait 1", heading, "press right off", "press handbrake on", "labels" }).ToArray());
-			int[] h = System.Text.RegularExpressions.Regex.Matches(run, @"facing z (-?\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
-			Assert.True(h[0] == 0 && h[1] > 90 && h[2] < 0, string.Join(" ", h));
+			int[] h = Regex.Matches(run, @"facing x (-?\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+			Assert.True(h[0] == 0 && h[1] < -50 && h[2] > 0, string.Join(" ", h));
 			Assert.Contains("speedometer: 0 km/h", run);
 		}
 	}
@@ -106,20 +113,33 @@ public class RaceTests {
 		}
 	}
 
+	// A race started from free roam counts down to GO (free roam's mission giver is no running mission); free roam
+	// entered from the garage that the race's results went to has its HUD.
+	[Fact]
+	public void ARaceAfterFreeRoamStartsAndFreeRoamAfterARaceHasItsHud() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial", "click btn_freeplay", "wait 3", "press exit on", "click vs0", "click btn_play", "wait 8",
+				"labels", "press exit on", "wait 3", "click btn_eval_close", "click btn_gotoRaces", "click btn_freeplay", "look UIRoot"));
+			Assert.Contains("txt_line3: [88FFFFFF]GO[-]\n  txt_lap: LAP 1/3\n", run);
+			Assert.EndsWith("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n", run);
+		}
+	}
+
 	[Fact]
 	public void TheDrivingHudDrivesSwitchesTheCameraResetsAndAsksToLeave() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "press changecontrols on", "labels", "press changecontrols on", "press forward on", "labels",
 				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot", "click btn_levelend",
-				"look ConfirmLevelEnd", "click btn_confirm_yes"));
+				"look ConfirmLevelEnd", "click btn_confirm_yes", "look UIRoot", "look garage"));
 			Assert.Contains("speedometer: 100 km/h", run);
 			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
 			Assert.Contains("txt_line1: GO!", run);
 			Assert.Equal(1, run.Split("txt_paused: Paused").Length - 1);
 			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
-			// "no" closes the dialog and lets it open again; "yes" leaves the level for the first scene.
+			// "no" closes the dialog and lets it open again; "yes" leaves the level for the garage.
 			Assert.Contains("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n> click btn_levelend\nPause sound: music_race\n> look ConfirmLevelEnd\n  txt_confirm\n", run);
-			Assert.Contains("> click btn_confirm_yes\nBanner ad hidden (ad-unit/banner, SmartBanner, Top).\n[engine] Loaded scene scene_Main\n", run);
+			Assert.Contains("> click btn_confirm_yes\nAnalytics screen: Garage\n", run);
+			Assert.Contains("> look UIRoot\n  Menus\n> look garage\n  named_turntable_spawnpoint\n  GarageCamera\n  Car_Starter(Clone)\n", run);
 		}
 	}
 }
