@@ -207,10 +207,11 @@ public static partial class Scenes {
 	}
 
 	// Asks whether to leave the level: each button sends its methods to the GameManager; both close the dialog and the
-	// return button's state (StateManager's) that btn_levelend opened, and "yes" goes to the garage.
+	// return button's state (StateManager's) that btn_levelend opened, and "yes" leaves as the HUD's exit does (a race or
+	// mission is cancelled to its results, free roam goes to the race select).
 	static void BuildConfirmLevelEnd(GameObject confirm) {
 		Label(confirm, "txt_confirm", "Leave the level?");
-		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "hideLastPrefab", "returnButtonClosed", "GotoGarage" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
+		foreach (string[] b in new[] { new[] { "btn_confirm_yes", "hideLastPrefab", "returnButtonClosed", "GotoLevelSelect" }, new[] { "btn_confirm_no", "hideLastPrefab", "returnButtonClosed" } }) {
 			GameObject go = Obj(b[0], confirm);
 			go.AddComponent<BoxCollider>();
 			Click_Handler click = go.AddComponent<Click_Handler>();
@@ -253,11 +254,24 @@ public static partial class Scenes {
 		boost.outerRender = Trail(cars.BoostTrailPrefab, "trail_outer");
 		boost.particles = cars.BoostTrailPrefab.AddComponent<ParticleSystem>();
 		boost.innerFlare = cars.BoostTrailPrefab.AddComponent<LensFlare>();
+		// The layouts' parts: a selector for each of the first two layouts, the objects that the device check shows on Hi
+		// and Med quality, and each race's own bits.
+		RaceSelectorManager layouts = GameObject.Find("RaceSelectorManager").GetComponent<RaceSelectorManager>();
+		layouts.dynStuff = Obj("dyn_stuff", layouts.gameObject);
+		for (int l = 0; l < 2; l++) {
+			RaceSelector selector = Obj("layout_" + l, layouts.gameObject).AddComponent<RaceSelector>();
+			selector.lev0 = l == 0;
+			selector.lev1 = l == 1;
+			selector.lev2 = selector.lev3 = selector.lev4 = selector.lev5 = false;
+			layouts.selectors.Add(selector);
+		}
+		GameObject bits = Obj("level_bits");
 		for (int r = 0; r < LevelManager.maxLevels; r++) {
 			GameObject go = Obj("race_" + r);
 			go.transform.position = new Vector3(r * 500f, 0f, 1000f);
 			RaceHandler race = go.AddComponent<RaceHandler>();
 			race.raceNumber = r;
+			race.levelBits = Obj("bits_" + r, bits);
 			race.myName = "circuit" + r;
 			race.raceTitle = "Circuit " + (r + 1);
 			race.raceDescription = "Three laps round the block.";

@@ -182,7 +182,8 @@ namespace UnityEngine {
 
 		internal static void QueueDestroy(Object obj, float at) { destroyQueue.Add(new KeyValuePair<Object, float>(obj, at)); }
 
-		// Sends a Unity message by reflection: the most derived declaration wins, private and static ones included.
+		// Sends a Unity message by reflection: the most derived declaration wins, private and static ones included; an
+		// optional parameter that is sent no value takes its default.
 		internal static bool Call(MonoBehaviour m, string name, object value = null, bool hasValue = false) {
 			MethodInfo[] found = Find(m.GetType(), name);
 			if (found.Length == 0) {
@@ -191,7 +192,7 @@ namespace UnityEngine {
 			MethodInfo method = null;
 			foreach (MethodInfo mi in found) {
 				ParameterInfo[] ps = mi.GetParameters();
-				if (ps.Length == 1 && hasValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) {
+				if (ps.Length == 1 && hasValue && (value == null ? !ps[0].ParameterType.IsValueType || ps[0].HasDefaultValue : ps[0].ParameterType.IsInstanceOfType(value))) {
 					method = mi;
 					break;
 				}
@@ -205,7 +206,8 @@ namespace UnityEngine {
 			if (method == null) {
 				return false;
 			}
-			object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
+			ParameterInfo[] parameters = method.GetParameters();
+			object[] args = parameters.Length == 0 ? null : new[] { value == null && parameters[0].HasDefaultValue ? parameters[0].DefaultValue : value };
 			try {
 				object result = method.Invoke(m, args);
 				if (result is IEnumerator routine) {

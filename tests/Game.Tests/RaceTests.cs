@@ -125,21 +125,38 @@ public class RaceTests {
 		}
 	}
 
+	// A race shows its own bits and the selector of its layout; the device check has shown the dynamic objects.
+	[Fact]
+	public void EachRaceShowsItsLayoutsParts() {
+		using (var game = new GameRun()) {
+			game.Prefs = "raceunlocked_1\tint\t1\n";
+			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "look RaceSelectorManager", "look level_bits",
+				"press exit on", "wait 3", "click btn_eval_close", "click btn_gotoRaces", "click vs1", "click btn_play", "wait 8", "look RaceSelectorManager",
+				"look level_bits"));
+			Assert.Contains("> look RaceSelectorManager\n  dyn_stuff\n  layout_0\n> look level_bits\n  bits_0\n>", run);
+			Assert.EndsWith("> look RaceSelectorManager\n  dyn_stuff\n  layout_1\n> look level_bits\n  bits_1\n", run);
+		}
+	}
+
 	[Fact]
 	public void TheDrivingHudDrivesSwitchesTheCameraResetsAndAsksToLeave() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "press changecontrols on", "labels", "press changecontrols on", "press forward on", "labels",
 				"press camera on", "press reset on", "labels", "click btn_levelend", "look ConfirmLevelEnd", "click btn_confirm_no", "look UIRoot", "click btn_levelend",
-				"look ConfirmLevelEnd", "click btn_confirm_yes", "look UIRoot", "look garage"));
+				"look ConfirmLevelEnd", "click btn_confirm_yes", "look Menus", "wait 3", "click btn_eval_close", "look garage", "click btn_gotoRaces",
+				"click btn_freeplay", "wait 3", "look UIRoot", "click btn_levelend", "click btn_confirm_yes", "look Menus"));
 			Assert.Contains("speedometer: 100 km/h", run);
 			Assert.Contains("> press camera on\nAnalytics event: Interior / User chose Exterior", run);
 			Assert.Contains("txt_line1: GO!", run);
 			Assert.Equal(1, run.Split("txt_paused: Paused").Length - 1);
 			Assert.Contains("> look ConfirmLevelEnd\n  txt_confirm\n  btn_confirm_yes\n  btn_confirm_no\n", run);
-			// "no" closes the dialog and lets it open again; "yes" leaves the level for the garage.
+			// "no" closes the dialog and lets it open again; "yes" cancels the race to its results, whose close goes to the garage,
+			// and free roam after it has its HUD; "yes" in free roam goes to the race select.
 			Assert.Contains("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n> click btn_levelend\nPause sound: music_race\n> look ConfirmLevelEnd\n  txt_confirm\n", run);
-			Assert.Contains("> click btn_confirm_yes\nAnalytics screen: Garage\n", run);
-			Assert.Contains("> look UIRoot\n  Menus\n> look garage\n  named_turntable_spawnpoint\n  GarageCamera\n  Car_Starter(Clone)\n", run);
+			Assert.Contains("> look Menus\n  landenex_eval\n", run);
+			Assert.Contains("> look garage\n  named_turntable_spawnpoint\n  GarageCamera\n  Car_Starter(Clone)\n", run);
+			Assert.Contains("> look UIRoot\n  MobileHUD\n  BonusText\n  ComboText\n  Menus\n> click btn_levelend", run);
+			Assert.EndsWith("> look Menus\n  landenex_select\n", run);
 		}
 	}
 }
