@@ -377,16 +377,16 @@ public class CollectyCoin : MonoBehaviour
 			if(Motorcycle_Controller.playerCar != null)
 			{
 				alreadyCollected = true;
-				
-				PlayerPrefs.SetInt("collected_coin_release_" + myName, 1);
-				
-				PlayerPrefs.Save();
 
 				Debug.Log("CC_Trig");
 				
 				if(!wasAlreadyCollected)
 				{
 					addCoin(myGroup);
+					
+					PlayerPrefs.SetInt("collected_coin_release_" + myName, 1);
+				
+					PlayerPrefs.Save();
 					
 					Puff.makeManyPuffs(transform.position, false);
 

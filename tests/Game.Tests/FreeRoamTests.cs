@@ -26,6 +26,7 @@ public class FreeRoamTests {
 	public void PackagesAreCountedInTheirGroupsAndStayCollectedAfterARestart() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play("trigger package_a" + Car, "labels", "trigger package_b" + Car, "labels", "trigger package_blue" + Car, "labels"));
+			Assert.Contains("Analytics event: Unlocks_Group0 / Items Collected : 1 /", run);
 			Assert.Contains("txt_line1:   [DFC960]1[-][FFFFFF] of [-][DFC960]3[-]\n  txt_line2:  Packages:", run);
 			Assert.Contains("txt_line1:   [DFC960]2[-][FFFFFF] of [-][DFC960]3[-]\n  txt_line2:  Packages:", run);
 			Assert.Contains("txt_line2:  [6464DF]Blue Packages[-]:", run);
