@@ -106,6 +106,10 @@ public static class Commands {
 	static BralaRa.MCRoad lastRoad;
 
 	static void Road(float[] p) {
+		if (p.Length == 3 && lastRoad == null) {
+			Console.WriteLine("No road to link a section to");
+			return;
+		}
 		var road = new GameObject("road").AddComponent<BralaRa.MCRoad>();
 		if (p.Length == 3) {
 			road.lastRoad = lastRoad;

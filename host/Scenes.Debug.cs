@@ -1,6 +1,7 @@
-// The debug part of the scenes: the debug console and the debug buttons (in the settings menu); in the level
-// the traffic (its spawner, waypoint groups and car template), the object manager, the minimap (with an icon at each race) and the GPS.
+// The debug part of the scenes: the debug console (with the device's picture folder) and the debug buttons (in the
+// settings menu); in the level the traffic (its spawner, waypoint groups and car template), the object manager, the minimap (with an icon at each race) and the GPS.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
@@ -16,6 +17,11 @@ public static partial class Scenes {
 			Button(buttons, name).targetObject = debug;
 		}
 		Obj("btn_debugclear", buttons).AddComponent<DebugClear>();
+		// The device's picture folder, which the console's Screenie writes to.
+		try {
+			Directory.CreateDirectory("/mnt/sdcard/DCIM/Images/");
+		} catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {
+		}
 	}
 
 	// Waypoint groups: group 0 holds parked cars; group 1 is a loop round a block ahead of the start, in the camera's view.

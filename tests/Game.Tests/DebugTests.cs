@@ -13,10 +13,11 @@ public class DebugTests {
 	public void TapsInTheCodeOpenTheConsoleWhoseButtonsClearAndCloseIt() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Taps("1234223432344231").Concat(new[] { "gui" }).Concat(Taps("1234223432344234"))
-				.Concat(new[] { "gui", "gui Hide Cam", "gui Clear", "gui", "gui Close", "gui" }).ToArray());
+				.Concat(new[] { "gui", "gui Hide Cam", "gui Clear", "gui", "gui Screenie", "gui Close", "gui" }).ToArray());
 			Assert.Contains("> gui\n> tap", run);
 			Assert.Contains("> gui\n  Logger active. Click for detailed information.\n  ** Log ", run);
 			Assert.Contains("> gui Clear\n> gui\n  Logger active. Click for detailed information.\n  Close\n  Clear\n  Unhide\n  Screenie\n  Move\n", run);
+			Assert.Contains("> gui Screenie\nScreenie Attempted...\n", run);
 			Assert.EndsWith("> gui Close\n> gui\n", run);
 		}
 	}
@@ -45,7 +46,8 @@ public class DebugTests {
 	[Fact]
 	public void RoadBuilderMakesLinkedSectionMeshes() {
 		using (var game = new GameRun()) {
-			string run = game.Play("road 0 0 0 0 0 20", "road 10 0 40");
+			string run = game.Play("road 10 0 40", "road 0 0 0 0 0 20", "road 10 0 40");
+			Assert.Contains("> road 10 0 40\nNo road to link a section to\n> road 0 0 0 0 0 20\n", run);
 			Assert.Matches(@"> road 10 0 40\n(.*\n)*  road: road_[\d.]+ 384 vertices, 192 triangles\n  rd_RoadSection_1: road_[\d.]+ 384 vertices, 192 triangles\n", run);
 		}
 	}
