@@ -51,7 +51,7 @@ public class IAS_Handler : LandenexBase {
 		if(SelfUITex == null)
 			SelfUITex = GetComponent<UITexture>();
 			
-		if(!isReady) {
+		if(IAS_Manager.Instance == null || !isReady) {
 			return;
 		}
 

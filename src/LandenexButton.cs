@@ -34,7 +34,7 @@ public class LandenexButton : LandenexBase {
                 if (useString) {
                     go.SendMessage(functionString, buttonString, SendMessageOptions.DontRequireReceiver);
                 } else {
-                    go.SendMessage(functionString, intVal, SendMessageOptions.DontRequireReceiver);
+                    go.SendMessage(intFunctionString, intVal, SendMessageOptions.DontRequireReceiver);
                 }
             } else {
                 if (go.transform.parent != null) {

@@ -122,7 +122,7 @@ public class LandenexManager : MonoBehaviour {
 
     public bool gotLastMenu {
         get {
-            if (currentMenu.lastOpenedBy == null) {
+            if (currentMenu == null || currentMenu.lastOpenedBy == null) {
                 return false;
             }
 

@@ -81,6 +81,7 @@ public class Landenex_Detect : LandenexMenu {
 					detectedLow.SetActive(false);
 					detectingObject.SetActive(false);
 					detectedObject.SetActive(true);
+					doneMeasure=true;
 					
 					Landenex_Detect.setQuality(0);
 					
@@ -329,7 +330,7 @@ public class Landenex_Detect : LandenexMenu {
 	}
 	
 	public void destroySubs() {
-		for (int i=this.transform.childCount-1; i>0; i--) {
+		for (int i=this.transform.childCount-1; i>=0; i--) {
 			DestroyImmediate( this.transform.GetChild(0).gameObject );
 		}
 	}
@@ -346,6 +347,7 @@ public class Landenex_Detect : LandenexMenu {
 		timeIPoppedUpAt = Time.time;
 		
 		detectedHi.SetActive(false);
+		detectedMed.SetActive(false);
 		detectedLow.SetActive(false);
 		detectingObject.SetActive(true);
 		detectedObject.SetActive(false);

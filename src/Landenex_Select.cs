@@ -273,7 +273,8 @@ public class Landenex_Select : LandenexMenu
 			// DISTANCES
 			float p1 = (previewCamera.transform.position - targetPosition).sqrMagnitude;
 
-			var secondNearest = cachedHandler.getClosestWaypoint(previewCamera.transform.position, previewCameraTarget, 0, RaceWaypoint.WaypointLocation.loc_either).transform.position;
+			RaceWaypoint secondWaypoint = cachedHandler.getClosestWaypoint(previewCamera.transform.position, previewCameraTarget, 0, RaceWaypoint.WaypointLocation.loc_either);
+			var secondNearest = secondWaypoint != null ? secondWaypoint.transform.position : targetPosition;
 
 			float p2 = (previewCamera.transform.position - secondNearest).sqrMagnitude;
 

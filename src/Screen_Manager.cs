@@ -201,7 +201,7 @@ public class Screen_Manager : MonoBehaviour
             SCENE_NAME_CITY = SCENE_NAME_DRIFTCITY;
         }
 		IAS_Manager.Instance.ResetMainBanners(-1);
-        GameManager.Instance.loadScene(SCENE_NAME_STUNTCITY);
+        GameManager.Instance.loadScene(SCENE_NAME_CITY);
 	}
 	
 	public void GotoGame()
@@ -294,7 +294,7 @@ public class Screen_Manager : MonoBehaviour
         }
         if (debugTimer > 0)
         {
-            debugTimer -= Time.fixedDeltaTime;
+            debugTimer -= Time.unscaledDeltaTime;
             if (debugTimer <= 0)
             {
                 debugTimer = 0;

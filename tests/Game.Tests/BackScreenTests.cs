@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class BackScreenTests {
@@ -86,6 +87,15 @@ public class BackScreenTests {
 		using (var game = new GameRun()) {
 			string run = game.Play("wait 4", "click btn_yes", "click btn_gotoRaces", "click btn_notutorial", "click vs0", "click btn_play", "wait 3", "wait 8");
 			Assert.Contains("> wait 3\nInterstitial ad shown (ad-unit/interstitial).\n> wait 8\nPlay sound: music_race\n", run);
+		}
+	}
+
+	// A banner holder shown before the cross-promotion service is up waits for it.
+	[Fact]
+	public void HouseAdWaitsForTheServiceToBeUp() {
+		using (var game = new GameRun()) {
+			string run = game.Play("wait 4", "click btn_yes", (Action<Func<string, Type>>)(type => type("IAS_Manager").GetField("Instance").SetValue(null, null)), "wait 1");
+			Assert.EndsWith("> wait 1\n", run);
 		}
 	}
 }

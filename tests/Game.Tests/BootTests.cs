@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class BootTests {
@@ -19,6 +20,23 @@ public class BootTests {
 			run = game.Play("wait 4", "click btn_no", "look Menus");
 			Assert.Contains("This is your 2 play!\n", run);
 			Assert.Contains("> look Menus\n  landenex_settings\n", run);
+		}
+	}
+
+	// The device check measures its 90 frames once; with no menu up there is no last menu; loading the drift city asks
+	// for its own scene (which the host does not have).
+	[Fact]
+	public void TheCheckMeasuresOnceNoMenuHasNoLastMenuAndTheDriftCityLoadsItsScene() {
+		using (var game = new GameRun()) {
+			var seen = new System.Collections.Generic.List<object>();
+			Action<Func<string, Type>> frames = type => seen.Add(((dynamic)type("Landenex_Detect").GetField("self").GetValue(null)).framesCounted);
+			string run = game.Play("wait 4", frames, "wait 1", frames, (Action<Func<string, Type>>)(type => {
+				type("LandenexManager").GetMethod("hideAllMenus").Invoke(null, null);
+				seen.Add(((dynamic)type("LandenexManager").GetField("self").GetValue(null)).gotLastMenu);
+				((dynamic)type("Screen_Manager").GetField("Instance").GetValue(null)).GotoLoading(false);
+			}), "wait 3");
+			Assert.Equal(new object[] { 90, 90, false }, seen);
+			Assert.Contains("Scene 'scene_TheCity' couldn't be loaded", run);
 		}
 	}
 }

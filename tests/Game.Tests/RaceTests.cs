@@ -159,4 +159,19 @@ public class RaceTests {
 			Assert.EndsWith("> look Menus\n  landenex_select\n", run);
 		}
 	}
+
+	// A race button with no target passes its number up to the race select, which opens that race; the preview of a
+	// race with no waypoints still runs.
+	[Fact]
+	public void ARaceButtonWithoutATargetOpensItsRaceWhosePreviewNeedsNoWaypoints() {
+		Action<Func<string, Type>> untarget = type => {
+			dynamic vs0 = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vs0" });
+			vs0.GetComponent(type("LandenexButton")).targetObject = null;
+			((dynamic)type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false }))._waypointList.Clear();
+		};
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial").Concat(new object[] { untarget, "click vs0", "labels", "wait 2" }).ToArray());
+			Assert.Contains("txt_title: Circuit 1 - 3 laps", run);
+		}
+	}
 }
