@@ -111,7 +111,7 @@ public class CameraSwitch : MonoBehaviour
 			return;
 		}
 
-		if (curCamID == 0 && targetTransforms != null && targetTransforms[curCamID] != null)
+		if (curCamID == 0 && targetTransforms != null && targetTransforms.Count > 0 && targetTransforms[curCamID] != null)
 		{
 			
 			if (CamSmoothFollow.trackingSwitch && CamSmoothFollow.chaseSwitch)

@@ -515,7 +515,7 @@ public class Instructor : MonoBehaviour
 		{
 			doHide = true;
 		}
-		if(Motorcycle_Controller.playerCar.competitor != null)
+		if(Motorcycle_Controller.playerCar != null && Motorcycle_Controller.playerCar.competitor != null)
 		{
 			if(Motorcycle_Controller.playerCar.competitor.doingTimeeffects)
 			{
@@ -641,12 +641,12 @@ public class Instructor : MonoBehaviour
 		
 		lastDoHide = doHide;
 		
-		Vector3 checkPos = Motorcycle_Controller.playerCar.transform.position;
+		Vector3 checkPos = Motorcycle_Controller.playerCar != null ? Motorcycle_Controller.playerCar.transform.position : lastPos;
 		if(lastPos.x == 0 && lastPos.y == 0 && lastPos.z == 0)
 		{
 			lastPos = checkPos;
 		}
-		float moveSqr = (Motorcycle_Controller.playerCar.transform.position-lastPos).sqrMagnitude;
+		float moveSqr = (checkPos-lastPos).sqrMagnitude;
 		// Only moves under 44 units in one frame count toward the total. For example, a 3-unit
 		// move adds 3, while a 50-unit jump adds nothing and just resets lastPos.
 		if(moveSqr < 44 * 44)

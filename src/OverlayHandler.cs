@@ -80,10 +80,10 @@ public class OverlayHandler : MonoBehaviour
                 if (myType == OverlayType.boost && Motorcycle_Controller.playerCar.boosting)
                     onNow = true;
 
-                if (myType == OverlayType.driftOffroad && Motorcycle_Controller.playerCar.drifting && Motorcycle_Controller.playerCar.isOnRoad)
+                if (myType == OverlayType.driftOffroad && Motorcycle_Controller.playerCar.drifting && Motorcycle_Controller.playerCar.isOnMud)
                     onNow = true;
 
-                if (myType == OverlayType.driftRoad && Motorcycle_Controller.playerCar.drifting && Motorcycle_Controller.playerCar.isOnMud)
+                if (myType == OverlayType.driftRoad && Motorcycle_Controller.playerCar.drifting && Motorcycle_Controller.playerCar.isOnRoad)
                     onNow = true;
 
                 if (myType == OverlayType.smash && Motorcycle_Controller.playerCar.competitor.doingCinematic)

@@ -44,7 +44,7 @@ public class UIFollowTarget : MonoBehaviour
             pos.y = Mathf.FloorToInt(pos.y);
             float extents = 60 - (UIRoot.list[0].manualHeight * .5f);
             float extents2 = 160 - (UIRoot.list[0].manualHeight * .5f);
-            pos.y = Mathf.Clamp(pos.y, extents2, extents);
+            pos.y = Mathf.Clamp(pos.y, extents, extents2);
             pos.z = 0;
 
             mTrans.localPosition = pos;

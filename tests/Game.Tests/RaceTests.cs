@@ -174,4 +174,44 @@ public class RaceTests {
 			Assert.Contains("txt_title: Circuit 1 - 3 laps", run);
 		}
 	}
+
+	// Back in the garage the HUD refreshes with no car; the camera waits for targets it lacks; a marker follows its
+	// target's height within its band near the screen's bottom (60 to 160 up).
+	[Fact]
+	public void TheHudCopesWithoutACarOrCameraTargetsAndMarkersFollowInTheirBand() {
+		var seen = new List<string>();
+		dynamic target = null, marker = null;
+		Func<string, Type> types = null;
+		Func<string, dynamic> make = name => Activator.CreateInstance(types("UnityEngine.GameObject"), name);
+		Action<Func<string, Type>> setUp = type => {
+			types = type;
+			type("Motorcycle_Controller").GetProperty("playerCar").SetValue(null, null);
+			type("Instructor").GetMethod("forceCheck").Invoke(null, null);
+			dynamic cameras = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Main Camera" })).GetComponent(type("CameraSwitch"));
+			cameras.targetTransforms.Clear();
+			dynamic ui = make("marker_camera").AddComponent(type("UnityEngine.Camera"));
+			ui.orthographic = true;
+			ui.orthographicSize = 360f;
+			target = make("marker_target").transform;
+			target.position = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, -250.5f, 10f);
+			marker = make("marker").AddComponent(type("UIFollowTarget"));
+			marker.gameCamera = ui;
+			marker.uiCamera = ui;
+			marker.target = target;
+		};
+		Action<Func<string, Type>> read = type => {
+			seen.Add(((float)marker.transform.localPosition.y).ToString());
+			target.position = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, -280.5f, 10f);
+			type("CameraSwitch").GetField("nextDashTarget").SetValue(null, target);
+			type("CameraSwitch").GetField("nextFollowTarget").SetValue(null, target);
+		};
+		using (var game = new GameRun()) {
+			game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "press exit on", "wait 3", "click btn_eval_close")
+				.Concat(new object[] { setUp, "wait 1", read, "wait 1", (Action<Func<string, Type>>)(type => {
+					seen.Add(((float)marker.transform.localPosition.y).ToString());
+					seen.Add(((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Main Camera" })).GetComponent(type("CameraSwitch")).targetTransforms.Count.ToString());
+				}) }).ToArray());
+			Assert.Equal(new[] { "-251", "-281", "2" }, seen);
+		}
+	}
 }
