@@ -373,6 +373,10 @@ public class DebugLogger : MonoBehaviour
 	System.Collections.IEnumerator doScreenie()
 	{
 		yield return new WaitForEndOfFrame();
+		if(lastScreenieTexture != null)
+		{
+			Destroy(lastScreenieTexture);
+		}
 		lastScreenieTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		lastScreenieTexture.ReadPixels(new Rect(0,0,Screen.width, Screen.height), 0, 0);
 		lastScreenieTexture.Apply();

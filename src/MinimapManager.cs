@@ -254,7 +254,7 @@ public class MinimapManager : MonoBehaviour
 					float num4 = Vector3.SqrMagnitude(position - markerData.Location);
 					float num5 = Mathf.Pow(this.MinimapSize * this.ZoomLevel, 2f);
 					bool flag = num4 >= num5;
-					if (flag || markerData.AlwaysVisible)
+					if (!flag || markerData.AlwaysVisible)
 					{
 						bool flag2 = markerData.AlwaysVisible && flag;
 						if (markerData.AlwaysVisible)
@@ -312,7 +312,7 @@ public class MinimapManager : MonoBehaviour
 	public void ZoomIn()
 	{
 		float num = 0.5f;
-		if (this.ZoomLevel > 0.24f)
+		if (this.ZoomLevel - num > 0.24f)
 		{
 			this.ZoomLevel -= num;
 		}

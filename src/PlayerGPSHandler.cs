@@ -144,10 +144,10 @@ public class PlayerGPSHandler : MonoBehaviour
 					
 					while (num4 < num && !flag)
 					{
-						if (num3 + 2 < this.StoredPath.corners.Length)
+						if (num3 + 1 < this.StoredPath.corners.Length)
 						{
-							vector = this.StoredPath.corners[num3 + 1];
-							vector2 = this.StoredPath.corners[num3 + 2];
+							vector = this.StoredPath.corners[num3];
+							vector2 = this.StoredPath.corners[num3 + 1];
 							num4 = Vector3.Distance(vector, vector2);
 							num3++;
 						}

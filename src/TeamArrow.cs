@@ -24,7 +24,7 @@ public class TeamArrow : MonoBehaviour
 		
 		_transform.localPosition = _localPosition + Vector3.up * Mathf.Sin(Time.time * sinPeriod) * sinAmplitude;
 		
-		_transform.eulerAngles = Vector3.up * Time.deltaTime * spinSpeed;
+		_transform.eulerAngles = Vector3.up * Time.time * spinSpeed;
 	}
 
 }

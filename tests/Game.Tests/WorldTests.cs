@@ -78,4 +78,66 @@ public class WorldTests {
 			Assert.True(gaps.Length == 10 && gaps.Take(9).All(g => Math.Abs(g - 10f) < 0.1f), string.Join(" ", gaps));
 		}
 	}
+
+	// An ordinary marker shows while near the camera and hides when far; zooming in at the least zoom keeps it.
+	[Fact]
+	public void OrdinaryMarkersShowOnlyNearAndZoomingInKeepsItsLeast() {
+		using (var game = new GameRun()) {
+			dynamic map = null;
+			string seen = "";
+			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => {
+					map = type("MinimapManager").GetField("Instance").GetValue(null);
+					dynamic at = ((dynamic)type("CamEffects").GetProperty("currentCamera").GetValue(null)).transform.position;
+					object waypoint = Enum.ToObject(type("MinimapManager+MarkerType"), 0);
+					map.CreateMarker((dynamic)waypoint, at + (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 5f, 0f, 0f));
+					map.CreateMarker((dynamic)waypoint, at + (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 500f, 0f, 0f));
+					map.ZoomIn();
+				}), "wait 1", (Action<Func<string, Type>>)(type => {
+					dynamic icons = map.MinimapContainer.transform;
+					seen = icons.GetChild(icons.childCount - 2).gameObject.activeSelf + " " + icons.GetChild(icons.childCount - 1).gameObject.activeSelf + " " + map.ZoomLevel;
+				}) }).ToArray());
+			Assert.Equal("True False 0.488", seen);
+		}
+	}
+
+	// On a path whose first corner is near the car, the dots go on along the leg from it to the second corner (25 m
+	// along x), then along the last leg (x fixed, z from 5 to 47).
+	[Fact]
+	public void TheGPSDotsFollowEachLegPastTheFirstCorner() {
+		using (var game = new GameRun()) {
+			string dots = "";
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			game.Play(toFreeRoam.Concat(new object[] { "press handbrake on", "wait 1", (Action<Func<string, Type>>)(type => {
+					object gps = type("PlayerGPSHandler").GetField("self").GetValue(null);
+					dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" })).transform.position;
+					Array corners = Array.CreateInstance(type("UnityEngine.Vector3"), 4);
+					float[][] at = { new[] { 0f, 0f }, new[] { 0f, 5f }, new[] { 25f, 5f }, new[] { 25f, 47f } };
+					for (int i = 0; i < 4; i++) {
+						corners.SetValue(car + (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), at[i][0], 0f, at[i][1]), i);
+					}
+					object path = Activator.CreateInstance(type("UnityEngine.AI.NavMeshPath"));
+					path.GetType().GetMethod("Set", flags).Invoke(path, new[] { corners, Enum.ToObject(type("UnityEngine.AI.NavMeshPathStatus"), 0) });
+					gps.GetType().GetField("StoredPath", flags).SetValue(gps, path);
+					for (int i = 0; i < 300; i++) {
+						gps.GetType().GetMethod("updateDots", flags).Invoke(gps, new object[] { true });
+					}
+					dots = string.Join(" ", ((System.Collections.IEnumerable)gps.GetType().GetField("lineDots", flags).GetValue(gps)).Cast<dynamic>().Take(4)
+						.Select(d => At(d.transform.position - car)));
+				}) }).ToArray());
+			Assert.Equal("(10.0, 1.0, 5.0) (20.0, 1.0, 5.0) (25.0, 1.0, 15.0) (25.0, 1.0, 25.0)", dots);
+		}
+	}
+
+	// A team arrow spins round.
+	[Fact]
+	public void ATeamArrowSpins() {
+		using (var game = new GameRun()) {
+			dynamic arrow = null;
+			var angles = new System.Collections.Generic.List<float>();
+			Action<Func<string, Type>> angle = type => angles.Add((float)arrow.transform.eulerAngles.y);
+			game.Play((Action<Func<string, Type>>)(type => arrow = ((dynamic)Activator.CreateInstance(type("UnityEngine.GameObject"), "arrow")).AddComponent(type("TeamArrow"))),
+				"wait 0.1", angle, "wait 0.1", angle);
+			Assert.NotEqual(angles[0], angles[1]);
+		}
+	}
 }
