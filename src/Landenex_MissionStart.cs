@@ -186,7 +186,7 @@ public class Landenex_MissionStart : LandenexMenu
 
 		poppedUpTime = Time.time;
 	
-		var num = "" +  (RaceManager.currentRace.raceNumber+1);
+		var num = "" +  ((RaceManager.currentRace != null ? RaceManager.currentRace.raceNumber : MissionManager.currentMission.missionNumber)+1);
 		
 		if (num.Length == 1) {
 			num = "0" + num;
@@ -214,7 +214,9 @@ public class Landenex_MissionStart : LandenexMenu
 
 		StateManager.evalIntroOpened ();
 
-		RaceManager.currentRace.myState = RaceHandler.RaceState.INTRO;
+		if (RaceManager.currentRace != null) {
+			RaceManager.currentRace.myState = RaceHandler.RaceState.INTRO;
+		}
 
 		base.popUp ();
 	}

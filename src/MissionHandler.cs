@@ -708,7 +708,7 @@ public class MissionHandler : MonoBehaviour {
         MinimapManager.Instance.SetMarkerAlwaysVisible(thatType, lastMarkerId, true);
         MinimapManager.Instance.SetMarkerSprite(thatType, lastMarkerId, iconsprite);
         MinimapManager.Instance.SetMarkerOffScreenSprite(thatType, lastMarkerId, iconsprite);
-        MinimapManager.Instance.SetMarkerColor(thatType, lastMarkerId, new Color(0.88f, 0.88f, 88f));
+        MinimapManager.Instance.SetMarkerColor(thatType, lastMarkerId, new Color(0.88f, 0.88f, 0.88f));
 
     }
     bool _numStarsDirty = true;
@@ -761,8 +761,11 @@ public class MissionHandler : MonoBehaviour {
                 else if (star3 == true && star2 == false){
                     dotSprite = MinimapManager.MarkerSprites.ng_tex_4star_twostar_other;
                 } 
-                else {
+                else if (star2 == true){
                     dotSprite = MinimapManager.MarkerSprites.ng_tex_4star_threestar;
+                }
+                else {
+                    dotSprite = MinimapManager.MarkerSprites.ng_tex_4star_onestar;
                 }
             }
 
@@ -937,8 +940,11 @@ public class MissionHandler : MonoBehaviour {
                 else if (star3 == true && star2 == false){
                     cType = CompletionTypes.OtherTwoStar;
                 } 
-                else {
+                else if (star2 == true){
                     cType = CompletionTypes.ThreeStar;
+                }
+                else {
+                    cType = CompletionTypes.OneStar;
                 }
             }
 

@@ -137,4 +137,32 @@ public class FreeRoamTests {
 			Assert.Contains("  Zombie_Group_3_woo!_knockedout\n", run);
 		}
 	}
+
+	// A mission's intro (the mission set as its start sets it, with no race running) shows the mission's number and title;
+	// a mission finished late, with a flip and a civilian hit, earns and saves its first star only.
+	[Fact]
+	public void AMissionsIntroShowsItsTitleAndItsEndSavesTheStarsEarned() {
+		Func<string, Type> types = null;
+		Func<dynamic> mission = () => ((dynamic)types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "mission_0" }))
+			.GetComponent(types("MissionHandler"));
+		using (var game = new GameRun()) {
+			string run = game.Play(Play((Action<Func<string, Type>>)(type => {
+					types = type;
+					type("MissionManager").GetField("currentMission").SetValue(null, mission());
+					type("MissionStarter").GetMethod("SetCurrent").Invoke(null, new object[] { null, mission() });
+					type("Landenex_MissionStart").GetMethod("show").Invoke(null, null);
+				}), "look Menus", "labels", (Action<Func<string, Type>>)(type => {
+					dynamic m = mission();
+					m.notifyTimeRanOut();
+					m.notifyFlip();
+					type("MissionHandler").GetMethod("notifyHitTraffic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(m, null);
+					m.end(false);
+					Console.WriteLine("stars " + m.numStars);
+				})));
+			Assert.Contains("> look Menus\n  landenex_missionstart\n", run);
+			Assert.Contains("txt_title: [ffff88]01[-] : Training!", run);
+			Assert.Contains("stars 1\n", run);
+			Assert.Contains("mission_mission_0\tint\t1\n", game.Prefs);
+		}
+	}
 }
