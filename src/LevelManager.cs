@@ -131,6 +131,10 @@ public class LevelManager : MonoBehaviour {
 		int total = 0;
 		for(int i = 0; i < sortedRaces.Count; i++)
 		{
+			if(sortedRaces[i] == null)
+			{
+				continue;
+			}
 			if(sortedRaces[i].getStar(0))
 			{
 				total++;

@@ -534,19 +534,19 @@ public class RaceHandler : MonoBehaviour {
              setStar(3,true);
              star4EndState = true;
          }
-         if ( myBonusType == BONUSTYPE.NOSBOOSTx5 && numNosBoosts > 5 ) {
+         if ( myBonusType == BONUSTYPE.NOSBOOSTx5 && numNosBoosts >= 5 ) {
              setStar(3,true);
              star4EndState = true;
          }
-         if ( myBonusType == BONUSTYPE.AIRTIMEx5 && numAirtimeBoosts > 5 ) {
+         if ( myBonusType == BONUSTYPE.AIRTIMEx5 && numAirtimeBoosts >= 5 ) {
              setStar(3,true);
              star4EndState = true;
          }
-         if ( myBonusType == BONUSTYPE.DRIFTx5 && numDriftBoosts > 5 ) {
+         if ( myBonusType == BONUSTYPE.DRIFTx5 && numDriftBoosts >= 5 ) {
              setStar(3,true);
              star4EndState = true;
          }
-         if ( myBonusType == BONUSTYPE.TAKEDOWNSx2 && numTakedowns > 2 ) {
+         if ( myBonusType == BONUSTYPE.TAKEDOWNSx2 && numTakedowns >= 2 ) {
              setStar(3,true);
              star4EndState = true;
          }

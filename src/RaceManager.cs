@@ -57,7 +57,8 @@ public class RaceManager : MonoBehaviour {
 	{
 		foreach (RaceHandler raceHandler in LevelManager.sortedRaces)
 		{
-			raceHandler.setTriggers(false);
+			if (raceHandler != null)
+				raceHandler.setTriggers(false);
 		}
 	}
 
@@ -120,7 +121,8 @@ public class RaceManager : MonoBehaviour {
 		if (CameraSwitch.Instance)
 			CameraSwitch.Instance.gotoMenuCamera();
 
-		Motorcycle_Controller.playerCar.competitor.AIOutro();
+		if (Motorcycle_Controller.playerCar != null)
+			Motorcycle_Controller.playerCar.competitor.AIOutro();
 		Instructor.lastTotalScore = 0;
 
 		currentRace.end(wasCancelled);
@@ -193,7 +195,7 @@ public class RaceManager : MonoBehaviour {
             _doneBoostExample = value;
             _doneBoostExampleDirty = true;
             Debug.Log("doneboostexample1");
-            PlayerPrefs.SetInt("doneBoostExample", 1);
+            PlayerPrefs.SetInt("doneBoostExample", value ? 1 : 0);
             PlayerPrefs.Save();
 		}
 	}
@@ -205,7 +207,7 @@ public class RaceManager : MonoBehaviour {
             _doneBoostExample2 = value;
             _doneBoostExampleDirty2 = true;
             Debug.Log("doneboostexample2");
-            PlayerPrefs.SetInt("doneBoostExample2", 1);
+            PlayerPrefs.SetInt("doneBoostExample2", value ? 1 : 0);
             PlayerPrefs.Save();
 		}
 	}
@@ -217,7 +219,7 @@ public class RaceManager : MonoBehaviour {
             _doneDriftExample = value;
             _doneDriftExampleDirty = true;
             Debug.Log("donedriftexample1");
-            PlayerPrefs.SetInt("doneDriftExample", 1);
+            PlayerPrefs.SetInt("doneDriftExample", value ? 1 : 0);
             PlayerPrefs.Save();
 		}
 	}
@@ -229,7 +231,7 @@ public class RaceManager : MonoBehaviour {
             _doneDriftExample2 = value;
             _doneDriftExampleDirty2 = true;
             Debug.Log("donedriftexample2");
-            PlayerPrefs.SetInt("doneDriftExample2", 1);
+            PlayerPrefs.SetInt("doneDriftExample2", value ? 1 : 0);
             PlayerPrefs.Save();
 		}
 	}

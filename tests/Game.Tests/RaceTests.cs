@@ -60,6 +60,59 @@ public class RaceTests {
 		}
 	}
 
+	// The bonus star needs the count that the race's text names: five airtime boosts (five jumps of over a second) in race 2,
+	// two takedowns (as the player's car reports them) in race 5.
+	[Fact]
+	public void TheBonusStarNeedsTheCountThatItsTextNames() {
+		var jumps = Enumerable.Range(0, 5).SelectMany(i => new[] { "ground Car_Starter(Clone) off", "wait 1", "ground Car_Starter(Clone) on", "wait 2" });
+		Action<Func<string, Type>> takedowns = type => {
+			dynamic race = type("RaceManager").GetField("currentRace").GetValue(null);
+			race.notifyTakedown();
+			race.notifyTakedown();
+		};
+		using (var game = new GameRun()) {
+			game.Prefs = "raceunlocked_1\tint\t1\nraceunlocked_4\tint\t1\n";
+			game.Play(Play("click btn_notutorial", "click vs1", "click btn_play", "wait 8").Concat(jumps).Concat(Laps(3))
+				.Concat(new object[] { "wait 3", "click btn_eval_close", "click btn_gotoRaces", "click vs4", "click btn_play", "wait 8", takedowns })
+				.Concat(Laps(3)).ToArray());
+			Assert.Contains("race_circuit1_star_4\tint\t1", game.Prefs);
+			Assert.Contains("race_circuit4_star_4\tint\t1", game.Prefs);
+		}
+	}
+
+	// Two races of a level with one number (the last race numbered as the one before it) leave the last slot empty: the
+	// first race is still found, the select counts the stars of the others and the first race starts.
+	[Fact]
+	public void TwoRacesWithOneNumberLeaveTheOthersToFindCountAndStart() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial").Concat(new object[] { (Action<Func<string, Type>>)(type => {
+					dynamic last = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "race_11" });
+					last.GetComponent(type("RaceHandler")).raceNumber = 10;
+					type("LevelManager").GetField("hasSortedRaces", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+					Console.WriteLine("first race " + ((dynamic)type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false })).name);
+				}), "click vs0", "labels", "click btn_play", "wait 8", "labels" }).ToArray());
+			Assert.Contains("first race race_0\n", run);
+			Assert.Contains("txt_stars: 00/48\n", run);
+			Assert.Contains("txt_title: [ffff88]01[-] : Circuit 1!", run);
+			Assert.Contains("txt_lap: LAP 1/3", run);
+		}
+	}
+
+	// A race cancelled before the player's car has spawned (its Start sets it) ends to its results with no race left running.
+	[Fact]
+	public void ARaceCancelledBeforeTheCarSpawnsEndsToItsResults() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("click btn_notutorial").Concat(new object[] { (Action<Func<string, Type>>)(type => {
+					Type races = type("RaceManager");
+					races.GetMethod("startRace").Invoke(null, new object[] { type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false }) });
+					races.GetMethod("cancelRace").Invoke(null, new object[] { false });
+					Console.WriteLine("race running " + (races.GetField("currentRace").GetValue(null) != null));
+				}), "look Menus" }).ToArray());
+			Assert.Contains("race running False\n", run);
+			Assert.Contains("> look Menus\n  landenex_eval\n", run);
+		}
+	}
+
 	static string[] Triggers(params int[] points) {
 		return points.Select(i => "trigger x_race_" + i + " Car_Starter(Clone)").ToArray();
 	}
