@@ -105,7 +105,7 @@ public class CollectyCoin : MonoBehaviour
 			_numCoinsCache += allCoins2.Length * 4;
 			_numMissionsCache = allCoins2.Length;
 
-			if(allCoins2.Length == 0)
+			if(allCoins2.Length == 0 && allCoins.Length == 0)
 			{
 				Debug.LogError("Stopping coin check...(handlers)");
 				stopCheckingForCoins = true;

@@ -84,7 +84,7 @@ public class MissionManager : MonoBehaviour {
 				- ( Motorcycle_Controller.playerCar.transform.forward * 10.0f )
 				+ ( Vector3.up * 4.0f); 
 				
-		CamSmoothFollow.self.transform.LookAt( CamSmoothFollow.self.transform );
+		CamSmoothFollow.self.transform.LookAt( Motorcycle_Controller.playerCar.transform );
 		
 		Motorcycle_Controller.playerCar.body.velocity = Motorcycle_Controller.playerCar.transform.forward * 5.0f;
 		Motorcycle_Controller.playerCar.body.angularVelocity = Vector3.zero;

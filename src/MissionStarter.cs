@@ -264,8 +264,6 @@ public class MissionStarter : MonoBehaviour {
                 goSprite.gameObject.SetActive(false);
             } else {
 
-                goTimer += Time.deltaTime;
-
                 if (goTimer > subTime) {
 
                     float cT = (goTimer - subTime) / totalTime;

@@ -107,10 +107,10 @@ public class MissionTarget : MonoBehaviour
             _transform = transform;
         }
    
-        _transform.position = _cachedTransform.position + (Vector3.up * heightAdjust * Mathf.Sin(Time.time * sinPeriod)*sinAmplitude);
+        _transform.position = _cachedTransform.position + (Vector3.up * (heightAdjust + Mathf.Sin(Time.time * sinPeriod)*sinAmplitude));
 
         _transform.localEulerAngles += Vector3.up * Time.deltaTime * spinSpeed;
-        transform.eulerAngles = Vector3.zero;
+        transform.eulerAngles = Vector3.up * transform.eulerAngles.y;
 
         if (myMarkerId > -1 && isFriendly && MinimapManager.Instance != null)
         {
