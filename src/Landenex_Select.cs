@@ -232,7 +232,7 @@ public class Landenex_Select : LandenexMenu
 
 			for (int i = 0; i < LevelManager.maxLevels; ++i) {
 				var rh = LevelManager.raceForLevel(i, false);
-				if (farthestRace == null || (rh.raceNumber > farthestRace.raceNumber && LevelManager.isLevelUnlocked(rh))) {
+				if (farthestRace == null || (rh != null && rh.raceNumber > farthestRace.raceNumber && LevelManager.isLevelUnlocked(rh))) {
 					farthestRace = rh;
 				}
 			}

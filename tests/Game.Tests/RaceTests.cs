@@ -81,7 +81,7 @@ public class RaceTests {
 	}
 
 	// Two races of a level with one number (the last race numbered as the one before it) leave the last slot empty: the
-	// first race is still found, the select counts the stars of the others and the first race starts.
+	// first race is still found, the select reopens, counts the stars of the others and the first race starts.
 	[Fact]
 	public void TwoRacesWithOneNumberLeaveTheOthersToFindCountAndStart() {
 		using (var game = new GameRun()) {
@@ -90,7 +90,7 @@ public class RaceTests {
 					last.GetComponent(type("RaceHandler")).raceNumber = 10;
 					type("LevelManager").GetField("hasSortedRaces", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 					Console.WriteLine("first race " + ((dynamic)type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false })).name);
-				}), "click vs0", "labels", "click btn_play", "wait 8", "labels" }).ToArray());
+				}), "click btn_back", "click btn_gotoRaces", "click btn_notutorial", "click vs0", "labels", "click btn_play", "wait 8", "labels" }).ToArray());
 			Assert.Contains("first race race_0\n", run);
 			Assert.Contains("txt_stars: 00/48\n", run);
 			Assert.Contains("txt_title: [ffff88]01[-] : Circuit 1!", run);
