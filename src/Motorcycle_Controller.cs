@@ -347,7 +347,7 @@ public class Motorcycle_Controller : MonoBehaviour {
         }
       }
       
-      if (shouldDoFlashText){
+      if (shouldDoFlashText || shouldDoCheckAndFlashText){
         
         Instructor.flash(string.Empty, false, false);
         Instructor.flash(string.Empty, false, false);
@@ -1079,7 +1079,7 @@ public class Motorcycle_Controller : MonoBehaviour {
     _startPosition = _thisTransform.position;
     
     // Temporary fix, need to investigate further
-    if (!GameManager.playerInGame){
+    if (!GameManager.playerInGame && _vAudio != null){
       GetComponent<EVP.VehicleAudio>().enabled = false;
     }
   }
@@ -1456,7 +1456,7 @@ public class Motorcycle_Controller : MonoBehaviour {
       }
 
       //  What
-      if (initialPower == -1){
+      if (initialPower == -1 && _vControl != null){
         initialPower = _vControl.maxDriveForce;
       }
 

@@ -115,6 +115,22 @@ public class FreeRoamTests {
 		}
 	}
 
+	// A bike (the motorbike model, no car controller) rides along in free roam.
+	[Fact]
+	public void ABikeRidesInFreeRoam() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play((Action<Func<string, Type>>)(type => {
+				dynamic bike = Activator.CreateInstance(type("UnityEngine.GameObject"), "bike");
+				bike.AddComponent(type("UnityEngine.Rigidbody"));
+				bike.AddComponent(type("BikeControl")).isAI = true;
+				dynamic controller = bike.AddComponent(type("Motorcycle_Controller"));
+				controller.isAI = controller.isBike = true;
+				controller.simpleMapMarker = (dynamic)Activator.CreateInstance(type("UnityEngine.GameObject"), "bike_marker");
+			}), "wait 1", Where("bike")));
+			Assert.Contains("bike at 0 0 0", run);
+		}
+	}
+
 	// The knocked-out zombie comes back knocked out when next seen, and after a restart.
 	[Fact]
 	public void AZombieWalksToThePlayerAndIsKnockedOutThePlaneSmashesAndTheSirensToggle() {
