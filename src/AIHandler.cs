@@ -182,7 +182,7 @@ public class AIHandler : MonoBehaviour
         recalcCount++;
         NavAgent.Warp(_transform.position);
         NavAgent.CalculatePath(StoredDestination, StoredPath);
-        NavGPS.DrawLines = true;
+        if (NavGPS != null) NavGPS.DrawLines = true;
         if (NavGPS != null && debugMode)
         {
             NavGPS.SetDestination(StoredDestination);
@@ -191,7 +191,7 @@ public class AIHandler : MonoBehaviour
 
     void doLines()
     {
-        NavGPS.DrawLines = true;
+        if (NavGPS != null) NavGPS.DrawLines = true;
         if (NavGPS != null && debugMode)
         {
             NavGPS.SetDestination(StoredDestination);
@@ -990,6 +990,7 @@ public class AIHandler : MonoBehaviour
         if (doResetPosition)
         {
             transform.position = InitialPosition;
+            transform.localEulerAngles = InitialRotation;
             currentWaypoint = initialWaypoint;
 
             if (aggressiveDriving)
@@ -1006,7 +1007,7 @@ public class AIHandler : MonoBehaviour
         {
             transform.forward = forwardOverride;
         }
-        else
+        else if (!doResetPosition)
         {
             this.transform.localEulerAngles += new Vector3(0, 180, 0);
         }

@@ -83,6 +83,7 @@ public class WaypointManager
 		errored = true;
 		foreach (Waypoint wp in _waypointList)
 		{
+			if (wp == null) continue;
 			if (inPreferedLocation == Waypoint.WaypointLocation.loc_either || wp.m_Location == inPreferedLocation)
 			{
 				if (inIndex == -1 || wp.m_Index == inIndex)

@@ -34,6 +34,45 @@ public class WorldTests {
 		}
 	}
 
+	// A traffic car (no GPS of its own) repaths; stuck again soon after a recovery, it is put back where and as it was placed.
+	[Fact]
+	public void TrafficRepathsAndARecoveryPutsItBackAsPlaced() {
+		using (var game = new GameRun()) {
+			string placed = "";
+			Action<Func<string, Type>> recover = type => {
+				dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vehicle spawn parent" })).transform.Find("vspawn_3");
+				dynamic ai = car.gameObject.GetComponent(type("AIHandler"));
+				ai.forceRepath((dynamic)Enum.Parse(type("AIHandler+reasonType"), "timedRepath"));
+				car.eulerAngles = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 90f, 0f);
+				ai.RecoverVehicle(true);
+				placed = At(car.position) + " " + At(car.eulerAngles);
+			};
+			game.Play(toFreeRoam.Concat(new object[] { "wait 2", recover }).ToArray());
+			Assert.Equal("(60.0, 0.1, 80.0) (0.0, 0.0, 0.0)", placed);
+		}
+	}
+
+	// Of two waypoints, the nearer one's object goes (as with its scene): the search finds the other.
+	[Fact]
+	public void TheClosestWaypointIsOneThatStands() {
+		using (var game = new GameRun()) {
+			string found = "";
+			dynamic gone = null;
+			Func<Func<string, Type>, float, dynamic> waypoint = (type, x) => {
+				dynamic go = Activator.CreateInstance(type("UnityEngine.GameObject"), "waypoint");
+				go.transform.position = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), x, 0f, 0f);
+				return go.AddComponent(type("Waypoint"));
+			};
+			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => { gone = waypoint(type, 1f).gameObject; waypoint(type, 50f); }),
+				"wait 0.5", (Action<Func<string, Type>>)(type => type("UnityEngine.Object").GetMethod("Destroy", new[] { type("UnityEngine.Object") }).Invoke(null, new object[] { gone })),
+				"wait 0.5", (Action<Func<string, Type>>)(type => {
+					dynamic wp = type("WaypointManager").GetMethod("getClosestWaypoint").Invoke(null, new object[] { Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 0f, 0f), -1, 0f, Enum.Parse(type("Waypoint+WaypointLocation"), "loc_either") });
+					found = At(wp.transform.position);
+				}) }).ToArray());
+			Assert.Equal("(50.0, 0.0, 0.0)", found);
+		}
+	}
+
 	// Each race has an always-visible marker; far off, it stands at the minimap's edge (120) in its direction from the
 	// camera, with the off-screen sprite at 0.74 scale; a race's start clears the markers.
 	[Fact]
