@@ -1123,7 +1123,7 @@ public class Competitor : MonoBehaviour {
 		
 		bool isNotIntroEtc = RaceManager.lastRace.myState == RaceHandler.RaceState.INTRO || RaceManager.lastRace.myState == RaceHandler.RaceState.INIT;
 		
-		bool letReverse = !isNotIntroEtc && !isReversing && ( _timeSinceReverse > 1 || _timeSinceReverse == -1) && !isFlashing && doingCinematic;
+		bool letReverse = !isNotIntroEtc && !isReversing && ( _timeSinceReverse > 1 || _timeSinceReverse == -1) && !isFlashing && !doingCinematic;
 		
 		if( !isNotIntroEtc && !doneIntroBoost && isPlayerVehicle && RaceManager.doneBoostExample && RaceManager.doneDriftExample && RaceManager.doneBoostExample2 && RaceManager.doneDriftExample2 ) {
 			doneIntroBoost = true;
@@ -1650,8 +1650,9 @@ public class Competitor : MonoBehaviour {
 				if( !myController.isAI ) {
 					if( coll.rigidbody == null || sideCollide ) {
 						
-						coll.relativeVelocity.Scale( new Vector3( 1, 0, 1) );
-						float sqrmag = Vector3.Dot( coll.contacts[ 0 ].normal, coll.relativeVelocity );
+						Vector3 relativeVelocity = coll.relativeVelocity;
+						relativeVelocity.Scale( new Vector3( 1, 0, 1) );
+						float sqrmag = Vector3.Dot( coll.contacts[ 0 ].normal, relativeVelocity );
 						
 						if( !sideCollide && sqrmag > 22 ) {
 							myController.notifyBreakage( null );
@@ -2114,6 +2115,7 @@ public class Competitor : MonoBehaviour {
 
 		updateUnstick();
 		
+		updateRandomWeapon();
 		
 		if( !isPlayerVehicle ) {
 			if( vehicleAudio.enabled != nearPlayer ) {

@@ -124,6 +124,7 @@ public class Missile : Weapon {
             GameObject hitObj = obj.gameObject.transform.parent.gameObject;
             Motorcycle_Controller otherCar = hitObj.GetComponent<Motorcycle_Controller>();
             if ( otherCar != null && otherCar != _launchedBy ) {
+                _currentTarget = otherCar;
                 asplode();
             }
         }

@@ -101,6 +101,84 @@ public class RaceTests {
 		}
 	}
 
+	// The AI cars brake into the loop's turns.
+	[Fact]
+	public void TheAICarsBrakeForTurns() {
+		using (var game = new GameRun()) {
+			var brakes = new List<float>();
+			Action<Func<string, Type>> sample = type => {
+				foreach (dynamic car in ((dynamic)type("RaceManager").GetField("lastRace").GetValue(null)).spawnedCars) {
+					brakes.Add((float)car.competitor.WantedBrake);
+				}
+			};
+			game.Play(toSelect.Concat(new object[] { "click btn_notutorial", "click vs0", "click btn_play", "wait 8", sample, "wait 1", sample }).ToArray());
+			Assert.True(brakes.Any(b => b > 0), string.Join(" ", brakes));
+		}
+	}
+
+	// A random weapon given to the player flickers through the choices (here four times, to the boost) and settles on one.
+	[Fact]
+	public void ARandomWeaponSettlesOnOne() {
+		using (var game = new GameRun()) {
+			string weapon = "";
+			dynamic player = null;
+			Action<Func<string, Type>> pickUp = type => {
+				player = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" })).GetComponent(type("Competitor"));
+				foreach (string detail in new[] { "rocketlauncher", "cannon", "stopsign", "oilslick" }) {
+					type("Competitor").GetField("weapon_detail_" + detail).SetValue(player, Activator.CreateInstance(type("UnityEngine.GameObject"), detail));
+				}
+				player.m_weapon_flicker_delay_start = 0.25f;
+				player.setRandomWeapon();
+			};
+			string run = game.Play(toSelect.Concat(new object[] { "click btn_notutorial", "click vs0", "click btn_play", "tilt 0.05", "wait 8", pickUp, "wait 2",
+				(Action<Func<string, Type>>)(type => weapon = player.currentWeapon.ToString()) }).ToArray());
+			Assert.Equal(5, run.Split("Play sound: snd_popcone").Length - 1);
+			Assert.Equal("weapon_boost", weapon);
+		}
+	}
+
+	// The player's car lands from a jump on the ground at 25 m/s: no crash (it keeps the No Crashes bonus).
+	[Fact]
+	public void ALandingIsNoCrash() {
+		using (var game = new GameRun()) {
+			bool crashed = true;
+			Action<Func<string, Type>> land = type => {
+				dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
+				dynamic ground = Activator.CreateInstance(type("UnityEngine.GameObject"), "ground");
+				ground.transform.position = car.transform.position - (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 5f, 0f);
+				type("UnityEngine.Engine").GetMethod("ReportCollision").Invoke(null, new object[] { car.transform.Find("Collider").GetComponent(type("UnityEngine.BoxCollider")),
+					ground.AddComponent(type("UnityEngine.BoxCollider")), Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 25f, 0f) });
+			};
+			game.Play(toSelect.Concat(new object[] { "click btn_notutorial", "click vs0", "click btn_play", "wait 9", land, "wait 1",
+				(Action<Func<string, Type>>)(type => crashed = ((dynamic)type("RaceManager").GetField("lastRace").GetValue(null)).didBreakage) }).ToArray());
+			Assert.False(crashed);
+		}
+	}
+
+	// The player's missile, aimed at one AI car, hits another on its way: the car hit spins out, the one aimed at drives on.
+	[Fact]
+	public void AMissileHitsTheCarItMeets() {
+		using (var game = new GameRun()) {
+			string spun = "";
+			Func<string, Type> types = null;
+			Func<string, dynamic> car = name => ((dynamic)types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name })).GetComponent(types("Motorcycle_Controller"));
+			Action<Func<string, Type>> launch = type => {
+				types = type;
+				dynamic puff = type("UnityEngine.Engine").GetMethod("NewPrefab").Invoke(null, new object[] { "puff_spin_wide" });
+				puff.AddComponent(type("Puff"));
+				type("UnityEngine.Engine").GetMethod("RegisterResource").Invoke(null, new object[] { "puff_spin_wide", puff });
+				dynamic missile = Activator.CreateInstance(type("UnityEngine.GameObject"), "missile");
+				foreach (string part in new[] { "Rigidbody", "TrailRenderer", "MeshRenderer", "BoxCollider" }) {
+					missile.AddComponent(type("UnityEngine." + part));
+				}
+				missile.AddComponent(type("Missile")).launch(car("XXX_Car_Courier(Clone)"), car("Car_Starter(Clone)"));
+			};
+			game.Play(toSelect.Concat(new object[] { "click btn_notutorial", "click vs0", "click btn_play", "wait 9", launch, "trigger missile XXX_Car_Cruiser(Clone)",
+				(Action<Func<string, Type>>)(type => spun = string.Join(" ", new[] { "XXX_Car_Courier(Clone)", "XXX_Car_Cruiser(Clone)" }.Select(n => car(n).competitor.weaponSpinoutTime > 0))) }).ToArray());
+			Assert.Equal("False True", spun);
+		}
+	}
+
 	[Fact]
 	public void TheHudExitCancelsTheRaceToResultsWithNoStarsAndNoUnlock() {
 		using (var game = new GameRun()) {
