@@ -3,9 +3,10 @@
  * enabled, non-AI car that has a Motorcycle_Controller, and publishes it as Instance. Update
  * counts down the reset cooldown, then runs checkCombos, then checkStunts, then SendInput. Both
  * checks measure horizontal travel since lastCarPosition, read and clear the same pending-restore
- * flag, and share the jump, flip and roll state fields, so their order matters. SendInput turns
- * axes, tilt and buttons into throttle, steering, reverse and brake values. resetVehicle rights or
- * relocates the car and starts a cooldown that pauses the stunt checks.
+ * flag, and share the jump, flip and roll state fields, so Update hands checkStunts that state as
+ * checkCombos found it. SendInput turns axes, tilt and buttons into throttle, steering, reverse and
+ * brake values. resetVehicle rights or relocates the car and starts a cooldown that pauses the
+ * stunt checks.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -698,7 +699,25 @@ public class CarMain : MonoBehaviour
         // The stunt checks resume once this drops to zero or below.
         carResetCooldown -= Time.deltaTime;
 
+        // With both checks on, checkStunts starts from the travel, jump, flip and roll state and the
+        // restore flag that checkCombos started from, so each sees the frame's stunts and restore.
+        Vector3 position = lastCarPosition;
+        bool gotPosition = gotLastPosition, jumpActive = jumpStuntActive, wasFlipped = flipped, restore = mobileHUD_handler.pendingRestore;
+        float jumpDistance = jumpDistanceTimer;
+        int flipState = flipPos, rollState = barrelRollPos;
+
         checkCombos();
+        if (simpleStunts && SimpleBonusHandler.Instance != null)
+        {
+            lastCarPosition = position;
+            gotLastPosition = gotPosition;
+            jumpStuntActive = jumpActive;
+            flipped = wasFlipped;
+            mobileHUD_handler.pendingRestore = restore;
+            jumpDistanceTimer = jumpDistance;
+            flipPos = flipState;
+            barrelRollPos = rollState;
+        }
         checkStunts();
 
 

@@ -127,6 +127,10 @@ public class Combo_Handler : MonoBehaviour
 
 	private void insertStunt()
 	{
+		if (!comboRunning) {
+			runningStuntScore	= 0;
+		}
+
 		timeSinceLastStunt 			= 0f;
 		stuntRunning 				= true;
 		comboRunning 				= true;

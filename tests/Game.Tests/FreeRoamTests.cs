@@ -99,17 +99,36 @@ public class FreeRoamTests {
 		}
 	}
 
-	// Another car does combos only: a boost and a jump build a combo that ends when idle.
+	// With combos on as well, the starter car's flip is both a simple stunt and a combo's.
+	[Fact]
+	public void AFlipWithCombosOnIsAlsoASimpleStunt() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play((Action<Func<string, Type>>)(type => {
+				dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() });
+				car.GetComponent(type("CarMain")).combosEnabled = true;
+			}), "wait 3", "trigger launch_pad" + Car, "ground" + Car + " off", "wait 0.5", Pitch(90f), "wait 0.05", Pitch(135f), "wait 0.05", Pitch(180f),
+				"wait 0.05", "labels", Pitch(0f), "ground" + Car + " on", "wait 0.2", "labels", "wait 0.5", "labels"));
+			Assert.Contains("txt_flips: Flip: x[DFC960]1[-]\n  txt_combo: FrontFlip x 1 h ", run);
+			foreach (string label in new[] { "txt_jump", "txt_air", "txt_flips" }) {
+				Assert.Contains(label + ": [DFC960]New Record![-]", run);
+			}
+		}
+	}
+
+	// Another car does combos only: a boost and a jump build a combo that ends when idle; the next starts afresh.
 	[Fact]
 	public void AnotherCarsBoostAndJumpBuildACombo() {
 		using (var game = new GameRun()) {
 			game.Prefs = "cached_vehicle_id\tint\t1\n";
 			string car = " Car_Cruiser(Clone)";
 			string run = game.Play(Play("trigger boost_pad" + car, "ground" + car + " off", "labels", "ground" + car + " on", "wait 1", "labels",
-				"wait 1.5", "labels"));
+				"wait 1.5", "labels", (Action<Func<string, Type>>)(type => type("FenceCollider").GetField("pendingHit").SetValue(null, true)),
+				"ground" + car + " off", "ground" + car + " on", "wait 1", "labels"));
 			Assert.Contains("txt_combo: Boost x 1 h [DFC960]Jump 27.22m[-]", run);
 			Assert.Contains("txt_combo: Boost x 1 g Jump 27.78m[DFC960][-] [FFFFFF]\n  txt_combo_score: 100.00 + 27.78\n> wait 1.5", run);
-			Assert.EndsWith("Most Flips: [DFC960]0[-]\n  txt_combo_score: 100.00 + 27.78\n", run);
+			Assert.Contains("Most Flips: [DFC960]0[-]\n  txt_combo_score: 100.00 + 27.78\n> ground", run);
+			// A new combo that begins with a smash scores from nothing.
+			Assert.EndsWith("txt_combo: Smash x 1 g Jump 27.78m[DFC960][-] [FFFFFF]\n  txt_combo_score: 100.00 + 27.78\n", run);
 			Assert.DoesNotContain("best_stunt_val", game.Prefs);
 			Assert.DoesNotContain("txt_jump: Jump:", run);
 		}
