@@ -16,7 +16,7 @@ public class CarScaler : MonoBehaviour {
 	{
 		if (scaleFactor < 1)
 		{
-			scaleFactor += (1 - scaleFactor) * 4 * Time.fixedDeltaTime;
+			scaleFactor += (1 - scaleFactor) * 4 * Time.deltaTime;
 			
 			
 			if (scaleFactor > 0.99f)

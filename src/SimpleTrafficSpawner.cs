@@ -176,7 +176,7 @@ public class SimpleTrafficSpawner : MonoBehaviour
         {
             return SimpleTrafficSpawner.GetRandomWaypointGroup(originalPos, inGroup, recurseCount + 1);
         }
-        return SimpleTrafficSpawner.GetRandomWaypoint(originalPos, 0);
+        return position;
     }
 
     public static Vector3 GetRandomWaypoint(Vector3 originalPos, int recurseCount = 0)

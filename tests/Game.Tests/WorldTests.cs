@@ -34,6 +34,20 @@ public class WorldTests {
 		}
 	}
 
+	// A random point of the loop's group is one of its points.
+	[Fact]
+	public void ARandomPointOfAGroupIsInIt() {
+		using (var game = new GameRun()) {
+			var points = new System.Collections.Generic.HashSet<string>();
+			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => {
+				for (int i = 0; i < 40; i++) {
+					points.Add(At(type("SimpleTrafficSpawner").GetMethod("GetRandomWaypointGroup").Invoke(null, new object[] { Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 0f, 0f), 1, 0 })));
+				}
+			}) }).ToArray());
+			Assert.Subset(new System.Collections.Generic.HashSet<string> { "(10.0, 0.0, 30.0)", "(10.0, 0.0, 80.0)", "(60.0, 0.0, 80.0)", "(60.0, 0.0, 30.0)" }, points);
+		}
+	}
+
 	// A traffic car (no GPS of its own) repaths; stuck again soon after a recovery, it is put back where and as it was placed.
 	[Fact]
 	public void TrafficRepathsAndARecoveryPutsItBackAsPlaced() {
