@@ -844,7 +844,7 @@ public class AIHandler : MonoBehaviour
                 }
             }
 
-            _myController.setValues(Mathf.Clamp(horizontal * 20, -1f, 1f), Mathf.Clamp(WantedSpeed * 0.4f, -1f, 1f),
+            _myController.setValues(Mathf.Clamp(WantedSpeed * 0.4f, -1f, 1f), Mathf.Clamp(horizontal * 20, -1f, 1f),
                                     Mathf.Clamp01(WantedBrake), Mathf.Clamp01(WantedHandbrake));
         }
     }

@@ -134,19 +134,23 @@ public class FreeRoamTests {
 		}
 	}
 
-	// A bike (the motorbike model, no car controller) rides along in free roam.
+	// An AI bike (the motorbike model, no car controller, driven as traffic) rides forwards in free roam.
 	[Fact]
-	public void ABikeRidesInFreeRoam() {
+	public void AnAIBikeRidesInFreeRoam() {
 		using (var game = new GameRun()) {
-			string run = game.Play(Play((Action<Func<string, Type>>)(type => {
+			float throttle = 0;
+			game.Play(Play((Action<Func<string, Type>>)(type => {
 				dynamic bike = Activator.CreateInstance(type("UnityEngine.GameObject"), "bike");
 				bike.AddComponent(type("UnityEngine.Rigidbody"));
 				bike.AddComponent(type("BikeControl")).isAI = true;
 				dynamic controller = bike.AddComponent(type("Motorcycle_Controller"));
 				controller.isAI = controller.isBike = true;
 				controller.simpleMapMarker = (dynamic)Activator.CreateInstance(type("UnityEngine.GameObject"), "bike_marker");
-			}), "wait 1", Where("bike")));
-			Assert.Contains("bike at 0 0 0", run);
+				dynamic agent = bike.AddComponent(type("UnityEngine.AI.NavMeshAgent"));
+				bike.AddComponent(type("AIHandler")).NavAgent = agent;
+			}), "wait 1", (Action<Func<string, Type>>)(type => throttle = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find")
+				.Invoke(null, new object[] { "bike" })).GetComponent(type("BikeControl")).AI_ACCEL)));
+			Assert.Equal(1f, throttle);
 		}
 	}
 
