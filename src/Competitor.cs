@@ -835,7 +835,14 @@ public class Competitor : MonoBehaviour {
 			Debug.Log ("PRESWP  curr=" + currentID + " targ=" + targetID );
 		}
 		
+		RaceWaypoint passedWaypoint = currentWaypoint;
+		
 		setWaypoint( inRecalcCurrentIndex ? currentID : targetID, errorFactor, myTargetLoc );
+		
+		// Recalculating the current index keeps the waypoint passed; only the next one is chosen again.
+		if( inRecalcCurrentIndex ) {
+			currentWaypoint = passedWaypoint;
+		}
 		
 		if( !m_finishedRace && currentLap == 3 ) {
 			finishRace();

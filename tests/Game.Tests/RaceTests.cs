@@ -101,18 +101,21 @@ public class RaceTests {
 		}
 	}
 
-	// The AI cars brake into the loop's turns.
+	// The AI cars brake into the loop's turns; choosing their next waypoint again, they keep the one they passed.
 	[Fact]
-	public void TheAICarsBrakeForTurns() {
+	public void TheAICarsBrakeForTurnsAndKeepTheirWaypoints() {
 		using (var game = new GameRun()) {
 			var brakes = new List<float>();
+			var segments = new List<int>();
 			Action<Func<string, Type>> sample = type => {
 				foreach (dynamic car in ((dynamic)type("RaceManager").GetField("lastRace").GetValue(null)).spawnedCars) {
 					brakes.Add((float)car.competitor.WantedBrake);
+					segments.Add((int)car.competitor.nextWaypoint.m_Index - (int)car.competitor.currentWaypoint.m_Index);
 				}
 			};
 			game.Play(toSelect.Concat(new object[] { "click btn_notutorial", "click vs0", "click btn_play", "wait 8", sample, "wait 1", sample }).ToArray());
 			Assert.True(brakes.Any(b => b > 0), string.Join(" ", brakes));
+			Assert.All(segments, d => Assert.Equal(1, d));
 		}
 	}
 
