@@ -1,5 +1,5 @@
 /*
- * Launch pad that fires the player's car when something enters its trigger, either straight along
+ * Launch pad that fires the player's car when the car enters its trigger, either straight along
  * the pad's forward axis or toward a target object, at a set speed. OnTriggerEnter switches to
  * regenerating and sets a rearm time one second ahead. Tick, which runs from the shared update
  * cycle, slides the pad out toward two units and snaps it back to the ready state when the time
@@ -38,9 +38,9 @@ public class CFlipper : CObject
 	}
 	void OnTriggerEnter(Collider obj)
 	{
-		// Only a ready pad fires, and a collider whose name contains "wheel" is ignored; the
-		// launch always acts on the player car, whatever collider entered.
-		if (state == CollectableState.state_ready && obj.name.IndexOf("wheel") == -1)
+		// Only a ready pad fires, for a collider of the player car's body; one whose name
+		// contains "wheel" is ignored.
+		if (state == CollectableState.state_ready && obj.name.IndexOf("wheel") == -1 && obj.attachedRigidbody == Motorcycle_Controller.playerCar.body)
 		{
 			state = CollectableState.state_regenerating;
 			resetTime = Time.time + 1f;

@@ -55,6 +55,16 @@ public class FreeRoamTests {
 		}
 	}
 
+	// A traffic car on the launch pad leaves the player's car on the road and the pad ready for it.
+	[Fact]
+	public void ALaunchPadFiresForThePlayersCarAlone() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("wait 0.5", "trigger launch_pad vspawn_3", Where(Car.Trim()), "trigger launch_pad" + Car, Where(Car.Trim())));
+			Assert.Matches(@"> trigger launch_pad vspawn_3\n  Car_Starter\(Clone\) at 0 0 \d+\n", run);
+			Assert.Matches(@"> trigger launch_pad Car_Starter\(Clone\)\n  Car_Starter\(Clone\) at 0 [1-9]\d* \d+\n", run);
+		}
+	}
+
 	// A mine fires once; the goal keeps the fewest hits.
 	[Fact]
 	public void TheMinefieldCountsHitsToTheGoalAndKeepsTheFewest() {
