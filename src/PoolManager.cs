@@ -151,6 +151,7 @@ public class PoolManager : MonoBehaviour
                         
                     }
                 }
+                didInit = true;
             }
         }
     }
@@ -241,7 +242,8 @@ public class PoolManager : MonoBehaviour
             
             string searchName = inObj.name.Replace("_POOL",string.Empty).Replace("(Clone)",string.Empty).Replace("_REPOOL",string.Empty);
             
-            indOf = pooledNames.IndexOf(searchName);
+            // pooledNames stays null while no pools are built (useCache off or the manager disabled): every name is outside them.
+            indOf = pooledNames != null ? pooledNames.IndexOf(searchName) : -1;
             
             if(indOf > -1){
                 // An object already in its list is left alone, so repeat kills do nothing.

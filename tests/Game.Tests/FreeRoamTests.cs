@@ -39,6 +39,17 @@ public class FreeRoamTests {
 		}
 	}
 
+	// With the pools off (the start's first step turns them off), a collected package's model is put away all the same.
+	[Fact]
+	public void APackageIsCollectedWithThePoolsOff() {
+		using (var game = new GameRun()) {
+			Action<Func<string, Type>> noPools = type => type("PoolManager").GetField("useCache").SetValue(null, false);
+			string run = game.Play(new object[] { noPools }.Concat(Play("trigger package_a" + Car, "look !_NOSParent")).ToArray());
+			Assert.Contains("> look !_NOSParent\n  package_0_new(Clone)\n  package_0_new(Clone)\n  package_1_new(Clone)\n", run);
+			Assert.EndsWith("  Zombie_Group_3_woo!\n  package_0_collected(Clone)\n", run);
+		}
+	}
+
 	// The cone is spent for 8 s, the boost pad, launch pad and portal fire again on the next pass (the portal
 	// takes the car back to the start of the road).
 	[Fact]
