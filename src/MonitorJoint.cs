@@ -132,6 +132,7 @@ public class MonitorJoint : MonoBehaviour
         frameCount = 0;
 
         gameObject.SetActive(true);
+        this.enabled = true;
 
         if (_renderer)
         {

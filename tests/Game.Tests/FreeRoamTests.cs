@@ -76,6 +76,22 @@ public class FreeRoamTests {
 		}
 	}
 
+	// A part of the car that broke off and vanished is back, and working, after the car's reset.
+	[Fact]
+	public void ABrokenPartWorksAgainAfterAReset() {
+		using (var game = new GameRun()) {
+			dynamic joint = null;
+			string state = "";
+			game.Play(Play((Action<Func<string, Type>>)(type => {
+					dynamic part = Activator.CreateInstance(type("UnityEngine.GameObject"), "tail_light");
+					part.transform.parent = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() })).transform;
+					joint = part.AddComponent(type("MonitorJoint"));
+				}), "wait 0.5", (Action<Func<string, Type>>)(type => joint.breakSequence()), "wait 5", "press reset on",
+				(Action<Func<string, Type>>)(type => state = joint.myState + " " + joint.enabled)));
+			Assert.Equal("STATE_NORMAL True", state);
+		}
+	}
+
 	// A mine fires once; the goal keeps the fewest hits.
 	[Fact]
 	public void TheMinefieldCountsHitsToTheGoalAndKeepsTheFewest() {
