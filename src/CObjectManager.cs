@@ -341,6 +341,13 @@ public class CObjectManager : MonoBehaviour
 		}
 		else
 		{
+			if(inObject.m_alwaysEnabled)
+			{
+				// a real grid takes it out of the always-enabled list
+				inObject.m_alwaysEnabled = false;
+				objects.Remove(inObject);
+			}
+
 			int oldGrid = inObject.myGridValue;
 			inObject.myGridValue = newGrid;
 

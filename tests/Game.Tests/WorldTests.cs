@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -31,6 +33,26 @@ public class WorldTests {
 			Assert.Equal("True (30.0, 0.1, 20.0)", parked);
 			Assert.Equal("True to (60.0, 0.0, 30.0)", moved);
 			Assert.Equal("(60.0, 0.1, 80.0)", reset);
+		}
+	}
+
+	// An object made always enabled and then moved to a grid, and on to another, is in that grid alone.
+	[Fact]
+	public void AnObjectMovedToAGridFromAlwaysEnabledIsInThatGridAlone() {
+		using (var game = new GameRun()) {
+			string found = "";
+			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => {
+				Type manager = type("CObjectManager");
+				dynamic cone = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "cone" })).GetComponent(type("CGroundBoost"));
+				foreach (int grid in new[] { -1, 5, 6 }) {
+					manager.GetMethod("moveObject").Invoke(null, new object[] { cone, grid });
+				}
+				Func<string, IEnumerable<object>> all = name => ((IEnumerable)manager.GetField(name).GetValue(null)).Cast<object>();
+				var grids = all("gridObjects").Zip(all("zombieObjects"), (g, z) => ((IEnumerable)g).Cast<object>().Concat(((IEnumerable)z).Cast<object>()));
+				found = all("objects").Count(o => o == (object)cone) + " " + string.Join(" ", grids.Select((g, i) => g.Count(o => o == (object)cone) + "@" + i)
+					.Where(n => !n.StartsWith("0@"))) + " " + cone.m_alwaysEnabled;
+			}) }).ToArray());
+			Assert.Equal("0 1@6 False", found);
 		}
 	}
 
