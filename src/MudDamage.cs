@@ -4,8 +4,9 @@
  * above minForce push nearby vertices and nodes away from that rest shape, and each offset is
  * clamped to maxDeform. Update eases everything back toward the recorded shape when autoBounce is
  * on or DoBounce was called. Once every part is within bounceBackSleepCap, it snaps nodes and
- * colliders exactly home and goes to sleep. Collider meshes are replaced with new Mesh objects,
- * and the rigidbody's center of mass is saved and put back around each swap.
+ * colliders exactly home and goes to sleep. Collider meshes are replaced with new Mesh objects (the
+ * one made before is destroyed), and the rigidbody's center of mass is saved and put back around
+ * each swap.
  */
 using System;
 using System.Collections.Generic;
@@ -87,6 +88,10 @@ using UnityEngine;
         
         private class VertexData {
             public Vector3[] permaVerts;
+            /// <summary>
+            /// The collider mesh this script made last; the next one replaces and destroys it.
+            /// </summary>
+            public Mesh madeMesh;
         }
         
         void Start () {
@@ -141,14 +146,11 @@ using UnityEngine;
             // Compares squared values to avoid a square root; with the default 4, a contact must
             // lie within 4 units.
             float closestSqr = deformCenterCheck * deformCenterCheck;
-            // Each contact overwrites the flag, so the last contact in the list alone decides the
-            // result.
+            // Any one contact in range is enough.
             foreach (ContactPoint contactPoint in inCollision.contacts) {
                 float dist = (contactPoint.point-inTransform.position).sqrMagnitude;
                 if (dist < closestSqr) {
                     returnMe = true;
-                } else {
-                    returnMe = false;
                 }
             }
             return returnMe;
@@ -185,7 +187,7 @@ using UnityEngine;
                                 tempMesh.triangles = DeformColliders[k].sharedMesh.triangles;
                                 DeformMesh(tempMesh, m_colliderData[k].permaVerts, DeformColliders[k].transform, collision.contacts, localVelocity, true);
                                 try {
-                                    DeformColliders[k].sharedMesh = tempMesh;
+                                    SetColliderMesh(k, tempMesh);
                                 } catch(Exception e) {
                                     Debug.Log("MudDamage Error: "+ e);
                                 }
@@ -265,6 +267,7 @@ using UnityEngine;
                         i++;
                 }
             }
+            mesh.vertices = vertices;
             // Normals and bounds are recomputed only for render meshes and only when a vertex
             // moved; each step can also be switched off by its own flag.
             if (changesWereMade) {
@@ -273,7 +276,6 @@ using UnityEngine;
                     if (doRecalculateBounds) { mesh.RecalculateBounds(); }
                 }
             }
-            mesh.vertices = vertices;
         }
         
         /// <summary>
@@ -302,8 +304,8 @@ using UnityEngine;
             if (dist < deformNodeRadius) {
                 Vector3 localEulerAngles = AnglesToVector(T.localEulerAngles);
                 Vector3 permaEA = new Vector3(maxNodeRotation, maxNodeRotation, maxNodeRotation);
-                Vector3 maxEA = localEulerAngles + permaEA;
-                Vector3 minEA = localEulerAngles - permaEA;
+                Vector3 maxEA = originalLocalRot + permaEA;
+                Vector3 minEA = originalLocalRot - permaEA;
                 localEulerAngles += distTemp * UnityEngine.Random.onUnitSphere * maxNodeRotationStep;
                 T.localEulerAngles = new Vector3(Mathf.Clamp(localEulerAngles.x, minEA.x, maxEA.x), Mathf.Clamp(localEulerAngles.y, minEA.y, maxEA.y), Mathf.Clamp(localEulerAngles.z, minEA.z, maxEA.z));
                 returnBool = true;
@@ -382,10 +384,22 @@ using UnityEngine;
                     tempMesh.triangles = DeformColliders[k].sharedMesh.triangles;
                     tempMesh.RecalculateNormals();
                     tempMesh.RecalculateBounds();
-                    DeformColliders[k].sharedMesh = tempMesh;
+                    SetColliderMesh(k, tempMesh);
                 }
                 GetComponent<Rigidbody>().centerOfMass = tempCM;
             }
+        }
+        
+        /// <summary>
+        /// Puts a mesh made here into the collider and destroys the one made before it; the
+        /// collider's first mesh, the model's own, is kept.
+        /// </summary>
+        void SetColliderMesh(int k, Mesh mesh) {
+            DeformColliders[k].sharedMesh = mesh;
+            if (m_colliderData[k].madeMesh != null) {
+                Destroy(m_colliderData[k].madeMesh);
+            }
+            m_colliderData[k].madeMesh = mesh;
         }
         
         /// <summary>

@@ -56,6 +56,54 @@ public class WorldTests {
 		}
 	}
 
+	// A hard hit dents a flat mesh near it, whose normals and bounds then follow the dent; each hit gives the collider a
+	// new mesh and destroys the one the hit before made.
+	[Fact]
+	public void AHitDentsAMeshWithItsNormalsAndBoundsAndFreesTheColliderMeshItReplaced() {
+		using (var game = new GameRun()) {
+			Func<string, Type> types = null;
+			dynamic filter = null, collider = null, firstMade = null;
+			string dent = "";
+			Func<string, object[], dynamic> make = (name, args) => Activator.CreateInstance(types(name), args);
+			Func<dynamic> flat = () => {
+				dynamic mesh = make("UnityEngine.Mesh", new object[0]);
+				var at = Array.CreateInstance(types("UnityEngine.Vector3"), 5);
+				float[][] xz = { new[] { 0f, 0f }, new[] { 0.5f, 0f }, new[] { 0f, 0.5f }, new[] { -0.5f, 0f }, new[] { 0f, -0.5f } };
+				for (int i = 0; i < 5; i++) {
+					at.SetValue(make("UnityEngine.Vector3", new object[] { xz[i][0], 0f, xz[i][1] }), i);
+				}
+				mesh.vertices = (dynamic)at;
+				mesh.triangles = new[] { 0, 2, 1, 0, 3, 2, 0, 4, 3, 0, 1, 4 };
+				return mesh;
+			};
+			Func<string, dynamic> list = name => Activator.CreateInstance(typeof(List<>).MakeGenericType(types(name)));
+			game.Play("wait 4", (Action<Func<string, Type>>)(type => {
+				types = type;
+				dynamic target = make("UnityEngine.GameObject", new object[] { "dent_target" });
+				dynamic stone = make("UnityEngine.GameObject", new object[] { "dent_stone" });
+				target.transform.position = stone.transform.position = make("UnityEngine.Vector3", new object[] { 50f, 0f, 0f });
+				stone.AddComponent(type("UnityEngine.BoxCollider"));
+				target.AddComponent(type("UnityEngine.Rigidbody"));
+				filter = target.AddComponent(type("UnityEngine.MeshFilter"));
+				filter.sharedMesh = flat();
+				collider = target.AddComponent(type("UnityEngine.MeshCollider"));
+				collider.sharedMesh = flat();
+				dynamic mud = target.AddComponent(type("MudDamage"));
+				mud.DeformMeshes = list("UnityEngine.MeshFilter");
+				mud.DeformMeshes.Add(filter);
+				mud.DeformColliders = list("UnityEngine.MeshCollider");
+				mud.DeformColliders.Add(collider);
+				mud.DeformNodes = list("UnityEngine.Transform");
+			}), "wait 0.1", "collide dent_target dent_stone 10", (Action<Func<string, Type>>)(type => {
+				firstMade = collider.sharedMesh;
+				dynamic mesh = filter.sharedMesh;
+				dent = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00} {1:0.00}", (float)mesh.bounds.size.y, (float)mesh.normals[1].y);
+			}), "collide dent_target dent_stone 10");
+			Assert.Equal("0.14 0.96", dent);
+			Assert.False((bool)firstMade);
+		}
+	}
+
 	// Each race has an always-visible marker; far off, it stands at the minimap's edge (120) in its direction from the
 	// camera, with the off-screen sprite at 0.74 scale; a race's start clears the markers.
 	[Fact]
