@@ -34,6 +34,7 @@ bool old_m_doBounce, old_m_sleep;
 
 class VertexData{
 	public Vector3[] permaVerts;
+	public Mesh madeMesh; // the collider mesh made last; the next one replaces and destroys it
 }
 
 void Start () {
@@ -121,8 +122,8 @@ bool DeformNode(Transform T, Vector3 originalLocalPos, Vector3 originalLocalRot,
 	if (dist < deformNodeRadius){
 		Vector3 newLocalAngles = AnglesToVector(T.localEulerAngles);
 		Vector3 deformCap = new Vector3(maxNodeRotation, maxNodeRotation, maxNodeRotation);
-		Vector3 maxAngle = newLocalAngles + deformCap;
-		Vector3 minAngle = newLocalAngles - deformCap;
+		Vector3 maxAngle = originalLocalRot + deformCap;
+		Vector3 minAngle = originalLocalRot - deformCap;
 		newLocalAngles += forcePerc * Random.onUnitSphere * maxNodeRotationStep;
 		
 		T.localEulerAngles = new Vector3(Mathf.Clamp(newLocalAngles.x, minAngle.x, maxAngle.x),
@@ -181,6 +182,14 @@ if (Angles.z > 180)Angles.z = -360 + Angles.z;
 	return Angles;
 }
 
+// Puts a mesh made here into the collider and destroys the one made before it; the first, the model's own, is kept.
+void SetColliderMesh(int i, Mesh mesh){
+	DeformColliders[i].sharedMesh = mesh;
+	if (m_colliderData[i].madeMesh != null)
+		Destroy(m_colliderData[i].madeMesh);
+	m_colliderData[i].madeMesh = mesh;
+}
+
 void RestoreColliders(){
 
 	if (DeformColliders.Count > 0){
@@ -192,7 +201,7 @@ void RestoreColliders(){
 			mesh.triangles = DeformColliders[i].sharedMesh.triangles;
 			mesh.RecalculateNormals();
 			mesh.RecalculateBounds();
-			DeformColliders[i].sharedMesh = mesh;
+			SetColliderMesh(i, mesh);
 
 		}
 		GetComponent<Rigidbody>().centerOfMass = rCenter;
@@ -224,7 +233,7 @@ void OnCollisionEnter(Collision collision) {
 				mesh.triangles = DeformColliders[i].sharedMesh.triangles;
 
 				DeformMesh(mesh, m_colliderData[i].permaVerts, DeformColliders[i].transform, collision.contacts, localNormal);
-				DeformColliders[i].sharedMesh = mesh;
+				SetColliderMesh(i, mesh);
 
 			}
 			GetComponent<Rigidbody>().centerOfMass = rCenter;
