@@ -24,7 +24,7 @@ public class ActionStateItems
             Debug.Log("Invalid inItem count!");
         }
 
-        for (int i = 0; i < items.Count; i++)
+        for (int i = 0; i < items.Count && i < inItems.Count; i++)
         {
             items[i].State = inItems[i];
         }

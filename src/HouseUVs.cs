@@ -72,7 +72,7 @@ public class HouseUVs : MonoBehaviour {
 		float minV = typeValue*uvsize;
 		float maxV = minV+uvsize;
 				
-		bool  isSpecial = (float)inSkin > 8.0f;
+		bool  isSpecial = (float)inSkin >= 8.0f;
 		//offset skin 9+
 		if( isSpecial ) minV += (1.0f/uvsizeINT)*8;
 		if( isSpecial ) maxV += (1.0f/uvsizeINT)*8;

@@ -52,7 +52,7 @@ public class DebugTests {
 		}
 	}
 
-	// The atlas cells: road tiles are thirds of the sheet, row by row; house skins are eighths, skins past 8 in the upper half.
+	// The atlas cells: road tiles are thirds of the sheet, row by row; house skins are eighths, the ninth (8) on in the upper half.
 	[Fact]
 	public void UVsPickTheirAtlasCells() {
 		var uv = new Vector2[8];
@@ -68,6 +68,18 @@ public class DebugTests {
 		Assert.Equal(4, HouseUVs.setUV(0, uv, 10, HouseUVs.type.window));
 		Near(1.375, 0.75, uv[0]);
 		Near(1.25, 0.875, uv[2]);
+		Assert.Equal(4, HouseUVs.setUV(0, uv, 8, HouseUVs.type.window));
+		Near(1.125, 0.75, uv[0]);
+	}
+
+	// A shorter list of states sets the checks that it reaches; the others keep theirs.
+	[Fact]
+	public void ActionStateItemsTakeTheStatesGiven() {
+		var checks = new ActionStateItems();
+		checks.items.Add(new ActionStateChecks(false, "first"));
+		checks.items.Add(new ActionStateChecks(true, "second"));
+		checks.UpdateItems(new System.Collections.Generic.List<bool> { true });
+		Assert.True(checks.items[0].State && checks.items[1].State);
 	}
 
 	[Fact]
