@@ -110,6 +110,9 @@ namespace BralaRa
 
 		public void updateIDs ()
 		{
+			for (MCRoad r = nextRoad; r != null && r.myID != -1; r = r.nextRoad) {
+				r.myID = -1; // the roads after this one are numbered again too
+			}
 			MCRoad this_first = findLowest (this);
 			Debug.Log ("First road in chain = " + this_first);
 
@@ -1804,6 +1807,9 @@ namespace BralaRa
 					tMeshFilter = triggerObject.AddComponent<MeshFilter> ();
 				}
 				
+				if (tMeshFilter.sharedMesh != null) {
+					DestroyImmediate (tMeshFilter.sharedMesh); // the last update's trigger mesh
+				}
 				tMeshFilter.mesh = mesh_trig;
 				MeshCollider triggerCollider = triggerObject.GetComponent<MeshCollider>();
 				
@@ -1814,7 +1820,11 @@ namespace BralaRa
 				
 				triggerCollider.sharedMesh = mesh_trig;
 				
-				triggerObject.layer = (int)sideColliderLayer;
+				int sideLayer = 0; // the layer whose bit the mask holds
+				while ((sideColliderLayer.value >> sideLayer) > 1) {
+					sideLayer++;
+				}
+				triggerObject.layer = sideLayer;
 				
 				triggerObject.tag = sideColliderTag;
 				
@@ -2220,6 +2230,7 @@ namespace BralaRa
 				}
 			}
 
+			tempTransform.rotation = newPosition; // lights, posts and supports are laid out along the road here
 			
 			
 			Vector3 curDir = dirY;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using BralaRa;
 using UnityEngine;
@@ -49,6 +50,29 @@ public class DebugTests {
 			string run = game.Play("road 10 0 40", "road 0 0 0 0 0 20", "road 10 0 40");
 			Assert.Contains("> road 10 0 40\nNo road to link a section to\n> road 0 0 0 0 0 20\n", run);
 			Assert.Matches(@"> road 10 0 40\n(.*\n)*  road: road_[\d.]+ 384 vertices, 192 triangles\n  rd_RoadSection_1: road_[\d.]+ 384 vertices, 192 triangles\n", run);
+		}
+	}
+
+	// A road turned to face along x, with a side trigger on user layer 9, barrier posts and lights: the trigger is on layer
+	// 9, the posts' boxes are square to the road (their sides along x) and the left light faces across it.
+	[Fact]
+	public void ARoadsSideTriggerTakesItsLayerAndItsPostsAndLightsFaceAlongIt() {
+		using (var game = new GameRun()) {
+			string built = "";
+			game.Play("road 0 0 0 20 0 0", (Action<Func<string, Type>>)(type => {
+				dynamic road = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "road" })).GetComponent(type("BralaRa.MCRoad"));
+				road.gameObject.AddComponent(type("UnityEngine.MeshRenderer"));
+				road.turnStart = road.turnEnd = 90f;
+				road.useSideColliderLeft = true;
+				road.sideColliderLayer = 1 << 9;
+				road.leftBarrierPosts = road.hasLightsLeft = true;
+				road.updateAll();
+				dynamic a = road.leftPostBottoms[0], b = road.leftPostBottoms[1];
+				dynamic light = road.myLights[0].transform.forward;
+				built = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} ({1:0.0}, {2:0.0}) ({3:0.0}, {4:0.0})", (int)road.triggerObject.layer,
+					(float)(b.x - a.x), (float)(b.z - a.z), (float)light.x, (float)light.z);
+			}));
+			Assert.Equal("9 (0.1, 0.0) (0.0, -1.0)", built);
 		}
 	}
 
