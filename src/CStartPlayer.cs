@@ -190,11 +190,10 @@ public class CStartPlayer : CObject
 
 				stateChangeTimer = 0.8f;
 				
+				lastState = state;
 			}
 
 			lastInSweetSpot = inSweetSpot;
-
-			lastState = state;
 
 	}
 

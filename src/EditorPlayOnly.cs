@@ -4,7 +4,7 @@ public class EditorPlayOnly : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		if(Application.platform != RuntimePlatform.WindowsEditor){
+		if(!Application.isEditor){
 			DestroyImmediate(this.gameObject);
 		}
 	}

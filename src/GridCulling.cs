@@ -114,7 +114,7 @@ public class GridCulling {
 		float yQuantity = yWidth / yGridSegs;
 		float xLow = (gridX * xQuantity + ((gridX+1) * xQuantity)) * .5f;
 		float yLow = (gridY * yQuantity + ((gridY+1) * yQuantity)) * .5f;
-		return new Vector3(xLow, 0, yLow);
+		return new Vector3(xLow + xOffset, 0, yLow + yOffset);
 	}
 	
 	

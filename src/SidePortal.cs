@@ -15,6 +15,8 @@ public class SidePortal : MonoBehaviour {
 	
 	void FixedUpdate () {
 	    
+        doUpdate = false;
+
         if (GameManager.Instance != null && Motorcycle_Controller.playerCar != null)
         {
             if (mt == null)
@@ -27,8 +29,6 @@ public class SidePortal : MonoBehaviour {
 
             float xDif = Mathf.Abs(pv.x - mt.position.x);
             float zDif = Mathf.Abs(pv.z - mt.position.z);
-
-            doUpdate = false;
 
             if (matchX && xDif < 50)
             {

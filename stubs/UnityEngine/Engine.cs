@@ -479,6 +479,7 @@ namespace UnityEngine {
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isPlaying { get { return true; } }
+		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static int loadedLevel { get { return Engine.loadedLevel; } }
 
