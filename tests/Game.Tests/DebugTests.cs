@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using BralaRa;
 using UnityEngine;
@@ -52,7 +53,30 @@ public class DebugTests {
 		}
 	}
 
-	// The atlas cells: road tiles are thirds of the sheet, row by row; house skins are eighths, skins past 8 in the upper half.
+	// A road turned to face along x, with a side trigger on user layer 9, barrier posts and lights: the trigger is on layer
+	// 9, the posts' boxes are square to the road (their sides along x) and the left light faces across it.
+	[Fact]
+	public void ARoadsSideTriggerTakesItsLayerAndItsPostsAndLightsFaceAlongIt() {
+		using (var game = new GameRun()) {
+			string built = "";
+			game.Play("road 0 0 0 20 0 0", (Action<Func<string, Type>>)(type => {
+				dynamic road = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "road" })).GetComponent(type("BralaRa.MCRoad"));
+				road.gameObject.AddComponent(type("UnityEngine.MeshRenderer"));
+				road.turnStart = road.turnEnd = 90f;
+				road.useSideColliderLeft = true;
+				road.sideColliderLayer = 1 << 9;
+				road.leftBarrierPosts = road.hasLightsLeft = true;
+				road.updateAll();
+				dynamic a = road.leftPostBottoms[0], b = road.leftPostBottoms[1];
+				dynamic light = road.myLights[0].transform.forward;
+				built = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} ({1:0.0}, {2:0.0}) ({3:0.0}, {4:0.0})", (int)road.triggerObject.layer,
+					(float)(b.x - a.x), (float)(b.z - a.z), (float)light.x, (float)light.z);
+			}));
+			Assert.Equal("9 (0.1, 0.0) (0.0, -1.0)", built);
+		}
+	}
+
+	// The atlas cells: road tiles are thirds of the sheet, row by row; house skins are eighths, the ninth (8) on in the upper half.
 	[Fact]
 	public void UVsPickTheirAtlasCells() {
 		var uv = new Vector2[8];
@@ -68,6 +92,18 @@ public class DebugTests {
 		Assert.Equal(4, HouseUVs.setUV(0, uv, 10, HouseUVs.type.window));
 		Near(1.375, 0.75, uv[0]);
 		Near(1.25, 0.875, uv[2]);
+		Assert.Equal(4, HouseUVs.setUV(0, uv, 8, HouseUVs.type.window));
+		Near(1.125, 0.75, uv[0]);
+	}
+
+	// A shorter list of states sets the checks that it reaches; the others keep theirs.
+	[Fact]
+	public void ActionStateItemsTakeTheStatesGiven() {
+		var checks = new ActionStateItems();
+		checks.items.Add(new ActionStateChecks(false, "first"));
+		checks.items.Add(new ActionStateChecks(true, "second"));
+		checks.UpdateItems(new System.Collections.Generic.List<bool> { true });
+		Assert.True(checks.items[0].State && checks.items[1].State);
 	}
 
 	[Fact]

@@ -39,6 +39,17 @@ public class FreeRoamTests {
 		}
 	}
 
+	// With the pools off (the start's first step turns them off), a collected package's model is put away all the same.
+	[Fact]
+	public void APackageIsCollectedWithThePoolsOff() {
+		using (var game = new GameRun()) {
+			Action<Func<string, Type>> noPools = type => type("PoolManager").GetField("useCache").SetValue(null, false);
+			string run = game.Play(new object[] { noPools }.Concat(Play("trigger package_a" + Car, "look !_NOSParent")).ToArray());
+			Assert.Contains("> look !_NOSParent\n  package_0_new(Clone)\n  package_0_new(Clone)\n  package_1_new(Clone)\n", run);
+			Assert.EndsWith("  Zombie_Group_3_woo!\n  package_0_collected(Clone)\n", run);
+		}
+	}
+
 	// The cone is spent for 8 s, the boost pad, launch pad and portal fire again on the next pass (the portal
 	// takes the car back to the start of the road).
 	[Fact]
@@ -52,6 +63,32 @@ public class FreeRoamTests {
 			Assert.Equal(2, Count(run, "Play sound: snd_weap_rocket"));
 			Assert.Equal(2, Count(run, "  Car_Starter(Clone) at 0 0 46\n"));
 			Assert.Equal(2, Regex.Matches(run, @"Car_Starter\(Clone\) at 0 ([89]|1\d) \d+\n").Count);
+		}
+	}
+
+	// A traffic car on the launch pad leaves the player's car on the road and the pad ready for it.
+	[Fact]
+	public void ALaunchPadFiresForThePlayersCarAlone() {
+		using (var game = new GameRun()) {
+			string run = game.Play(Play("wait 0.5", "trigger launch_pad vspawn_3", Where(Car.Trim()), "trigger launch_pad" + Car, Where(Car.Trim())));
+			Assert.Matches(@"> trigger launch_pad vspawn_3\n  Car_Starter\(Clone\) at 0 0 \d+\n", run);
+			Assert.Matches(@"> trigger launch_pad Car_Starter\(Clone\)\n  Car_Starter\(Clone\) at 0 [1-9]\d* \d+\n", run);
+		}
+	}
+
+	// A part of the car that broke off and vanished is back, and working, after the car's reset.
+	[Fact]
+	public void ABrokenPartWorksAgainAfterAReset() {
+		using (var game = new GameRun()) {
+			dynamic joint = null;
+			string state = "";
+			game.Play(Play((Action<Func<string, Type>>)(type => {
+					dynamic part = Activator.CreateInstance(type("UnityEngine.GameObject"), "tail_light");
+					part.transform.parent = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() })).transform;
+					joint = part.AddComponent(type("MonitorJoint"));
+				}), "wait 0.5", (Action<Func<string, Type>>)(type => joint.breakSequence()), "wait 5", "press reset on",
+				(Action<Func<string, Type>>)(type => state = joint.myState + " " + joint.enabled)));
+			Assert.Equal("STATE_NORMAL True", state);
 		}
 	}
 

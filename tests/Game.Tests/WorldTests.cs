@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -84,6 +86,74 @@ public class WorldTests {
 					found = At(wp.transform.position);
 				}) }).ToArray());
 			Assert.Equal("(50.0, 0.0, 0.0)", found);
+		}
+	}
+
+	// An object made always enabled and then moved to a grid, and on to another, is in that grid alone.
+	[Fact]
+	public void AnObjectMovedToAGridFromAlwaysEnabledIsInThatGridAlone() {
+		using (var game = new GameRun()) {
+			string found = "";
+			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => {
+				Type manager = type("CObjectManager");
+				dynamic cone = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "cone" })).GetComponent(type("CGroundBoost"));
+				foreach (int grid in new[] { -1, 5, 6 }) {
+					manager.GetMethod("moveObject").Invoke(null, new object[] { cone, grid });
+				}
+				Func<string, IEnumerable<object>> all = name => ((IEnumerable)manager.GetField(name).GetValue(null)).Cast<object>();
+				var grids = all("gridObjects").Zip(all("zombieObjects"), (g, z) => ((IEnumerable)g).Cast<object>().Concat(((IEnumerable)z).Cast<object>()));
+				found = all("objects").Count(o => o == (object)cone) + " " + string.Join(" ", grids.Select((g, i) => g.Count(o => o == (object)cone) + "@" + i)
+					.Where(n => !n.StartsWith("0@"))) + " " + cone.m_alwaysEnabled;
+			}) }).ToArray());
+			Assert.Equal("0 1@6 False", found);
+		}
+	}
+
+	// A hard hit dents a flat mesh near it, whose normals and bounds then follow the dent; each hit gives the collider a
+	// new mesh and destroys the one the hit before made.
+	[Fact]
+	public void AHitDentsAMeshWithItsNormalsAndBoundsAndFreesTheColliderMeshItReplaced() {
+		using (var game = new GameRun()) {
+			Func<string, Type> types = null;
+			dynamic filter = null, collider = null, firstMade = null;
+			string dent = "";
+			Func<string, object[], dynamic> make = (name, args) => Activator.CreateInstance(types(name), args);
+			Func<dynamic> flat = () => {
+				dynamic mesh = make("UnityEngine.Mesh", new object[0]);
+				var at = Array.CreateInstance(types("UnityEngine.Vector3"), 5);
+				float[][] xz = { new[] { 0f, 0f }, new[] { 0.5f, 0f }, new[] { 0f, 0.5f }, new[] { -0.5f, 0f }, new[] { 0f, -0.5f } };
+				for (int i = 0; i < 5; i++) {
+					at.SetValue(make("UnityEngine.Vector3", new object[] { xz[i][0], 0f, xz[i][1] }), i);
+				}
+				mesh.vertices = (dynamic)at;
+				mesh.triangles = new[] { 0, 2, 1, 0, 3, 2, 0, 4, 3, 0, 1, 4 };
+				return mesh;
+			};
+			Func<string, dynamic> list = name => Activator.CreateInstance(typeof(List<>).MakeGenericType(types(name)));
+			game.Play("wait 4", (Action<Func<string, Type>>)(type => {
+				types = type;
+				dynamic target = make("UnityEngine.GameObject", new object[] { "dent_target" });
+				dynamic stone = make("UnityEngine.GameObject", new object[] { "dent_stone" });
+				target.transform.position = stone.transform.position = make("UnityEngine.Vector3", new object[] { 50f, 0f, 0f });
+				stone.AddComponent(type("UnityEngine.BoxCollider"));
+				target.AddComponent(type("UnityEngine.Rigidbody"));
+				filter = target.AddComponent(type("UnityEngine.MeshFilter"));
+				filter.sharedMesh = flat();
+				collider = target.AddComponent(type("UnityEngine.MeshCollider"));
+				collider.sharedMesh = flat();
+				dynamic mud = target.AddComponent(type("MudDamage"));
+				mud.DeformMeshes = list("UnityEngine.MeshFilter");
+				mud.DeformMeshes.Add(filter);
+				mud.DeformColliders = list("UnityEngine.MeshCollider");
+				mud.DeformColliders.Add(collider);
+				mud.DeformNodes = list("UnityEngine.Transform");
+			}), "wait 0.1", "collide dent_target dent_stone 10", (Action<Func<string, Type>>)(type => {
+				firstMade = collider.sharedMesh;
+				dynamic mesh = filter.sharedMesh;
+				dent = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00} {1:0.00}", (float)mesh.bounds.size.y, (float)mesh.normals[1].y);
+			}), "collide dent_target dent_stone 10");
+			Assert.Equal("0.14 0.96", dent);
+			Assert.False((bool)firstMade);
 		}
 	}
 
