@@ -60,7 +60,7 @@ public class DebugTests {
 		using (var game = new GameRun()) {
 			string built = "";
 			game.Play("road 0 0 0 20 0 0", (Action<Func<string, Type>>)(type => {
-				dynamic road = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "road" })).GetComponent(type("BralaRa.MCRoad"));
+				dynamic road = GameRun.Find(type, "road").GetComponent(type("BralaRa.MCRoad"));
 				road.gameObject.AddComponent(type("UnityEngine.MeshRenderer"));
 				road.turnStart = road.turnEnd = 90f;
 				road.useSideColliderLeft = true;

@@ -13,7 +13,7 @@ public class FreeRoamTests {
 	// Prints where the object of that name is, to the metre: the physics engine's part that no command shows.
 	static Action<Func<string, Type>> Where(string name) {
 		return type => {
-			dynamic at = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name })).transform.position;
+			dynamic at = GameRun.Find(type, name).transform.position;
 			Console.WriteLine("  " + name + " at " + Math.Round((double)at.x) + " " + Math.Round((double)at.y) + " " + Math.Round((double)at.z));
 		};
 	}
@@ -84,7 +84,7 @@ public class FreeRoamTests {
 			string state = "";
 			game.Play(Play((Action<Func<string, Type>>)(type => {
 					dynamic part = Activator.CreateInstance(type("UnityEngine.GameObject"), "tail_light");
-					part.transform.parent = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() })).transform;
+					part.transform.parent = GameRun.Find(type, Car.Trim()).transform;
 					joint = part.AddComponent(type("MonitorJoint"));
 				}), "wait 0.5", (Action<Func<string, Type>>)(type => joint.breakSequence()), "wait 5", "press reset on",
 				(Action<Func<string, Type>>)(type => state = joint.myState + " " + joint.enabled)));
@@ -114,7 +114,7 @@ public class FreeRoamTests {
 	// Pitches the car to that angle, as the physics engine would turn it in the air.
 	static Action<Func<string, Type>> Pitch(float angle) {
 		return type => {
-			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() });
+			dynamic car = GameRun.Find(type, Car.Trim());
 			car.transform.eulerAngles = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), angle, 0f, 0f);
 		};
 	}
@@ -141,7 +141,7 @@ public class FreeRoamTests {
 	public void AFlipWithCombosOnIsAlsoASimpleStunt() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play((Action<Func<string, Type>>)(type => {
-				dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { Car.Trim() });
+				dynamic car = GameRun.Find(type, Car.Trim());
 				car.GetComponent(type("CarMain")).combosEnabled = true;
 			}), "wait 3", "trigger launch_pad" + Car, "ground" + Car + " off", "wait 0.5", Pitch(90f), "wait 0.05", Pitch(135f), "wait 0.05", Pitch(180f),
 				"wait 0.05", "labels", Pitch(0f), "ground" + Car + " on", "wait 0.2", "labels", "wait 0.5", "labels"));
@@ -219,7 +219,7 @@ public class FreeRoamTests {
 	[Fact]
 	public void AMissionsIntroShowsItsTitleAndItsEndSavesTheStarsEarned() {
 		Func<string, Type> types = null;
-		Func<dynamic> mission = () => ((dynamic)types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "mission_0" }))
+		Func<dynamic> mission = () => GameRun.Find(types, "mission_0")
 			.GetComponent(types("MissionHandler"));
 		using (var game = new GameRun()) {
 			string run = game.Play(Play((Action<Func<string, Type>>)(type => {

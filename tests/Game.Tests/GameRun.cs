@@ -32,6 +32,11 @@ public sealed class GameRun : IDisposable {
 		}
 	}
 
+	// The active object of that name, found as the game finds it (GameObject.Find), given the game's types by name.
+	public static dynamic Find(Func<string, Type> type, string name) {
+		return type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
+	}
+
 	// The saved PlayerPrefs, one "key<TAB>type<TAB>value" a line; set before a start, they are what it finds.
 	public string Prefs {
 		get { return File.Exists(prefsFile) ? File.ReadAllText(prefsFile) : ""; }

@@ -86,7 +86,7 @@ public class RaceTests {
 	public void TwoRacesWithOneNumberLeaveTheOthersToFindCountAndStart() {
 		using (var game = new GameRun()) {
 			string run = game.Play(Play("click btn_notutorial").Concat(new object[] { (Action<Func<string, Type>>)(type => {
-					dynamic last = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "race_11" });
+					dynamic last = GameRun.Find(type, "race_11");
 					last.GetComponent(type("RaceHandler")).raceNumber = 10;
 					type("LevelManager").GetField("hasSortedRaces", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 					Console.WriteLine("first race " + ((dynamic)type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false })).name);
@@ -141,7 +141,7 @@ public class RaceTests {
 	[Fact]
 	public void TouchButtonsSteerTheCarAndTheHandbrakeStopsIt() {
 		Action<Func<string, Type>> heading = type => {
-			dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
+			dynamic car = GameRun.Find(type, "Car_Starter(Clone)");
 			Console.WriteLine("facing x " + (int)Math.Round(car.transform.forward.x * 100));
 		};
 		using (var game = new GameRun()) {
@@ -179,7 +179,7 @@ public class RaceTests {
 			string weapon = "";
 			dynamic player = null;
 			Action<Func<string, Type>> pickUp = type => {
-				player = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" })).GetComponent(type("Competitor"));
+				player = GameRun.Find(type, "Car_Starter(Clone)").GetComponent(type("Competitor"));
 				foreach (string detail in new[] { "rocketlauncher", "cannon", "stopsign", "oilslick" }) {
 					type("Competitor").GetField("weapon_detail_" + detail).SetValue(player, Activator.CreateInstance(type("UnityEngine.GameObject"), detail));
 				}
@@ -199,7 +199,7 @@ public class RaceTests {
 		using (var game = new GameRun()) {
 			bool crashed = true;
 			Action<Func<string, Type>> land = type => {
-				dynamic car = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" });
+				dynamic car = GameRun.Find(type, "Car_Starter(Clone)");
 				dynamic ground = Activator.CreateInstance(type("UnityEngine.GameObject"), "ground");
 				ground.transform.position = car.transform.position - (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 5f, 0f);
 				type("UnityEngine.Engine").GetMethod("ReportCollision").Invoke(null, new object[] { car.transform.Find("Collider").GetComponent(type("UnityEngine.BoxCollider")),
@@ -217,7 +217,7 @@ public class RaceTests {
 		using (var game = new GameRun()) {
 			string spun = "";
 			Func<string, Type> types = null;
-			Func<string, dynamic> car = name => ((dynamic)types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name })).GetComponent(types("Motorcycle_Controller"));
+			Func<string, dynamic> car = name => GameRun.Find(types, name).GetComponent(types("Motorcycle_Controller"));
 			Action<Func<string, Type>> launch = type => {
 				types = type;
 				dynamic puff = type("UnityEngine.Engine").GetMethod("NewPrefab").Invoke(null, new object[] { "puff_spin_wide" });
@@ -299,7 +299,7 @@ public class RaceTests {
 	[Fact]
 	public void ARaceButtonWithoutATargetOpensItsRaceWhosePreviewNeedsNoWaypoints() {
 		Action<Func<string, Type>> untarget = type => {
-			dynamic vs0 = type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vs0" });
+			dynamic vs0 = GameRun.Find(type, "vs0");
 			vs0.GetComponent(type("LandenexButton")).targetObject = null;
 			((dynamic)type("LevelManager").GetMethod("raceForLevel").Invoke(null, new object[] { 0, false }))._waypointList.Clear();
 		};
@@ -321,7 +321,7 @@ public class RaceTests {
 			types = type;
 			type("Motorcycle_Controller").GetProperty("playerCar").SetValue(null, null);
 			type("Instructor").GetMethod("forceCheck").Invoke(null, null);
-			dynamic cameras = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Main Camera" })).GetComponent(type("CameraSwitch"));
+			dynamic cameras = GameRun.Find(type, "Main Camera").GetComponent(type("CameraSwitch"));
 			cameras.targetTransforms.Clear();
 			dynamic ui = make("marker_camera").AddComponent(type("UnityEngine.Camera"));
 			ui.orthographic = true;
@@ -343,7 +343,7 @@ public class RaceTests {
 			game.Play(Play("click btn_notutorial", "click vs0", "click btn_play", "wait 8", "press exit on", "wait 3", "click btn_eval_close")
 				.Concat(new object[] { setUp, "wait 1", read, "wait 1", (Action<Func<string, Type>>)(type => {
 					seen.Add(((float)marker.transform.localPosition.y).ToString());
-					seen.Add(((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Main Camera" })).GetComponent(type("CameraSwitch")).targetTransforms.Count.ToString());
+					seen.Add(GameRun.Find(type, "Main Camera").GetComponent(type("CameraSwitch")).targetTransforms.Count.ToString());
 				}) }).ToArray());
 			Assert.Equal(new[] { "-251", "-281", "2" }, seen);
 		}

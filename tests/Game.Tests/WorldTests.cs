@@ -10,7 +10,7 @@ public class WorldTests {
 	// A step that reads a traffic car of the running game, shown or not, with its AI.
 	static Action<Func<string, Type>> Car(int k, Action<dynamic, dynamic> read, string script = "AIHandler") {
 		return type => {
-			dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vehicle spawn parent" })).transform.Find("vspawn_" + k);
+			dynamic car = GameRun.Find(type, "vehicle spawn parent").transform.Find("vspawn_" + k);
 			read(car.position, car.gameObject.GetComponent(type(script)));
 		};
 	}
@@ -56,7 +56,7 @@ public class WorldTests {
 		using (var game = new GameRun()) {
 			string placed = "";
 			Action<Func<string, Type>> recover = type => {
-				dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "vehicle spawn parent" })).transform.Find("vspawn_3");
+				dynamic car = GameRun.Find(type, "vehicle spawn parent").transform.Find("vspawn_3");
 				dynamic ai = car.gameObject.GetComponent(type("AIHandler"));
 				ai.forceRepath((dynamic)Enum.Parse(type("AIHandler+reasonType"), "timedRepath"));
 				car.eulerAngles = (dynamic)Activator.CreateInstance(type("UnityEngine.Vector3"), 0f, 90f, 0f);
@@ -96,7 +96,7 @@ public class WorldTests {
 			string found = "";
 			game.Play(toFreeRoam.Concat(new object[] { (Action<Func<string, Type>>)(type => {
 				Type manager = type("CObjectManager");
-				dynamic cone = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "cone" })).GetComponent(type("CGroundBoost"));
+				dynamic cone = GameRun.Find(type, "cone").GetComponent(type("CGroundBoost"));
 				foreach (int grid in new[] { -1, 5, 6 }) {
 					manager.GetMethod("moveObject").Invoke(null, new object[] { cone, grid });
 				}
@@ -183,15 +183,12 @@ public class WorldTests {
 			game.Prefs = "usingAccelerometer\tint\t0\n";
 			string line = "";
 			float[] gaps = null;
-			Func<string, Type> types = null;
-			Func<string, dynamic> find = name => types("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { name });
 			game.Play(toFreeRoam.Concat(new object[] { "press handbrake on", "wait 1", (Action<Func<string, Type>>)(type => {
-					types = type;
 					dynamic gps = type("PlayerGPSHandler").GetField("self").GetValue(null);
-					gps.beginMission(find("mission_0").GetComponent(type("MissionHandler")));
+					gps.beginMission(GameRun.Find(type, "mission_0").GetComponent(type("MissionHandler")));
 				}), "press handbrake off", "press forward on", "wait 0.5", "press forward off", "press handbrake on", "wait 8", (Action<Func<string, Type>>)(type => {
-					line = string.Join(" ", ((System.Collections.IEnumerable)find("PlayerGPS").GetComponent(type("UnityEngine.LineRenderer")).positions).Cast<dynamic>().Select(p => At(p)));
-					dynamic car = find("Car_Starter(Clone)").transform.position;
+					line = string.Join(" ", ((System.Collections.IEnumerable)GameRun.Find(type, "PlayerGPS").GetComponent(type("UnityEngine.LineRenderer")).positions).Cast<dynamic>().Select(p => At(p)));
+					dynamic car = GameRun.Find(type, "Car_Starter(Clone)").transform.position;
 					var dots = new[] { car }.Concat(((System.Collections.IEnumerable)type("UnityEngine.Object").GetMethod("FindObjectsOfType", new[] { typeof(Type) })
 						.Invoke(null, new object[] { type("UnityEngine.MeshRenderer") })).Cast<dynamic>().Where(r => r.name == "gps_dot(Clone)" && r.enabled)
 						.Select(r => r.transform.position)).ToArray();
@@ -232,7 +229,7 @@ public class WorldTests {
 			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			game.Play(toFreeRoam.Concat(new object[] { "press handbrake on", "wait 1", (Action<Func<string, Type>>)(type => {
 					object gps = type("PlayerGPSHandler").GetField("self").GetValue(null);
-					dynamic car = ((dynamic)type("UnityEngine.GameObject").GetMethod("Find").Invoke(null, new object[] { "Car_Starter(Clone)" })).transform.position;
+					dynamic car = GameRun.Find(type, "Car_Starter(Clone)").transform.position;
 					Array corners = Array.CreateInstance(type("UnityEngine.Vector3"), 4);
 					float[][] at = { new[] { 0f, 0f }, new[] { 0f, 5f }, new[] { 25f, 5f }, new[] { 25f, 47f } };
 					for (int i = 0; i < 4; i++) {
