@@ -9,9 +9,9 @@ public class SidePortal : MonoBehaviour {
     public Vector3 offsetVector = Vector3.up;
 
     private bool doUpdate = false;
-    private Transform pt;
-    private Transform mt;
-    private Vector3 pv = Vector3.zero;
+    private Transform playerTransform;
+    private Transform myTransform;
+    private Vector3 playerPos = Vector3.zero;
 	
 	void FixedUpdate () {
 	    
@@ -19,16 +19,16 @@ public class SidePortal : MonoBehaviour {
 
         if (GameManager.Instance != null && Motorcycle_Controller.playerCar != null)
         {
-            if (mt == null)
+            if (myTransform == null)
             {
-                mt = transform;
+                myTransform = transform;
             }
 
-            pt = Motorcycle_Controller.playerCar.transform;
-            pv = pt.position;
+            playerTransform = Motorcycle_Controller.playerCar.transform;
+            playerPos = playerTransform.position;
 
-            float xDif = Mathf.Abs(pv.x - mt.position.x);
-            float zDif = Mathf.Abs(pv.z - mt.position.z);
+            float xDif = Mathf.Abs(playerPos.x - myTransform.position.x);
+            float zDif = Mathf.Abs(playerPos.z - myTransform.position.z);
 
             if (matchX && xDif < 50)
             {
@@ -48,22 +48,22 @@ public class SidePortal : MonoBehaviour {
             return;
         }
 
-        Vector3 newPos = mt.position;
+        Vector3 newPos = myTransform.position;
 
         if (matchX)
         {
-            newPos.z = pt.position.z + offsetVector.z;
+            newPos.z = playerTransform.position.z + offsetVector.z;
         }
 
         if (matchY)
         {
-            newPos.y = pt.position.y + offsetVector.y;
+            newPos.y = playerTransform.position.y + offsetVector.y;
 
         }
 
         if (matchZ)
         {
-            newPos.x = pt.position.x + offsetVector.x;
+            newPos.x = playerTransform.position.x + offsetVector.x;
         }
 
         transform.position = newPos;
