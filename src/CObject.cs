@@ -202,10 +202,10 @@ public class CObject : MonoBehaviour
 		{
 			if (inObj.transform.parent != null)
 			{
-				Motorcycle_Controller tmp = getCarParent(inObj.transform.parent);
-				if (tmp != null)
+				Motorcycle_Controller car = getCarParent(inObj.transform.parent);
+				if (car != null)
 				{
-					_lastCar = tmp;
+					_lastCar = car;
 					return true;
 				}
 			}
@@ -269,8 +269,7 @@ public class CObject : MonoBehaviour
 	public virtual bool showMesh(bool inVal, bool doDebug = false)
 	{
 		_previouslyEnabled = _currentlyEnabled;
-		// Holds the previous state, which is compared below to detect a change.
-		bool hasChanged = _currentlyEnabled;
+		bool wasEnabled = _currentlyEnabled;
 		if (isZombie)
 		{
 			// m_alwaysEnabled overrides everything; otherwise a zombie needs both the request and
@@ -290,7 +289,7 @@ public class CObject : MonoBehaviour
 		}
 		// The first call always runs this block, so the active flag and the zombie list are synced
 		// once even when nothing changed.
-		if (hasChanged != _currentlyEnabled || first_mesh_call)
+		if (wasEnabled != _currentlyEnabled || first_mesh_call)
 		{
 			first_mesh_call = false;
 			if (isZombie)
