@@ -130,49 +130,49 @@ public class CObjectManager : MonoBehaviour
 		if(inGrid > CObjectManager.gridObjects.Count)
 			return;
 
-		List<CObject> arr = CObjectManager.zombieObjects[inGrid];
+		List<CObject> zombies = CObjectManager.zombieObjects[inGrid];
 
-		for(int i=0; i<arr.Count; i++)
+		for(int i=0; i<zombies.Count; i++)
 		{
-			if(arr[i] == null)
+			if(zombies[i] == null)
 			{
-				arr.RemoveAt(i);
+				zombies.RemoveAt(i);
 				i--;
 				continue;
 			}
-			bool hitMe = arr[i].showMesh(inVal);
+			bool shown = zombies[i].showMesh(inVal);
 
 
-			if(!inVal && !hitMe && gridStateChanged)
+			if(!inVal && !shown && gridStateChanged)
 			{
 				// turn off zombie when it is removed from view
-				arr[i].ResetObject();
+				zombies[i].ResetObject();
 			}
 
-			if(canTick && doTick && hitMe)
+			if(canTick && doTick && shown)
 			{
-				arr[i].Tick();
+				zombies[i].Tick();
 			}
 
 		}
 
 		if(gridStateChanged || doTick)
 		{
-			List<CObject> arr2 = CObjectManager.gridObjects[inGrid];
+			List<CObject> gridItems = CObjectManager.gridObjects[inGrid];
 
-			for(int i=0; i<arr2.Count; i++)
+			for(int i=0; i<gridItems.Count; i++)
 			{
-				if(arr2[i] == null)
+				if(gridItems[i] == null)
 				{
-					arr2.RemoveAt(i);
+					gridItems.RemoveAt(i);
 					i--;
 					continue;
 				}
-				bool hitMe = !gridStateChanged || arr2[i].showMesh(inVal, true);
+				bool shown = !gridStateChanged || gridItems[i].showMesh(inVal, true);
 
-				if(canTick && doTick && hitMe)
+				if(canTick && doTick && shown)
 				{
-					arr2[i].Tick();
+					gridItems[i].Tick();
 				}
 			}
 		}
@@ -217,15 +217,10 @@ public class CObjectManager : MonoBehaviour
 		}
 
 
-		int xs = GridCulling.xGridSegs;
-		int ys = 0;
-
 		Camera cam = CamEffects.currentCamera;
 
 		if(cam && !disableEverything)
 		{
-			float angley = CamSmoothFollow.fixAngle(cam.transform.localEulerAngles.y);
-
 			Vector3 camPos = cam.transform.position;
 
 			float dist = 40;
@@ -326,8 +321,8 @@ public class CObjectManager : MonoBehaviour
 
 		if(!inObject.m_alwaysEnabled)
 		{
-			if(gridObjects[(int)(inObject.myGridValue)] != null)
-				gridObjects[(int)(inObject.myGridValue)].Remove(inObject);
+			if(gridObjects[inObject.myGridValue] != null)
+				gridObjects[inObject.myGridValue].Remove(inObject);
 
 			if(zombieObjects[inObject.myGridValue].Contains(inObject))
 				zombieObjects[inObject.myGridValue].Remove(inObject);
@@ -348,7 +343,6 @@ public class CObjectManager : MonoBehaviour
 				objects.Remove(inObject);
 			}
 
-			int oldGrid = inObject.myGridValue;
 			inObject.myGridValue = newGrid;
 
 			refreshVisibleGrids = true;
