@@ -107,7 +107,7 @@ public class PoolManager : MonoBehaviour
     {
         if(!disableMe){
             
-            GameObject td;
+            GameObject pooled;
             clearPools();
             // With useCache off no pools exist, so make always loads from Resources.
             if (useCache) {
@@ -140,14 +140,14 @@ public class PoolManager : MonoBehaviour
                 for (int i = 0; i < pooledNames.Count; i++) {
                     for (int j = 0; j < poolMax; j++) {
                         
-                        pooledObjects [i].Add (td = make (pooledNames[i]));
-                        td.transform.parent = poolHolder.transform;
-                        td.name.Replace ("_POOL", string.Empty).Replace ("(Clone)", string.Empty).Replace ("_REPOOL", string.Empty);
+                        pooledObjects [i].Add (pooled = make (pooledNames[i]));
+                        pooled.transform.parent = poolHolder.transform;
+                        pooled.name.Replace ("_POOL", string.Empty).Replace ("(Clone)", string.Empty).Replace ("_REPOOL", string.Empty);
                         // The "_POOL" suffix marks pooled copies; make and killGameObject strip
                         // it, along with "(Clone)" and "_REPOOL", to recover the base name.
-                        td.name += "_POOL";
+                        pooled.name += "_POOL";
                         
-                        td.SetActive (false);
+                        pooled.SetActive (false);
                         
                     }
                 }
@@ -164,20 +164,18 @@ public class PoolManager : MonoBehaviour
             // The pooled path is taken only when the name is listed and the pools have been built.
             if ((pooledNames == null || pooledNames.IndexOf(inString) > -1) && useCache && pooledNames != null && pooledNames.Count > 0 && pooledObjects != null && pooledObjects.Count > 0) {
                 
-                int indOf = pooledNames.IndexOf (inString);
-                if ((pooledObjects [indOf].Count) > 0 && pooledObjects [indOf] [0] != null) {
+                int poolIndex = pooledNames.IndexOf (inString);
+                if ((pooledObjects [poolIndex].Count) > 0 && pooledObjects [poolIndex] [0] != null) {
                     
 
                     // With more than one entry, the object at index 1 is handed out and removed,
                     // so index 0 always stays as the template; a list of 3 drops to 2.
-                    if ((pooledObjects [indOf].Count) > 1) {
-                        returnResult = pooledObjects [indOf] [1];
-                        pooledObjects [indOf].Remove (returnResult);
+                    if ((pooledObjects [poolIndex].Count) > 1) {
+                        returnResult = pooledObjects [poolIndex] [1];
+                        pooledObjects [poolIndex].Remove (returnResult);
                     } else {
-                        GameObject go;
-                        go = pooledObjects [indOf] [0].gameObject;
                         // Only the template is left, so it is cloned and the list never empties.
-                        returnResult = ((GameObject)GameObject.Instantiate (go));
+                        returnResult = GameObject.Instantiate (pooledObjects [poolIndex] [0]);
                     }
                     if (returnResult != null) {
                         returnResult.name = returnResult.name.Replace ("_POOL", string.Empty).Replace ("(Clone)", string.Empty).Replace ("_REPOOL", string.Empty);
@@ -188,19 +186,19 @@ public class PoolManager : MonoBehaviour
                         }
                         returnMe = returnResult;
                     } else {
-                        returnMe = (GameObject)inst (inString);
+                        returnMe = inst (inString);
                         Debug.Log ("handled a null reference due to fast restart");
                     }
                 } else {
-                    returnMe = (GameObject)inst (inString);
+                    returnMe = inst (inString);
                 }
                 
 
             } else {
-                returnMe = (GameObject)inst (inString);
+                returnMe = inst (inString);
             }
         } else {
-            returnMe = (GameObject)inst("null");
+            returnMe = inst("null");
         }
         if(returnMe != null){
             returnMe.SetActive(true);
@@ -214,51 +212,47 @@ public class PoolManager : MonoBehaviour
     public static GameObject inst (string inString)
     {
         if(!disableMe){
-            UnityEngine.Object r;
+            UnityEngine.Object prefab;
             // The string is a path under a Resources folder; if nothing loads, the error is logged
             // and null is returned.
-            r = Resources.Load (inString, typeof(GameObject));
+            prefab = Resources.Load (inString, typeof(GameObject));
             
-            if (r != null) {
-                return ((GameObject)GameObject.Instantiate (r));
+            if (prefab != null) {
+                return ((GameObject)GameObject.Instantiate (prefab));
             } else {
                 Debug.Log ("Error spawning " + inString);
                 return null;
             }
         } else {
-            GameObject g= new GameObject("PoolManager is Disabled");
-            return g;
+            return new GameObject("PoolManager is Disabled");
         }
     }
 
     public static void killGameObject (GameObject inObj, bool childrenOnly = false)
     {
         if(inObj != null){
-            int indOf;
-            GameObject pOb;
-            
-            pOb = inObj;
+            int poolIndex;
             
             
             string searchName = inObj.name.Replace("_POOL",string.Empty).Replace("(Clone)",string.Empty).Replace("_REPOOL",string.Empty);
             
             // pooledNames stays null while no pools are built (useCache off or the manager disabled): every name is outside them.
-            indOf = pooledNames != null ? pooledNames.IndexOf(searchName) : -1;
+            poolIndex = pooledNames != null ? pooledNames.IndexOf(searchName) : -1;
             
-            if(indOf > -1){
+            if(poolIndex > -1){
                 // An object already in its list is left alone, so repeat kills do nothing.
-                if (pooledObjects [indOf].IndexOf (pOb) == -1) {
+                if (pooledObjects [poolIndex].IndexOf (inObj) == -1) {
                     
-                    int poppy = pooledObjects [indOf].Count;
+                    int poolCount = pooledObjects [poolIndex].Count;
                     // The object is kept only while its list holds fewer than poolMax entries;
                     // otherwise it is destroyed at once.
-                    if (poppy < poolMax) {
-                        pooledObjects [indOf].Add (pOb);
-                        pOb.SetActive (false);
-                        pOb.transform.parent = poolHolder.transform;
-                        pOb.name += "_REPOOL";
+                    if (poolCount < poolMax) {
+                        pooledObjects [poolIndex].Add (inObj);
+                        inObj.SetActive (false);
+                        inObj.transform.parent = poolHolder.transform;
+                        inObj.name += "_REPOOL";
                     } else {
-                        GameObject.DestroyImmediate (pOb);
+                        GameObject.DestroyImmediate (inObj);
                     }
                 }
             } else {
