@@ -68,14 +68,14 @@ public class CStartPlayer : CObject
 		if(new Vector2(CObject.lastPlayerX - _thisTransform.position.x, CObject.lastPlayerZ - _thisTransform.position.z).sqrMagnitude < 100)
 			return true;
 
-		float dist = 80*80;
+		float maxSqrDistance = 80*80;
 
-		if(new Vector2(CObject.lastPlayerX - _thisTransform.position.x, CObject.lastPlayerZ - _thisTransform.position.z).sqrMagnitude > dist)
+		if(new Vector2(CObject.lastPlayerX - _thisTransform.position.x, CObject.lastPlayerZ - _thisTransform.position.z).sqrMagnitude > maxSqrDistance)
 			return false;
 
-		float dott = Vector3.Dot(CamEffects.currentCamera.transform.forward, (_thisTransform.position - CamEffects.currentCamera.transform.position).normalized);
+		float facing = Vector3.Dot(CamEffects.currentCamera.transform.forward, (_thisTransform.position - CamEffects.currentCamera.transform.position).normalized);
 
-		if(dott < 0.80f)
+		if(facing < 0.80f)
 			return false;
 
 
@@ -114,12 +114,12 @@ public class CStartPlayer : CObject
 
 		scanHeight = Vector3.up*0.4f;
 
-			float angleRet = Mathf.Atan2(CObject.lastPlayerX - _thisTransform.position.x, CObject.lastPlayerZ - _thisTransform.position.z);
-			angleRet *= Mathf.Rad2Deg;
-			angleRet = fixAngle(angleRet);
+			float angleToPlayer = Mathf.Atan2(CObject.lastPlayerX - _thisTransform.position.x, CObject.lastPlayerZ - _thisTransform.position.z);
+			angleToPlayer *= Mathf.Rad2Deg;
+			angleToPlayer = fixAngle(angleToPlayer);
 
 			
-			float deltaAngle = angleRet - fixAngle(_thisTransform.localEulerAngles.y);
+			float deltaAngle = angleToPlayer - fixAngle(_thisTransform.localEulerAngles.y);
 			deltaAngle = fixAngle(deltaAngle);
 			
 			deltaAngle /= 180.0f;
@@ -129,20 +129,20 @@ public class CStartPlayer : CObject
 			transform.localEulerAngles = new Vector3(0, _thisTransform.localEulerAngles.y + deltaAngle * Time.fixedDeltaTime * turnSpeed, 0);
 
 
-			float mag = new Vector2(CObject.lastPlayerZ - _thisTransform.position.z, CObject.lastPlayerX - _thisTransform.position.x).magnitude;
+			float distance = new Vector2(CObject.lastPlayerZ - _thisTransform.position.z, CObject.lastPlayerX - _thisTransform.position.x).magnitude;
 
 			float middle = (_minDistance+_maxDistance)*0.5f;
 
 
 			int state = 3;
 
-			if(mag < _maxDistance)
+			if(distance < _maxDistance)
 				state = 2;
 
-			if(mag < middle)
+			if(distance < middle)
 				state = 1;
 
-			if(mag < _minDistance)
+			if(distance < _minDistance)
 				state = 0;
 
 
