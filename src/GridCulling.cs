@@ -110,11 +110,11 @@ public class GridCulling {
 	
 	
 	public static Vector3 getGridCenter(int gridX, int gridY) {
-		float xQuantity = xWidth / xGridSegs;
-		float yQuantity = yWidth / yGridSegs;
-		float xLow = (gridX * xQuantity + ((gridX+1) * xQuantity)) * .5f;
-		float yLow = (gridY * yQuantity + ((gridY+1) * yQuantity)) * .5f;
-		return new Vector3(xLow + xOffset, 0, yLow + yOffset);
+		float xCellSize = xWidth / xGridSegs;
+		float yCellSize = yWidth / yGridSegs;
+		float xCenter = (gridX * xCellSize + ((gridX+1) * xCellSize)) * .5f;
+		float yCenter = (gridY * yCellSize + ((gridY+1) * yCellSize)) * .5f;
+		return new Vector3(xCenter + xOffset, 0, yCenter + yOffset);
 	}
 	
 	
@@ -159,18 +159,18 @@ public class GridCulling {
 		
 		for (int i = subObjects.Count-1; i >= 0; i--) {
 			
-			FenceCollider temp = subObjects[i];			
+			FenceCollider fence = subObjects[i];			
 			
-			if (temp != null)
+			if (fence != null)
 			{
-				int index = getGridForPosition(temp.transform.position);
+				int index = getGridForPosition(fence.transform.position);
 				
 				Transform target = offgridTemp.transform;
 				if (index >= 0 && index < newSubGroups.Count) {
 					target = newSubGroups[index];
 				}
 			
-				temp.transform.parent = target;
+				fence.transform.parent = target;
 			}
 		}
 		
@@ -184,9 +184,9 @@ public class GridCulling {
 	}
 	
 	private static void FillSubList(Transform inTransform) {
-		FenceCollider temp = inTransform.GetComponent<FenceCollider>();
-		if (temp != null && temp.enabled) {
-			subObjects.Add (temp);
+		FenceCollider fence = inTransform.GetComponent<FenceCollider>();
+		if (fence != null && fence.enabled) {
+			subObjects.Add (fence);
 		}
 		foreach (Transform tran in inTransform) {
 			FillSubList(tran);
