@@ -26,7 +26,7 @@ using UnityEngine;
         public float deformRadius = 0.5f;
         public float outerMultiplier = 0.5f;
         /// <summary>
-        /// Number of cosine cycles across the dent falloff; it feeds fstaff in DeformMesh.
+        /// Number of cosine cycles across the dent falloff; it feeds rippleFrequency in DeformMesh.
         /// </summary>
         public float outerRipples = 2f;
         public float outerRadius = 1f;
@@ -229,7 +229,7 @@ using UnityEngine;
             changesWereMade = false;
             
             Vector3[] vertices = mesh.vertices;
-            float fstaff = Mathf.PI * 2 * outerRipples;
+            float rippleFrequency = Mathf.PI * 2 * outerRipples;
             float oneOverRadius = 1f/outerRadius;
             float outerRadiusSquare = outerRadius * outerRadius;
             foreach (ContactPoint contact in contactPoints) {
@@ -247,7 +247,7 @@ using UnityEngine;
                             float dist = sqrMagnitude * oneOverRadius;
                             dist = 1 - dist;
                             dist *= maxDeform;
-                            float radiusMod = (float)Math.Cos(fstaff * dist) * dist;
+                            float radiusMod = (float)Math.Cos(rippleFrequency * dist) * dist;
                             radiusMod *= -1;
                             radiusMod *= outerMultiplier;
                             Vector3 outerDamage = Vector3.up * radiusMod;
@@ -345,12 +345,11 @@ using UnityEngine;
             T.localPosition += direction * bounceDelta;
             
             Vector3 localEulerAngles = AnglesToVector(T.localEulerAngles);
-            Vector3 orig = originalLocalAngles;
-            Vector3 direction2 = orig - localEulerAngles;
-            localEulerAngles += direction2 * bounceDelta;
+            Vector3 angleDelta = originalLocalAngles - localEulerAngles;
+            localEulerAngles += angleDelta * bounceDelta;
             T.localEulerAngles = localEulerAngles;
             
-            return (direction.magnitude < bounceBackSleepCap) && (direction2.magnitude < bounceBackSleepCap * 2);
+            return (direction.magnitude < bounceBackSleepCap) && (angleDelta.magnitude < bounceBackSleepCap * 2);
         }
         
         /// <summary>
