@@ -213,26 +213,26 @@ public class CamSmoothFollow : MonoBehaviour {
 		}
 
 		if (Motorcycle_Controller.playerCar != null) {
-			float mod = 0;
+			float fovBoost = 0;
 			if (GameManager.playerInGame) {
 				if (Motorcycle_Controller.playerCar.speedPercentClamped >= m_FOVThreshhold) {
-					mod = Mathf.Abs(Motorcycle_Controller.playerCar.speedPercentClamped)*m_CarspeedFOVMul;
+					fovBoost = Mathf.Abs(Motorcycle_Controller.playerCar.speedPercentClamped)*m_CarspeedFOVMul;
 				}
 			}
 			if (!Motorcycle_Controller.playerCar.boosting && Motorcycle_Controller.playerCar.isAllGrounded) {
 				timeSinceBoost += Time.deltaTime;
 				if (timeSinceBoost > 3.2f) {
-					mod -= 60f;
+					fovBoost -= 60f;
 				}
 			} else {
 				timeSinceBoost = 0;
 			}
 
-			float trg = myCamera.fieldOfView;
-			float baseTrg = m_defaultFOV+mod;
-			trg += (baseTrg - myCamera.fieldOfView) * Time.deltaTime * m_FOVSpeed;
+			float fov = myCamera.fieldOfView;
+			float targetFov = m_defaultFOV+fovBoost;
+			fov += (targetFov - myCamera.fieldOfView) * Time.deltaTime * m_FOVSpeed;
 
-			myCamera.fieldOfView = Mathf.Clamp(trg,50,144);
+			myCamera.fieldOfView = Mathf.Clamp(fov,50,144);
 		} else {
 			myCamera.fieldOfView = m_defaultFOV;
 		}
@@ -446,7 +446,7 @@ public class CamSmoothFollow : MonoBehaviour {
 
 	public void doChase(bool instant=false){
 		if (Motorcycle_Controller.playerCar != null && Motorcycle_Controller.playerCar.body != null) {
-			float useCam = overrideChaseDistance ();
+			float chaseDistance = overrideChaseDistance ();
 			Rigidbody body = Motorcycle_Controller.playerCar.body;
 			if (rigidBodyOverride != null) {
 				body = rigidBodyOverride;
@@ -490,19 +490,19 @@ public class CamSmoothFollow : MonoBehaviour {
 			relativeVector += driftyActual * -0.5f;
 
 			if (bottomZoom) {
-				relativeVector *= useCam*1f;
+				relativeVector *= chaseDistance*1f;
 				relativeVector -= Vector3.up * m_camChaseHeight*1f;
 			} else if(sideZoom){
-				relativeVector *= useCam*2f;
+				relativeVector *= chaseDistance*2f;
 			} else if(topZoom){
-				relativeVector *= useCam*3;
+				relativeVector *= chaseDistance*3;
 			} else if (returnCameraAfterReversing) {
-				relativeVector *= -useCam*1.4f;
+				relativeVector *= -chaseDistance*1.4f;
 
 				relativeVector += Vector3.up * m_camChaseHeight;
 			}
 			else {
-				relativeVector *= useCam;
+				relativeVector *= chaseDistance;
 
 				relativeVector += Vector3.up * m_camChaseHeight;
 			}
@@ -514,8 +514,8 @@ public class CamSmoothFollow : MonoBehaviour {
 
 			float multiVal = 1;
 			if (Motorcycle_Controller.playerCar != null) {
-					float f = Mathf.Abs(Motorcycle_Controller.playerCar.speedPercentClampedAbs);
-					multiVal += m_cheeseFactor * f;
+					float speed = Mathf.Abs(Motorcycle_Controller.playerCar.speedPercentClampedAbs);
+					multiVal += m_cheeseFactor * speed;
 			}
 			if (instant) {
 				_thisRigidBody.MovePosition (body.position + relativeVector);
