@@ -12,7 +12,7 @@ public class Billboarder : MonoBehaviour
 			float playerPosX = Motorcycle_Controller.playerCar.body.transform.position.x;
 			float playerPosZ = Motorcycle_Controller.playerCar.body.transform.position.z;
 			
-			float clog = 100f;
+			float tickRange = 100f;
 			
 			Transform lookAtDude = currentCamera.transform;
 			for(int i=0; i<billboarderList.Count; i++) {
@@ -21,8 +21,8 @@ public class Billboarder : MonoBehaviour
 					float dX = playerPosX-bill.transform.position.x;
 					float dZ = playerPosZ-bill.transform.position.z;
 					
-					if(dX > -clog && dX < clog) {
-						if(dZ > -clog && dZ < clog) {
+					if(dX > -tickRange && dX < tickRange) {
+						if(dZ > -tickRange && dZ < tickRange) {
 							bill.tick(lookAtDude);
 						}
 					}

@@ -43,8 +43,8 @@ public class CGroundBoost : CObject
 
 						// The pad's position in the car's local space shows which side it was hit
 						// on; a negative x sends the cone off to the car's left.
-						Vector3 pv = _lastCar.transform.InverseTransformPoint(transform.position);
-						bool isLeft = pv.x < 0;
+						Vector3 padInCarSpace = _lastCar.transform.InverseTransformPoint(transform.position);
+						bool isLeft = padInCarSpace.x < 0;
 
 						Vector3 dir = _lastCar.transform.right * 0.5f;
 						if (isLeft)
