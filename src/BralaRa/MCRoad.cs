@@ -534,8 +534,8 @@ namespace BralaRa
 			spineRights = new List<Vector3> ();
 			spineForwards = new List<Vector3> ();
 	        for (int w = 0; w < lengthSegs + 1; w++) {
-				float indexF = (float)w;
-				float countF = (float)lengthSegs;
+				float indexF = w;
+				float countF = lengthSegs;
 				float time = indexF / countF;
 	    		
 	            Vector3 thisPos = currentBezier.pointAtTime (time);
@@ -1847,10 +1847,10 @@ namespace BralaRa
 				
 				Renderer triggerRenderer = triggerObject.GetComponent<Renderer>();
 				
-				Renderer rendy = GetComponent<Renderer>();
+				Renderer roadRenderer = GetComponent<Renderer>();
 				
 				// make material match.
-				triggerRenderer.sharedMaterial = rendy.sharedMaterial;
+				triggerRenderer.sharedMaterial = roadRenderer.sharedMaterial;
 
 			} 
 			else if(triggerObject != null && triggerObject != gameObject)
@@ -1870,8 +1870,8 @@ namespace BralaRa
 				
 			// need 0 for first one and 1 for last one.
 			// this is the interpolator
-			float countF = (float)lengthSegs;
-			float indexF = (float)i;
+			float countF = lengthSegs;
+			float indexF = i;
 			float c = indexF / countF;
 			
 			if (c > 1) {
@@ -2097,10 +2097,9 @@ namespace BralaRa
 				
 			}
 
-			int lsd = line;
 			if (inTYPE == 8) {
 				
-				for (int u = 0; u < lsd; u++) {
+				for (int u = 0; u < line; u++) {
 					_up += dir * _triggerWidth;
 				}
 				
@@ -2110,7 +2109,7 @@ namespace BralaRa
 			
 			if (inTYPE == 9) {
 				
-				for (int u = 0; u < lsd; u++) {
+				for (int u = 0; u < line; u++) {
 					_up += dir * _triggerWidth;
 				}
 				
@@ -2119,7 +2118,7 @@ namespace BralaRa
 			}
 			
 			if (inTYPE == 10 || inTYPE == 14 || inTYPE == 24) {
-				for (int u = 0; u < lsd; u++) {
+				for (int u = 0; u < line; u++) {
 					_up += dir * _widthBottom;
 				}
 				
@@ -2130,7 +2129,7 @@ namespace BralaRa
 			}
 			
 			if (inTYPE == 11 || inTYPE == 16) {
-				for (int u = 0; u < lsd; u++) {
+				for (int u = 0; u < line; u++) {
 					_up += dir * _widthTop;
 				}
 				
@@ -2199,11 +2198,9 @@ namespace BralaRa
 				
 			} else {
 				
-				int purePos = (i);
-				
 				// Base Position
 				
-		     	basePos = spineSegs [purePos];
+		     	basePos = spineSegs [i];
 				endPos = basePos;	
 				
 				newPosition = Quaternion.Lerp (startRotation, endRotation, d);
@@ -2545,7 +2542,7 @@ namespace BralaRa
 			
 			bool doReset = false;
 			currentLight = 0;
-			List<Vector3> holder11 = new List<Vector3> ();
+			List<Vector3> lightPoints = new List<Vector3> ();
 			
 			for (int i = 0; i < myLights.Count; i++) {
 				
@@ -2595,7 +2592,7 @@ namespace BralaRa
 				for (int i = 0; i < currentNumLights; i++) {
 					GameObject newLight;
 					if (prototypeLight != null) {
-						newLight = Instantiate (prototypeLight) as GameObject;
+						newLight = Instantiate (prototypeLight);
 						newLight.name = "roadLight_" + prototypeLight.name;
 					} else {
 						
@@ -2629,13 +2626,13 @@ namespace BralaRa
 					if (i % lightsSpacing == lightsOffset) {
 						
 						if (hasLightsLeft)
-							doSideStrip (0, i, true, holder11, 24);
+							doSideStrip (0, i, true, lightPoints, 24);
 						
 						if (hasLightsLeft)
 							currentLight++;
 						
 						if (hasLightsRight)
-							doSideStrip (0, i, false, holder11, 24);
+							doSideStrip (0, i, false, lightPoints, 24);
 						
 						if (hasLightsRight)
 							currentLight++;
