@@ -65,14 +65,14 @@ public class HouseUVs : MonoBehaviour {
 		float uvsize = 0.125f;
 		float uvsizeINT = 16.0f;
 				
-		float minU = (float)inSkin*uvsize;
+		float minU = inSkin*uvsize;
 		float maxU = minU+uvsize;
 				
 		int typeValue = (int)inType;
 		float minV = typeValue*uvsize;
 		float maxV = minV+uvsize;
 				
-		bool  isSpecial = (float)inSkin >= 8.0f;
+		bool  isSpecial = inSkin >= 8.0f;
 		//offset skin 9+
 		if( isSpecial ) minV += (1.0f/uvsizeINT)*8;
 		if( isSpecial ) maxV += (1.0f/uvsizeINT)*8;
