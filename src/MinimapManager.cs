@@ -104,12 +104,12 @@ public class MinimapManager : MonoBehaviour
 		this.ClearMarkers(Type);
 		for (int i = 0; i < Amount; i++)
 		{
-			Vector3 zero = Vector3.zero;
+			Vector3 location = Vector3.zero;
 			if (LocationData != null && LocationData.Count > i)
 			{
-				zero = LocationData[i];
+				location = LocationData[i];
 			}
-			this.CreateMarker(Type, zero, Vector3.one, Color.white, false, false, false, MinimapManager.MarkerStates.Hidden, MinimapManager.MarkerSprites.Default, MinimapManager.MarkerSprites.DefaultOffScreen);
+			this.CreateMarker(Type, location, Vector3.one, Color.white, false, false, false, MinimapManager.MarkerStates.Hidden, MinimapManager.MarkerSprites.Default, MinimapManager.MarkerSprites.DefaultOffScreen);
 		}
 	}
 
@@ -147,7 +147,7 @@ public class MinimapManager : MonoBehaviour
 
 	public bool MarkerIsValid(MinimapManager.MarkerType inType, int inId)
 	{
-		int num = (int)inType;
+		int typeIndex = (int)inType;
 
 		if (inType < MinimapManager.MarkerType.Waypoint || inId < 0)
 		{
@@ -158,23 +158,23 @@ public class MinimapManager : MonoBehaviour
 			return false;
 		}
 
-		if (num >= this.Markers.Count)
+		if (typeIndex >= this.Markers.Count)
 		{
 			return false;
 		}
-		if (this.Markers[num] == null)
+		if (this.Markers[typeIndex] == null)
 		{
 			return false;
 		}
-		if (this.Markers[num].Data == null)
+		if (this.Markers[typeIndex].Data == null)
 		{
 			return false;
 		}
-		if (inId >= this.Markers[num].Data.Count)
+		if (inId >= this.Markers[typeIndex].Data.Count)
 		{
 			return false;
 		}
-		if (this.Markers[num].Data[inId] == null)
+		if (this.Markers[typeIndex].Data[inId] == null)
 		{
 			return false;
 		}
@@ -234,14 +234,14 @@ public class MinimapManager : MonoBehaviour
 		}
 
 		Vector3 position = CamEffects.currentCamera.transform.position;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
+		float sinYaw = 0f;
+		float cosYaw = 0f;
+		float cameraYaw = 0f;
 		if (MinimapCamera.Instance.DoRotate)
 		{
-			num3 = MinimapCamera.Instance.SelfCamera.transform.rotation.eulerAngles.y;
-			num = Mathf.Sin(num3 * 0.01745329f);
-			num2 = Mathf.Cos(num3 * 0.01745329f);
+			cameraYaw = MinimapCamera.Instance.SelfCamera.transform.rotation.eulerAngles.y;
+			sinYaw = Mathf.Sin(cameraYaw * Mathf.Deg2Rad);
+			cosYaw = Mathf.Cos(cameraYaw * Mathf.Deg2Rad);
 		}
 		for (int i = 0; i < this.Markers.Count; i++)
 		{
@@ -251,45 +251,45 @@ public class MinimapManager : MonoBehaviour
 				MarkerData markerData = data[j];
 				if (markerData.State != MinimapManager.MarkerStates.Disabled)
 				{
-					float num4 = Vector3.SqrMagnitude(position - markerData.Location);
-					float num5 = Mathf.Pow(this.MinimapSize * this.ZoomLevel, 2f);
-					bool flag = num4 >= num5;
-					if (!flag || markerData.AlwaysVisible)
+					float sqrDistance = Vector3.SqrMagnitude(position - markerData.Location);
+					float sqrRange = Mathf.Pow(this.MinimapSize * this.ZoomLevel, 2f);
+					bool outOfRange = sqrDistance >= sqrRange;
+					if (!outOfRange || markerData.AlwaysVisible)
 					{
-						bool flag2 = markerData.AlwaysVisible && flag;
+						bool pinnedToEdge = markerData.AlwaysVisible && outOfRange;
 						if (markerData.AlwaysVisible)
 						{
-							num4 = Mathf.Clamp(num4, 0f, num5);
+							sqrDistance = Mathf.Clamp(sqrDistance, 0f, sqrRange);
 						}
-						float num6 = Mathf.Sqrt(num4);
+						float distance = Mathf.Sqrt(sqrDistance);
 						this.SetMarkerState((MinimapManager.MarkerType)i, MinimapManager.MarkerStates.Visible, j);
-						Vector3 vector = (markerData.Location - position).normalized;
-						vector.Scale(Vector3.one * num6 / this.ZoomLevel);
+						Vector3 offset = (markerData.Location - position).normalized;
+						offset.Scale(Vector3.one * distance / this.ZoomLevel);
 						if (MinimapCamera.Instance.DoRotate)
 						{
-							Vector3 vector2 = vector;
-							vector.x = num2 * vector2.x - num * vector2.z;
-							vector.z = num * vector2.x + num2 * vector2.z;
+							Vector3 unrotated = offset;
+							offset.x = cosYaw * unrotated.x - sinYaw * unrotated.z;
+							offset.z = sinYaw * unrotated.x + cosYaw * unrotated.z;
 						}
-						vector.y = vector.z;
-						markerData.Obj.transform.localPosition = vector;
+						offset.y = offset.z;
+						markerData.Obj.transform.localPosition = offset;
 						UISprite uiSprite = markerData.uiSprite;
-						string text = this.MarkerSpriteNames[(int)((!flag2) ? markerData.Sprite : markerData.OffScreenSprite)];
-						if (uiSprite.spriteName != text)
+						string markerSpriteName = this.MarkerSpriteNames[(int)(pinnedToEdge ? markerData.OffScreenSprite : markerData.Sprite)];
+						if (uiSprite.spriteName != markerSpriteName)
 						{
-							uiSprite.spriteName = text;
+							uiSprite.spriteName = markerSpriteName;
 						}
 						if (markerData.Color.r != uiSprite.color.r || markerData.Color.g != uiSprite.color.g || markerData.Color.b != uiSprite.color.b || markerData.Color.a != uiSprite.color.a)
 						{
 							uiSprite.color = markerData.Color;
 						}
-						Vector3 a = markerData.Scale;
-						if (flag2)
+						Vector3 scale = markerData.Scale;
+						if (pinnedToEdge)
 						{
-							a *= this.offScreenMarkerScale;
+							scale *= this.offScreenMarkerScale;
 						}
-						markerData.Obj.transform.localScale = a;
-						markerData.Obj.transform.localEulerAngles = Vector3.forward * (markerData.angle * -1f + num3);
+						markerData.Obj.transform.localScale = scale;
+						markerData.Obj.transform.localEulerAngles = Vector3.forward * (markerData.angle * -1f + cameraYaw);
 					}
 					else
 					{
@@ -302,19 +302,19 @@ public class MinimapManager : MonoBehaviour
 
 	public void ZoomOut()
 	{
-		float num = 0.5f;
+		float zoomStep = 0.5f;
 		if (this.ZoomLevel < 3f)
 		{
-			this.ZoomLevel += num;
+			this.ZoomLevel += zoomStep;
 		}
 	}
 
 	public void ZoomIn()
 	{
-		float num = 0.5f;
-		if (this.ZoomLevel - num > 0.24f)
+		float zoomStep = 0.5f;
+		if (this.ZoomLevel - zoomStep > 0.24f)
 		{
-			this.ZoomLevel -= num;
+			this.ZoomLevel -= zoomStep;
 		}
 	}
 
