@@ -42,13 +42,13 @@ public class PlayerGPSHandler : MonoBehaviour
 		base.enabled = false;
 		for (int i = 0; i < this.maxDots; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.dotSource);
-			this.lineDots.Add(gameObject);
-			gameObject.transform.parent = this.dotSource.transform.parent;
-			gameObject.GetComponent<Renderer>().enabled = false;
-			gameObject.SetActive(true);
+			GameObject dot = UnityEngine.Object.Instantiate<GameObject>(this.dotSource);
+			this.lineDots.Add(dot);
+			dot.transform.parent = this.dotSource.transform.parent;
+			dot.GetComponent<Renderer>().enabled = false;
+			dot.SetActive(true);
 
-			gameObject.transform.parent = null;
+			dot.transform.parent = null;
 		}
 		this.dotSource.GetComponent<Renderer>().enabled = false;
 	}
@@ -98,7 +98,6 @@ public class PlayerGPSHandler : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 		this.HasPathBeenDrawn = true;
-		yield break;
 	}
 
 	public void DisableGPS()
@@ -125,57 +124,56 @@ public class PlayerGPSHandler : MonoBehaviour
 			{
 				return;
 			}
-			float num = 10f;
-			int num2 = 0;
-			int num3 = 1;
-			Vector3 vector = Motorcycle_Controller.playerCar.transform.position;
-			Vector3 vector2 = this.StoredPath.corners[1];
-			bool flag = false;
+			float dotSpacing = 10f;
+			int dotsPlaced = 0;
+			int cornerIndex = 1;
+			Vector3 segmentStart = Motorcycle_Controller.playerCar.transform.position;
+			Vector3 segmentEnd = this.StoredPath.corners[1];
+			bool pathEnded = false;
 			for (int i = 0; i < this.maxDots; i++)
 			{
-				Transform transform = this.lineDots[i].transform;
-				if (flag)
+				Transform dot = this.lineDots[i].transform;
+				if (pathEnded)
 				{
-					transform.GetComponent<Renderer>().enabled = false;
+					dot.GetComponent<Renderer>().enabled = false;
 				}
 				else
 				{
-					float num4 = Vector3.Distance(vector, vector2);
+					float segmentLength = Vector3.Distance(segmentStart, segmentEnd);
 					
-					while (num4 < num && !flag)
+					while (segmentLength < dotSpacing && !pathEnded)
 					{
-						if (num3 + 1 < this.StoredPath.corners.Length)
+						if (cornerIndex + 1 < this.StoredPath.corners.Length)
 						{
-							vector = this.StoredPath.corners[num3];
-							vector2 = this.StoredPath.corners[num3 + 1];
-							num4 = Vector3.Distance(vector, vector2);
-							num3++;
+							segmentStart = this.StoredPath.corners[cornerIndex];
+							segmentEnd = this.StoredPath.corners[cornerIndex + 1];
+							segmentLength = Vector3.Distance(segmentStart, segmentEnd);
+							cornerIndex++;
 						}
 						else
 						{
-							flag = true;
-							transform.GetComponent<Renderer>().enabled = false;
+							pathEnded = true;
+							dot.GetComponent<Renderer>().enabled = false;
 						}
 					}
-					Vector3 vector3 = vector2 - vector;
-					vector3.Normalize();
-					float d = num;
-					Vector3 target = vector + (d * vector3 + Vector3.up);
-					transform.position = Vector3.Lerp(transform.position, target, Time.deltaTime * this.lerpSpeed);
-					transform.transform.forward = vector3;
-					transform.GetComponent<Renderer>().enabled = true;
-					vector = transform.position + Vector3.down;
+					Vector3 direction = segmentEnd - segmentStart;
+					direction.Normalize();
+					Vector3 target = segmentStart + (dotSpacing * direction + Vector3.up);
+					dot.position = Vector3.Lerp(dot.position, target, Time.deltaTime * this.lerpSpeed);
+					dot.forward = direction;
+					dot.GetComponent<Renderer>().enabled = true;
+					segmentStart = dot.position + Vector3.down;
 
-					num2++;
+					dotsPlaced++;
 				}
 			}
-			if (num2 == 1)
+			if (dotsPlaced == 1)
 			{
-				vector = Motorcycle_Controller.playerCar.transform.position;
-				vector2 = this.StoredDestination;
-				Vector3 position = (vector + vector2) * 0.5f;
+				segmentStart = Motorcycle_Controller.playerCar.transform.position;
+				segmentEnd = this.StoredDestination;
+				Vector3 position = (segmentStart + segmentEnd) * 0.5f;
 				this.lineDots[0].transform.position = position;
-				this.lineDots[0].transform.LookAt(vector2);
+				this.lineDots[0].transform.LookAt(segmentEnd);
 			}
 		}
 		else
@@ -339,8 +337,7 @@ public class PlayerGPSHandler : MonoBehaviour
 			return;
 		}
 
-		bool flag5 = this.StoredPath.corners.Length == 0;
-		if (flag5)
+		if (this.StoredPath.corners.Length == 0)
 		{
 			return;
 		}
@@ -350,16 +347,16 @@ public class PlayerGPSHandler : MonoBehaviour
 			this.GPSTrail.SetVertexCount(this.StoredPath.corners.Length);
 		}
 
-		float num = 0f;
+		float pathLength = 0f;
 		for (int j = 0; j < this.StoredPath.corners.Length; j++)
 		{
 			if (j > 0)
 			{
-				num += Vector3.Distance(this.StoredPath.corners[j - 1], this.StoredPath.corners[j]);
+				pathLength += Vector3.Distance(this.StoredPath.corners[j - 1], this.StoredPath.corners[j]);
 			}
 			if (j == 1)
 			{
-				this.DistToNextCorner = num;
+				this.DistToNextCorner = pathLength;
 			}
 			if (this.DrawLines)
 			{
