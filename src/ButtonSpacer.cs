@@ -16,7 +16,7 @@ public class ButtonSpacer : MonoBehaviour {
 		allButtons.Add(initialWidget);
 		allclickies.Add(initialButton);
 		for(int i=1; i<LevelManager.maxLevels; i++) {
-			GameObject inst = (GameObject)UnityEngine.Object.Instantiate(initialButton.gameObject);
+			GameObject inst = UnityEngine.Object.Instantiate(initialButton.gameObject);
 			inst.transform.parent = initialButton.transform.parent;
 			inst.transform.localPosition = initialButton.transform.localPosition;
 			inst.transform.localScale = initialButton.transform.localScale;

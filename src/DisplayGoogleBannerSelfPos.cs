@@ -31,7 +31,7 @@ public class DisplayGoogleBannerSelfPos : MonoBehaviour {
 	{
 		WantedAdHeight = Mathf.FloorToInt(60f/DP);
 
-		UIRoot ActiveRoot = (UIRoot)Rooter.selfRoot;
+		UIRoot ActiveRoot = Rooter.selfRoot;
 
 
 		Debug.Log ("DPI: "+ScrDPI);

@@ -46,7 +46,7 @@ public class PlayerMinimapIcon : MonoBehaviour
 
 	private float FixAngle(float Angle)
 	{
-		Angle -= 360f * (float)Mathf.FloorToInt(Angle / 360f);
+		Angle -= 360f * Mathf.FloorToInt(Angle / 360f);
 		if (Angle >= 180f)
 		{
 			Angle = -(180f - (Angle - 180f));
