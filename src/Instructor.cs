@@ -137,13 +137,11 @@ public class Instructor : MonoBehaviour
 
 	private void updateHideyStuff()
 	{
-		// Despite the variable name, a true value here shows the overlay objects, and false hides
-		// them.
-		bool doHide = FrameTicker.doingPause;
+		bool doShow = FrameTicker.doingPause;
 		
-		if(doHide != showingHideyStuff)
+		if(doShow != showingHideyStuff)
 		{
-			if(doHide)
+			if(doShow)
 			{
 				showHideyStuff();
 			}else
@@ -832,7 +830,7 @@ public class Instructor : MonoBehaviour
 				
 				for(int i = 1; i<6; i++)
 				{
-					bool doShowarker = false;
+					bool doShowMarker = false;
 					
 					// An opponent between 4 and 400 units away at an absolute angle above 0.3 gets
 					// a full-strength marker. Otherwise, while still in range, showTime halves
@@ -842,28 +840,28 @@ public class Instructor : MonoBehaviour
 					{
 						if(Mathf.Abs(playerCompetitor.cachedVehicleAngles[i]) > 0.3f)
 						{
-							doShowarker = true;
+							doShowMarker = true;
 							anchorSprites[i].showTime = 1.0f;
 						}else
 						{
-							doShowarker = false;
+							doShowMarker = false;
 							anchorSprites[i].showTime *= 0.5f;
 						}
 					}
 					
 					// Any positive showTime keeps the marker visible while it fades, but hiding,
 					// the first race or the competitor's doShowMarkers flag turn it off.
-					doShowarker = (!doHide && !RaceManager.isFirstRace && (doShowarker || anchorSprites[i].showTime>0f) && Motorcycle_Controller.playerCar.competitor.doShowMarkers);
+					doShowMarker = (!doHide && !RaceManager.isFirstRace && (doShowMarker || anchorSprites[i].showTime>0f) && Motorcycle_Controller.playerCar.competitor.doShowMarkers);
 	
-					if(markerSprites[i].enabled != doShowarker)
+					if(markerSprites[i].enabled != doShowMarker)
 					{
-						markerSprites[i].enabled = doShowarker;
+						markerSprites[i].enabled = doShowMarker;
 					}
-					if(markerSprites[i].gameObject.activeSelf != doShowarker)
+					if(markerSprites[i].gameObject.activeSelf != doShowMarker)
 					{
-						markerSprites[i].gameObject.SetActive(doShowarker);
+						markerSprites[i].gameObject.SetActive(doShowMarker);
 					}
-					if(doShowarker)
+					if(doShowMarker)
 					{
 						float alpha = Mathf.Clamp01(anchorSprites[i].showTime);
 						
