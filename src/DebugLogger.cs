@@ -59,15 +59,15 @@ public class DebugLogger : MonoBehaviour
 	void RegisterLogCallback()
 	{
 		//Register with the main engine/runtime log.
-		Application.logMessageReceived += HandleHandleLogCallbackhandler;		
+		Application.logMessageReceived += HandleLog;		
 	}
 	
 	void UnlinkLogCallback()
 	{
-		Application.logMessageReceived -= HandleHandleLogCallbackhandler;		
+		Application.logMessageReceived -= HandleLog;		
 	}
 	
-	void HandleHandleLogCallbackhandler (string inCondition, string inStackTrace, LogType inType)
+	void HandleLog (string inCondition, string inStackTrace, LogType inType)
 	{
 		//Capture and compare strings. 
 		if(lastMessage == inCondition)

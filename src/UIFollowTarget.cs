@@ -42,9 +42,9 @@ public class UIFollowTarget : MonoBehaviour
             Vector3 pos = mTrans.localPosition;
             pos.x = Mathf.FloorToInt(pos.x) * horizontalRangeMultiplier;
             pos.y = Mathf.FloorToInt(pos.y);
-            float extents = 60 - (UIRoot.list[0].manualHeight * .5f);
-            float extents2 = 160 - (UIRoot.list[0].manualHeight * .5f);
-            pos.y = Mathf.Clamp(pos.y, extents, extents2);
+            float minY = 60 - (UIRoot.list[0].manualHeight * .5f);
+            float maxY = 160 - (UIRoot.list[0].manualHeight * .5f);
+            pos.y = Mathf.Clamp(pos.y, minY, maxY);
             pos.z = 0;
 
             mTrans.localPosition = pos;
