@@ -73,7 +73,7 @@ public class LevelManager : MonoBehaviour {
 		{
 			if(!hasSortedRaces)
 			{
-				RaceHandler r = LevelManager.raceForLevel(0);
+				LevelManager.raceForLevel(0);
 			}
 			return sortedRaces.Count;
 		}
@@ -127,7 +127,7 @@ public class LevelManager : MonoBehaviour {
 	
 	public static int refreshRaceStars()
 	{
-		RaceHandler race = raceForLevel(0);		
+		raceForLevel(0);		
 		int total = 0;
 		for(int i = 0; i < sortedRaces.Count; i++)
 		{

@@ -134,7 +134,6 @@ public class RaceManager : MonoBehaviour {
 		{
 			MinimapManager.Instance.ClearAllMarkers ();
 		}
-		RaceHandler tmp = currentRace;
 		currentRace = null;
 		if (restarting)
 		{
@@ -266,7 +265,7 @@ public class RaceManager : MonoBehaviour {
 		{
 			_character_for_competitor.Add(i);
 			_position_for_competitor.Add(i);
-			_distance_for_competitor.Add((float)(i));
+			_distance_for_competitor.Add(i);
 		}
 		if (currentPlayerCharacter < MAX_COMPETITORS)
 		{
@@ -308,7 +307,7 @@ public class RaceManager : MonoBehaviour {
 		{
 			Debug.Log("player " + i + " is using character " + getCharacterForCompetitor(i));
 		}
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < NUM_CHARACTERS; i++)
 		{
 			Debug.Log("character " + i + " is being played by competitor " + getCompetitorForCharacter(i));
 		}
@@ -367,20 +366,20 @@ public class RaceManager : MonoBehaviour {
 	{
 		for (int i = 0; i < MAX_COMPETITORS; i++)
 		{
-			int out_val = 0;
-			float val = _distance_for_competitor[i];
+			int position = 0;
+			float distance = _distance_for_competitor[i];
 			for (int j = 0; j < MAX_COMPETITORS; j++)
 			{
-				if (_distance_for_competitor[j] > val)
+				if (_distance_for_competitor[j] > distance)
 				{
-					out_val++;
+					position++;
 				}
-				if (_distance_for_competitor[j] == val && i < j)
+				if (_distance_for_competitor[j] == distance && i < j)
 				{
-					out_val++;
+					position++;
 				}
 			}
-			_position_for_competitor[i] = out_val;
+			_position_for_competitor[i] = position;
 		}
 	}
 
