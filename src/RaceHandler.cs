@@ -34,8 +34,8 @@ public class RaceHandler : MonoBehaviour {
 
     public BONUSTYPE                myBonusType = BONUSTYPE.NOCRASH;
 
-    private int                     _highestLevelIndex = 0;
-    public int                      highestWaypointIndex { get { return _highestLevelIndex; } }
+    private int                     _highestWaypointIndex = 0;
+    public int                      highestWaypointIndex { get { return _highestWaypointIndex; } }
 
     public string                   raceTitle = "Race Name 00";
     public string                   raceDescription = "Race Desc 00";
@@ -53,8 +53,8 @@ public class RaceHandler : MonoBehaviour {
         if ( inPoint != null ) {
             if ( _waypointList.IndexOf( inPoint ) == -1 ) {
                 _waypointList.Add( inPoint );
-                if ( inPoint.m_Index > _highestLevelIndex ) {
-                    _highestLevelIndex = inPoint.m_Index;
+                if ( inPoint.m_Index > _highestWaypointIndex ) {
+                    _highestWaypointIndex = inPoint.m_Index;
                 }
             }
             else {
@@ -79,7 +79,7 @@ public class RaceHandler : MonoBehaviour {
             _waypointList[i] = null;
         }
         _waypointList.Clear();
-        _highestLevelIndex = -1;
+        _highestWaypointIndex = -1;
     }
 
 //------------------------------------------------------------------
@@ -296,7 +296,7 @@ public class RaceHandler : MonoBehaviour {
                 child.gameObject.SetActive( inVal );
             }
         }
-        if ( ((bool)levelBits) ) {
+        if ( levelBits ) {
             levelBits.SetActive( inVal );
             if ( RaceSelectorManager.self != null ) {
                 RaceSelectorManager.self.enableFor( raceNumber, forceAll );
@@ -451,9 +451,8 @@ public class RaceHandler : MonoBehaviour {
 
             spawnedCars.Add( theNewCar );
 
-            int startPositionIndex =  i;
-            theNewCar.transform.position = startPositions[startPositionIndex].transform.position + Vector3.up * 0.2f;
-            theNewCar.transform.rotation = startPositions[startPositionIndex].transform.rotation;
+            theNewCar.transform.position = startPositions[i].transform.position + Vector3.up * 0.2f;
+            theNewCar.transform.rotation = startPositions[i].transform.rotation;
             theNewCar.makeCompetitor( i, RaceManager.getCharacterForCompetitor(i) );
             theNewCar.competitor.m_AIEnabled = true;
             theNewCar.gameObject.SetActive(  i==0 ? true : i>0 ? !RaceManager.isFirstRace : false ); /* deactivate the cars that are not player */
