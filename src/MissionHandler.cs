@@ -125,10 +125,10 @@ public class MissionHandler : MonoBehaviour {
 
     List<Motorcycle_Controller> friendlies = new List<Motorcycle_Controller>();
     List<Motorcycle_Controller> others = new List<Motorcycle_Controller>();
-	Motorcycle_Controller temp_bearer;
+	Motorcycle_Controller _bearer;
     public Motorcycle_Controller bearer {
         get {
-            return temp_bearer;
+            return _bearer;
         }
     }
 
@@ -301,12 +301,12 @@ public class MissionHandler : MonoBehaviour {
 
 					SoundHandler.playClip(SoundHandler.Sounds.popcone);
 
-    	            if (temp_bearer !=null){
-						temp_bearer.isBearer = false;
+    	            if (_bearer !=null){
+						_bearer.isBearer = false;
         	        }
 
             	    inController.isBearer = true;
-					temp_bearer = inController;
+					_bearer = inController;
 
                 	if (!inController.isAI){
 						inController.useNos(false,true,false,false,false);
@@ -376,7 +376,7 @@ public class MissionHandler : MonoBehaviour {
 			else if (currentState == MissionState.state_got_contraband){
 				if (Time.time > lastStateChangeTime + 1f){
 					SoundHandler.playClip(SoundHandler.Sounds.popcone);	
-					bool playerIsBearer = temp_bearer.isPlayerTeam;
+					bool playerIsBearer = _bearer.isPlayerTeam;
 					bool nextIsPlayer = inController.isPlayerTeam;
 					bool isFriendly = inTarget.isFriendly;
 
@@ -416,11 +416,11 @@ public class MissionHandler : MonoBehaviour {
 									Instructor.flash("Knock it off them!");
 									SimpleBonusHandler.justText("Recover it!");
 
-									temp_bearer.isBearer = false;
+									_bearer.isBearer = false;
 									inController.isBearer = true;
-									temp_bearer = inController;
+									_bearer = inController;
 									updateMarkers();
-                   	           	playerTarget.setTarget(temp_bearer.transform,false,true);
+                   	           	playerTarget.setTarget(_bearer.transform,false,true);
                		        	aiTarget.setTarget(dropoffs_others[modWins].transform,false,true);
 									updateTargets();
 									lastSnagTime = Time.time;
@@ -470,12 +470,12 @@ public class MissionHandler : MonoBehaviour {
 	       	                }
 									SimpleBonusHandler.justText("Deliver it!");
 
-									temp_bearer.isBearer = false;
+									_bearer.isBearer = false;
 									inController.isBearer = true;
-									temp_bearer = inController;
+									_bearer = inController;
 									updateMarkers();
                    	           	playerTarget.setTarget(dropoffs_friendly[modWins].transform,false,true);
-               		        	aiTarget.setTarget(temp_bearer.transform,false,true);
+               		        	aiTarget.setTarget(_bearer.transform,false,true);
 									updateTargets();
 									lastSnagTime = Time.time;
 									lastStateChangeTime = Time.time;
@@ -496,7 +496,7 @@ public class MissionHandler : MonoBehaviour {
                       	 	numWins += 1;
 						currentHighestScore = playerScore > enemyScore ? playerScore : enemyScore;
 
-                    	temp_bearer.isBearer = false;
+                    	_bearer.isBearer = false;
 						currentState = MissionState.state_get_contraband;
 
 						
@@ -533,10 +533,9 @@ public class MissionHandler : MonoBehaviour {
         int vehicleNum = VehicleManager.selectedVehicle;
         List<Motorcycle_Controller> vehicles = VehicleManager.self.availableVehicles;
 
-        GameObject toReturn = VehicleManager.spawnAndEnableCar(vehicles[vehicleNum], false);
+        GameObject vehicle = VehicleManager.spawnAndEnableCar(vehicles[vehicleNum], false);
 
 
-        GameObject vehicle = toReturn;
 
         
         if (vehicle.GetComponent<CarMain>())
@@ -1001,21 +1000,21 @@ public class MissionHandler : MonoBehaviour {
                 if (hit != null){
                     if (!hit.isAI){
 
-                        float tempApproxMomentum= inCollision.relativeVelocity.magnitude;
+                        float impactSpeed= inCollision.relativeVelocity.magnitude;
 
 
                         if (ownController != null && ownController.isAI){
-                            float damageNum = ownController.carHealth;
+                            float oldHealth = ownController.carHealth;
 
                             float newHealth;
                             if (ownController.isBike){
-                                newHealth = damageNum - (tempApproxMomentum * 0.064f);
+                                newHealth = oldHealth - (impactSpeed * 0.064f);
                             }
                             else {
-                                newHealth = damageNum - (tempApproxMomentum * 0.024f);
+                                newHealth = oldHealth - (impactSpeed * 0.024f);
                             }
                             ownController.carHealth = newHealth;
-                            bool justCaught = (damageNum > 0 && newHealth <= 0);
+                            bool justCaught = (oldHealth > 0 && newHealth <= 0);
                             if (justCaught == true){
                                 Debug.Log("Triggered - "+this);
 

@@ -328,7 +328,7 @@ public class MissionStarter : MonoBehaviour {
                     infoLabel.text = "Pull over to begin!";
                     //Colour sub_stars to visualize progress
 
-                    MinimapManager.MarkerSprites num = currentMisison.getMarkerSprite();
+                    MinimapManager.MarkerSprites markerSprite = currentMisison.getMarkerSprite();
 
                     sub_star_on[0].SetActive(currentMisison.star1);
                     sub_star_on[1].SetActive(currentMisison.star2);
