@@ -186,19 +186,19 @@ public class Landenex_MissionStart : LandenexMenu
 
 		poppedUpTime = Time.time;
 	
-		var num = "" +  ((RaceManager.currentRace != null ? RaceManager.currentRace.raceNumber : MissionManager.currentMission.missionNumber)+1);
+		var numberText = "" +  ((RaceManager.currentRace != null ? RaceManager.currentRace.raceNumber : MissionManager.currentMission.missionNumber)+1);
 		
-		if (num.Length == 1) {
-			num = "0" + num;
+		if (numberText.Length == 1) {
+			numberText = "0" + numberText;
 		}
 
 		if (MissionManager.currentMission != null) {
-			titleLabel.text = "[ffff88]" + num + "[-] : " + MissionManager.currentMission.missionTitle + "!";
+			titleLabel.text = "[ffff88]" + numberText + "[-] : " + MissionManager.currentMission.missionTitle + "!";
 		} else if (RaceManager.currentRace != null) {
 			if (RaceManager.isFirstRace) {
 				titleLabel.text = "[ffff88] Quick Tutorial [-]";
 			} else {
-				titleLabel.text = "[ffff88]" + num + "[-] : " + RaceManager.currentRace.raceTitle + "!";
+				titleLabel.text = "[ffff88]" + numberText + "[-] : " + RaceManager.currentRace.raceTitle + "!";
 			}
 		} else {
 			titleLabel.text = "Loading...";

@@ -72,9 +72,9 @@ public class Landenex_Select : LandenexMenu
 
 			cachedHandler.setTriggers(true, false);
 
-			bool l3 = (cachedHandler.raceNumber == 0 || LevelManager.isLevelUnlocked(cachedHandler.raceNumber));
+			bool unlocked = (cachedHandler.raceNumber == 0 || LevelManager.isLevelUnlocked(cachedHandler.raceNumber));
 
-			if (l3) {
+			if (unlocked) {
 				pan1_title.text = cachedHandler.raceTitle + " - " + 3 + " laps";
 			} else {
 				pan1_title.text = "Get 1 [FFFF80]star[-] in the last race to play!";
@@ -138,14 +138,13 @@ public class Landenex_Select : LandenexMenu
 	public void startRace(RaceHandler inHandler)
 	{
 		RaceManager.hideOtherTriggers();
-		RaceHandler myHandler = inHandler;
 		
-		if (myHandler != null) {
-			if (LevelManager.isLevelUnlocked(myHandler)) {
+		if (inHandler != null) {
+			if (LevelManager.isLevelUnlocked(inHandler)) {
 				popDown (false);
 				pauseCar(false);
 				StateManager.controlSelectClosed();
-				RaceManager.startRace(myHandler);
+				RaceManager.startRace(inHandler);
 			} else {
 				SoundHandler.playClip(SoundHandler.Sounds.ouch);
 			}
@@ -271,12 +270,12 @@ public class Landenex_Select : LandenexMenu
 				targetPosition = cachedWaypoint.transform.position;
 
 			// DISTANCES
-			float p1 = (previewCamera.transform.position - targetPosition).sqrMagnitude;
+			float targetSqrDistance = (previewCamera.transform.position - targetPosition).sqrMagnitude;
 
 			RaceWaypoint secondWaypoint = cachedHandler.getClosestWaypoint(previewCamera.transform.position, previewCameraTarget, 0, RaceWaypoint.WaypointLocation.loc_either);
 			var secondNearest = secondWaypoint != null ? secondWaypoint.transform.position : targetPosition;
 
-			float p2 = (previewCamera.transform.position - secondNearest).sqrMagnitude;
+			float secondSqrDistance = (previewCamera.transform.position - secondNearest).sqrMagnitude;
 
 			// LERP ROTATION TO TARGET
 			targetPosition += (Vector3.up*xpreviewCameraHeight);
@@ -292,7 +291,7 @@ public class Landenex_Select : LandenexMenu
 			previewCamera.transform.position += previewCamera.transform.forward * Time.deltaTime * xpreviewCameraSpeed;
 
 			// NEXT WAYPOINT
-			if (p1 < 50 || p2 < 50) {
+			if (targetSqrDistance < 50 || secondSqrDistance < 50) {
 				previewCameraTarget = wrapWaypoint(previewCameraTarget+1);
 				startPos = previewCamera.transform.position;
 				cachedWaypoint = cachedHandler.getClosestWaypoint(previewCamera.transform.position, previewCameraTarget, 0, RaceWaypoint.WaypointLocation.loc_either);
