@@ -11,12 +11,12 @@ public class CollectyCoin : MonoBehaviour
 
 	public static void addCoin(int inGroup = 0)
 	{
-		int nActiveVal = getNumCollectedCoins(inGroup);
-		nActiveVal++;
+		int numCollected = getNumCollectedCoins(inGroup);
+		numCollected++;
 		
-		setHighestNosCache(inGroup, nActiveVal);
+		setHighestNosCache(inGroup, numCollected);
 		
-		GoogleAnalytics.Instance.LogEvent("Unlocks_Group" + inGroup, "Items Collected : " + nActiveVal, string.Empty,
+		GoogleAnalytics.Instance.LogEvent("Unlocks_Group" + inGroup, "Items Collected : " + numCollected, string.Empty,
 		                                  0);
 		
 		dirtyCache();
@@ -100,12 +100,12 @@ public class CollectyCoin : MonoBehaviour
 				stopCheckingForCoins = true;
 			}
 
-			MissionHandler[] allCoins2 = FindObjectsOfType(typeof(MissionHandler)) as MissionHandler[];
+			MissionHandler[] allMissions = FindObjectsOfType(typeof(MissionHandler)) as MissionHandler[];
 			
-			_numCoinsCache += allCoins2.Length * 4;
-			_numMissionsCache = allCoins2.Length;
+			_numCoinsCache += allMissions.Length * 4;
+			_numMissionsCache = allMissions.Length;
 
-			if(allCoins2.Length == 0 && allCoins.Length == 0)
+			if(allMissions.Length == 0 && allCoins.Length == 0)
 			{
 				Debug.LogError("Stopping coin check...(handlers)");
 				stopCheckingForCoins = true;
@@ -179,9 +179,9 @@ public class CollectyCoin : MonoBehaviour
 				}
 			}
 			
-			MissionHandler[] allCoins2 = FindObjectsOfType(typeof(MissionHandler)) as MissionHandler[];
+			MissionHandler[] allMissions = FindObjectsOfType(typeof(MissionHandler)) as MissionHandler[];
 			
-			foreach(MissionHandler c in allCoins2)
+			foreach(MissionHandler c in allMissions)
 			{
 				c.getMarkerSprite();
 				cachedVal += c.numStars;

@@ -264,21 +264,20 @@ public class GameManager : MonoBehaviour {
 		}
 		hidePrefab(inObject);
 		bool instanced = inObject.GetInstanceID() > 0;
-		var tempObject = inObject;
-		DontDestroyOnLoad(tempObject);
-		var hidescript = tempObject.GetComponent<ObjectHide>();
+		DontDestroyOnLoad(inObject);
+		var hidescript = inObject.GetComponent<ObjectHide>();
 		if (hidescript != null) {
 			hidescript.enabled = false;
 		}
 		if (hidescript != null) {
 			DestroyImmediate(hidescript);
 		}
-		tempObject.gameObject.SetActive(true);
+		inObject.gameObject.SetActive(true);
 		if (instanced) {
-			tempObject.transform.parent = Rooter.self.transform;
-			tempObject.transform.localScale = new Vector3(1, 1, 1);
+			inObject.transform.parent = Rooter.self.transform;
+			inObject.transform.localScale = new Vector3(1, 1, 1);
 		}
-		activeUIPrefabs.Add(tempObject);
+		activeUIPrefabs.Add(inObject);
 		
 		FrameTicker.fullUpdateFrames = 25;
 	}
