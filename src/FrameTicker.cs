@@ -6,7 +6,7 @@ public class FrameTicker : MonoBehaviour {
 	public static float saturationTimer;
 	public static bool doingPause;
 	public static bool doingBackScreen;
-	// No screen effect stands for the pause here, so the pause button stops time itself.
+	// The pause has no screen effect, so the pause button stops time itself.
 	public static bool noEffects = true;
 	public static bool HQMode;
 	public static float defaultScale = 1f;

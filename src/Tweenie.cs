@@ -13,7 +13,7 @@ public class Tweenie : MonoBehaviour
 	public float initialDistance;
 	public float counter;
 	public float velo;
-	float tvxSpeed = 2;
+	float tweenSpeed = 2;
 	public bool ticked;
 	public bool finished;
 	public float outPos;
@@ -62,7 +62,7 @@ public class Tweenie : MonoBehaviour
 			FrameTicker.fullUpdateFrames = 25;
 
 			if (!ticked) {
-				counter += tvxSpeed * Time.deltaTime;
+				counter += tweenSpeed * Time.deltaTime;
 				
 				if (counter > bouncePoint) {
 					ticked = true;
