@@ -281,11 +281,11 @@ public class Landenex_Select : LandenexMenu
 			targetPosition += (Vector3.up*xpreviewCameraHeight);
 
 			Transform t = previewCamera.transform;
-			Quaternion r1 = t.rotation;
+			Quaternion oldRotation = t.rotation;
 			t.LookAt(targetPosition);
-			Quaternion r2 = t.rotation;
+			Quaternion lookRotation = t.rotation;
 			
-			previewCamera.transform.rotation = Quaternion.Lerp(r1, r2, Time.deltaTime);
+			previewCamera.transform.rotation = Quaternion.Lerp(oldRotation, lookRotation, Time.deltaTime);
 
 			// MOVE FORWARD
 			previewCamera.transform.position += previewCamera.transform.forward * Time.deltaTime * xpreviewCameraSpeed;

@@ -238,9 +238,9 @@ public class MissionStarter : MonoBehaviour {
 
         for (int p = 0; p < blinkySprites.Length; p++) {
             float targetScale = 1.0f;
-            float s = blinkySprites[p].transform.localScale.x;
-            float n = s + (targetScale - s) * Time.deltaTime;
-            blinkySprites[p].transform.localScale = Vector3.one * n;
+            float scale = blinkySprites[p].transform.localScale.x;
+            float newScale = scale + (targetScale - scale) * Time.deltaTime;
+            blinkySprites[p].transform.localScale = Vector3.one * newScale;
         }
 
         if (Landenex_Eval.doingEval) {
