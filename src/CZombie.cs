@@ -69,7 +69,7 @@ public class CZombie : CObject
 			KOTime = Time.time;
 		}
 
-		if((bool)GetComponent<Collider>())
+		if(GetComponent<Collider>())
 			GetComponent<Collider>().isTrigger = true;
 
 		if(wheel_down)

@@ -821,7 +821,7 @@ public class CarMain : MonoBehaviour
         {
             EVP.VehicleDamage damage = m_Car.GetComponent<EVP.VehicleDamage>();
             // Repairs only when the car has a VehicleDamage component.
-            if ((bool)damage)
+            if (damage)
             {
                 damage.Repair();
             }

@@ -288,7 +288,7 @@ public class Competitor : MonoBehaviour {
 		if( RaceManager.lastRace != null ) {
 			int waypointCount = RaceManager.lastRace.highestWaypointIndex;
 			float highestIndex = waypointCount * 3f;
-			float myVal = (float)currentID;
+			float myVal = currentID;
 			percentFinished = myVal / highestIndex;
 			if( isPlayerVehicle ) {
 				if( RaceManager.midOrOutro ) {				
@@ -1880,7 +1880,7 @@ public class Competitor : MonoBehaviour {
 		
 		if( nextWaypoint != null ) {
 		
-			float currentDistance = (float)currentID;
+			float currentDistance = currentID;
 			
 			currentDistance += percentToNextWaypoint();
 			
@@ -2100,12 +2100,12 @@ public class Competitor : MonoBehaviour {
 		
 		if( doDebug ) {
 			if( beacon4 == null ) {
-				beacon4 = (GameObject)Instantiate( VehicleManager.self.marker4Prefab);
+				beacon4 = Instantiate( VehicleManager.self.marker4Prefab);
 				beacon4.transform.parent = null;	
 			}
 			
 			if( beacon5 == null ) {
-				beacon5 = (GameObject)Instantiate( VehicleManager.self.marker5Prefab );
+				beacon5 = Instantiate( VehicleManager.self.marker5Prefab );
 				beacon4.transform.parent = null;
 			}
 		}

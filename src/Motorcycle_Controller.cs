@@ -674,7 +674,7 @@ public class Motorcycle_Controller : MonoBehaviour {
       competitor = gameObject.AddComponent<Competitor>();
       
       // HUD Shizzle
-      GameObject hud = (GameObject)GameObject.Instantiate (VehicleManager.self.CarHudPrefab);
+      GameObject hud = GameObject.Instantiate (VehicleManager.self.CarHudPrefab);
       hudObject = hud.GetComponent<CarHud> ();
       hudObject.myController = this;
       hudObject.transform.localEulerAngles = Vector3.zero;
@@ -1498,7 +1498,7 @@ public class Motorcycle_Controller : MonoBehaviour {
             levelFac = 0.24f;
           }
           
-          _vControl.maxDriveForce = initialPower * (1f + (((float)levelFac)));
+          _vControl.maxDriveForce = initialPower * (1f + levelFac);
         }
       }
 

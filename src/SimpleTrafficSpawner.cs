@@ -79,7 +79,7 @@ public class SimpleTrafficSpawner : MonoBehaviour
         SimpleTrafficSpawner.pointList = new List<List<SimpleTrafficPoint>>();
         SimpleTrafficSpawner.simplePointList = new List<SimpleTrafficPoint>();
         SimpleTrafficSpawner.loopMax = new List<int>();
-        for (int i = 0; (float)i < this.maxGroups; i++)
+        for (int i = 0; i < this.maxGroups; i++)
         {
             SimpleTrafficSpawner.loopMax.Add(0);
             SimpleTrafficSpawner.pointList.Add(new List<SimpleTrafficPoint>());

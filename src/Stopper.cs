@@ -57,7 +57,7 @@ public class Stopper : Weapon
         {
             RaycastHit hit;
             Ray theRay = new Ray(transform.position + Vector3.up * 10.0f, Vector3.up * -1f);
-            if (Physics.Raycast(theRay, out hit, Mathf.Infinity, (int)placementMask))
+            if (Physics.Raycast(theRay, out hit, Mathf.Infinity, placementMask))
             {
                 transform.position = hit.point;
                 transform.forward = hit.normal;
@@ -70,7 +70,7 @@ public class Stopper : Weapon
 
             RaycastHit hit;
             Ray theRay = new Ray(transform.position + Vector3.up * 10.0f, Vector3.up * -1f);
-            if (Physics.Raycast(theRay, out hit, Mathf.Infinity, (int)placementMask))
+            if (Physics.Raycast(theRay, out hit, Mathf.Infinity, placementMask))
             {
                 transform.position = hit.point;
             }

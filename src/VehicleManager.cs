@@ -225,7 +225,7 @@ public class VehicleManager : MonoBehaviour
 	public static GameObject spawnAndEnableCar(GameObject go, bool doEnable=false)
 	{
 		// Spawn it!
-		GameObject spawnCar = (GameObject)Instantiate(go);
+		GameObject spawnCar = Instantiate(go);
 		lastCar = spawnCar;
 		
 		ObjectHide hider = spawnCar.GetComponent<ObjectHide>();
