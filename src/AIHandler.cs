@@ -416,9 +416,7 @@ public class AIHandler : MonoBehaviour
         point1 = StoredDestination;
         point2 = AfterDestination;
 
-        uint mask = uint.MaxValue;
-
-        onMesh = NavMesh.SamplePosition(_transform.position, out sampledHitPosition, 1, (int)mask);
+        onMesh = NavMesh.SamplePosition(_transform.position, out sampledHitPosition, 1, NavMesh.AllAreas);
 
         getPathPoints();
 

@@ -740,8 +740,7 @@ public class CarMain : MonoBehaviour
     static public Vector3 getLocalDegrees(Quaternion rotation)
     {
         Vector3 radians = getLocalRadians(rotation);
-        // 57.29578 is degrees per radian.
-        return new Vector3(radians.x * 57.29578f, radians.y * 57.29578f, radians.z * 57.29578f);
+        return new Vector3(radians.x * Mathf.Rad2Deg, radians.y * Mathf.Rad2Deg, radians.z * Mathf.Rad2Deg);
     }
 
     /// <summary>
