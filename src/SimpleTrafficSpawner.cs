@@ -88,11 +88,11 @@ public class SimpleTrafficSpawner : MonoBehaviour
         for (int j = 0; j < base.transform.childCount; j++)
         {
             Transform child = base.transform.GetChild(j);
-            SimpleTrafficPoint component = child.GetComponent<SimpleTrafficPoint>();
-            component._transform = component.transform;
-            int loopGroup = component.loopGroup;
+            SimpleTrafficPoint point = child.GetComponent<SimpleTrafficPoint>();
+            point._transform = point.transform;
+            int loopGroup = point.loopGroup;
             SimpleTrafficSpawner.loopMax[loopGroup]++;
-            SimpleTrafficSpawner.simplePointList.Add(component);
+            SimpleTrafficSpawner.simplePointList.Add(point);
             SimpleTrafficSpawner.pointList[loopGroup].Add(null);
         }
         for (int k = 0; k < SimpleTrafficSpawner.simplePointList.Count; k++)
@@ -100,23 +100,22 @@ public class SimpleTrafficSpawner : MonoBehaviour
             SimpleTrafficPoint simpleTrafficPoint = SimpleTrafficSpawner.simplePointList[k];
             SimpleTrafficSpawner.pointList[simpleTrafficPoint.loopGroup][simpleTrafficPoint.ID] = simpleTrafficPoint;
             bool parked = false;
-            bool flag = false;
+            bool spawn = false;
             if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.USE_CHANCE)
             {
-                float value = UnityEngine.Random.value;
-                flag = (value <= simpleTrafficPoint.spawnChance);
+                spawn = (UnityEngine.Random.value <= simpleTrafficPoint.spawnChance);
             }
             if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.ALWAYS_SPAWN)
             {
-                flag = true;
+                spawn = true;
             }
             if (simpleTrafficPoint.spawnType == SimpleTrafficPoint.SpawnType.NEVER_SPAWN)
             {
-                flag = false;
+                spawn = false;
             }
             if (simpleTrafficPoint.loopGroup == 0)
             {
-                flag = true;
+                spawn = true;
             }
             if (simpleTrafficPoint.loopGroup == 0)
             {
@@ -124,30 +123,30 @@ public class SimpleTrafficSpawner : MonoBehaviour
             }
             if (this.testMode)
             {
-                flag = (simpleTrafficPoint.loopGroup == this.testGroup && simpleTrafficPoint.ID == this.testNode);
+                spawn = (simpleTrafficPoint.loopGroup == this.testGroup && simpleTrafficPoint.ID == this.testNode);
             }
             if (SimpleTrafficSpawner.simplePointList[k].gameObject.transform.childCount > 0)
             {
-                flag = true;
+                spawn = true;
             }
-            if (flag)
+            if (spawn)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.templateList[k % this.templateList.Length]);
-                gameObject.transform.position = simpleTrafficPoint._transform.position + simpleTrafficPoint._transform.up * 0.14f;
-                gameObject.transform.eulerAngles = simpleTrafficPoint._transform.eulerAngles;
-                gameObject.GetComponent<CVehicle>().forceMeshID = simpleTrafficPoint.overrideSpawnType;
-                gameObject.GetComponent<CVehicle>().parked = parked;
-                gameObject.GetComponent<CVehicle>().enabled = true;
-                AIHandler component2 = gameObject.GetComponent<AIHandler>();
-                component2.currentWaypoint = simpleTrafficPoint.ID;
-                component2.initialWaypoint = simpleTrafficPoint.ID;
-                component2.currentGroup = simpleTrafficPoint.loopGroup;
-                gameObject.name = "vspawn_" + k;
-                gameObject.transform.parent = parentiser;
+                GameObject vehicle = UnityEngine.Object.Instantiate<GameObject>(this.templateList[k % this.templateList.Length]);
+                vehicle.transform.position = simpleTrafficPoint._transform.position + simpleTrafficPoint._transform.up * 0.14f;
+                vehicle.transform.eulerAngles = simpleTrafficPoint._transform.eulerAngles;
+                vehicle.GetComponent<CVehicle>().forceMeshID = simpleTrafficPoint.overrideSpawnType;
+                vehicle.GetComponent<CVehicle>().parked = parked;
+                vehicle.GetComponent<CVehicle>().enabled = true;
+                AIHandler ai = vehicle.GetComponent<AIHandler>();
+                ai.currentWaypoint = simpleTrafficPoint.ID;
+                ai.initialWaypoint = simpleTrafficPoint.ID;
+                ai.currentGroup = simpleTrafficPoint.loopGroup;
+                vehicle.name = "vspawn_" + k;
+                vehicle.transform.parent = parentiser;
 
                 if (SimpleTrafficSpawner.simplePointList[k].gameObject.transform.childCount > 0)
                 {
-                    SimpleTrafficSpawner.simplePointList[k].gameObject.transform.parent = gameObject.transform;
+                    SimpleTrafficSpawner.simplePointList[k].gameObject.transform.parent = vehicle.transform;
                 }
             }
         }
@@ -159,8 +158,8 @@ public class SimpleTrafficSpawner : MonoBehaviour
         {
             return Vector3.zero;
         }
-        int num = SimpleTrafficSpawner.loopMax[inGroup];
-        int index = inPoint % num;
+        int pointCount = SimpleTrafficSpawner.loopMax[inGroup];
+        int index = inPoint % pointCount;
         return SimpleTrafficSpawner.pointList[inGroup][index]._transform.position;
     }
 
