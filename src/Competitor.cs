@@ -991,14 +991,14 @@ public class Competitor : MonoBehaviour {
 		if( isPlayerVehicle && !GameManager.liteMode ) {
 			
 		
-			bool FLgrounded = myController.isAllGrounded;
+			bool allGrounded = myController.isAllGrounded;
 			
-			if( FLgrounded && !lastAllGrounded && isPlayerVehicle ) {
+			if( allGrounded && !lastAllGrounded && isPlayerVehicle ) {
 				myController.puffWheels();
 			}
 			
 			
-			lastAllGrounded = FLgrounded;
+			lastAllGrounded = allGrounded;
 
 		}
 		
@@ -1128,11 +1128,11 @@ public class Competitor : MonoBehaviour {
 
 		isReversing = _reverseTime > -1;
 		
-		bool isNotIntroEtc = RaceManager.lastRace.myState == RaceHandler.RaceState.INTRO || RaceManager.lastRace.myState == RaceHandler.RaceState.INIT;
+		bool isIntroOrInit = RaceManager.lastRace.myState == RaceHandler.RaceState.INTRO || RaceManager.lastRace.myState == RaceHandler.RaceState.INIT;
 		
-		bool letReverse = !isNotIntroEtc && !isReversing && ( _timeSinceReverse > 1 || _timeSinceReverse == -1) && !isFlashing && !doingCinematic;
+		bool letReverse = !isIntroOrInit && !isReversing && ( _timeSinceReverse > 1 || _timeSinceReverse == -1) && !isFlashing && !doingCinematic;
 		
-		if( !isNotIntroEtc && !doneIntroBoost && isPlayerVehicle && RaceManager.doneBoostExample && RaceManager.doneDriftExample && RaceManager.doneBoostExample2 && RaceManager.doneDriftExample2 ) {
+		if( !isIntroOrInit && !doneIntroBoost && isPlayerVehicle && RaceManager.doneBoostExample && RaceManager.doneDriftExample && RaceManager.doneBoostExample2 && RaceManager.doneDriftExample2 ) {
 			doneIntroBoost = true;
 			myController.useNos( false, false, false, false, true );
 			SoundHandler.playClip( SoundHandler.Sounds.weap_cannon );
@@ -1189,12 +1189,12 @@ public class Competitor : MonoBehaviour {
 			}
 			
 			if( !_ignoreOtherCars ) {
-				foreach( Motorcycle_Controller value in RaceManager.lastRace.spawnedCars ) {
-					if(  value != myController && value != null && !( value.competitor.isWaitingForRestore ) && !itsPlayer ) {
+				foreach( Motorcycle_Controller car in RaceManager.lastRace.spawnedCars ) {
+					if(  car != myController && car != null && !( car.competitor.isWaitingForRestore ) && !itsPlayer ) {
 						
-						Vector3 offsetz = base.transform.InverseTransformPoint( value.transform.position );
+						Vector3 offsetz = base.transform.InverseTransformPoint( car.transform.position );
 						
-						bool isPlayerVehicleCheck = !value.isAI;
+						bool isPlayerVehicleCheck = !car.isAI;
 						
 						if( Mathf.Abs( offsetz.y ) < 6 ) {
 														
@@ -1208,7 +1208,7 @@ public class Competitor : MonoBehaviour {
 									obstacleLeft = true;
 									_nav_sideVehicleIsAhead = offsetz.z > 0;
 									if( doDebug ) {
-										Debug.Log ( "the vehicle on my left is " + value.gameObject );
+										Debug.Log ( "the vehicle on my left is " + car.gameObject );
 									}	
 								}
 								
@@ -1222,7 +1222,7 @@ public class Competitor : MonoBehaviour {
 									_nav_sideVehicleIsAhead = offsetz.z > 0;
 									
 									if( doDebug ) {
-										Debug.Log ( "the vehicle on my right is " + value.gameObject );
+										Debug.Log ( "the vehicle on my right is " + car.gameObject );
 									}
 								}
 								
@@ -1300,9 +1300,9 @@ public class Competitor : MonoBehaviour {
 				_nav_isAvoiding = false;
 			}
 			
-			bool dupRoll = (_nav_lastAvoiding != _nav_isAvoiding );
+			bool avoidingChanged = (_nav_lastAvoiding != _nav_isAvoiding );
 			
-			if( ffc % 7 == 0 || dupRoll ) {
+			if( ffc % 7 == 0 || avoidingChanged ) {
 				if( !isReversing && letReverse ) {
 					if( passedWayFirstCutoff ) {
 						_has_reached_one_waypoint = true;
@@ -1310,7 +1310,7 @@ public class Competitor : MonoBehaviour {
 					
 					findNextWaypoint( false, true );	
 					
-					if( doDebug && dupRoll ) {
+					if( doDebug && avoidingChanged ) {
 						Debug.Log( "instant repath " + _nav_isAvoiding + " " + _nav_lastAvoiding );
 					}
 				}
@@ -1350,16 +1350,16 @@ public class Competitor : MonoBehaviour {
 					hyp = 1;
 				}
 				
-				float num = hyp;
+				float distanceFactor = hyp;
 				
-				if( num < 1 ) {
-					num = 1;
+				if( distanceFactor < 1 ) {
+					distanceFactor = 1;
 				}
 				
-				num = 1 / num;
+				distanceFactor = 1 / distanceFactor;
 
 				
-				brake_amount += angDirFactor * num * posDiff;
+				brake_amount += angDirFactor * distanceFactor * posDiff;
 				
 				if( brake_amount > 0 ) {
 					WantedBrake = WantedBrake + Mathf.Clamp ( brake_amount , 0, 0.94f );
@@ -1486,7 +1486,7 @@ public class Competitor : MonoBehaviour {
 				WantedBrake = 0;
 			}
 			
-			if( RaceManager.midRace && !isNotIntroEtc && !_isUnsticking &&  _timeSinceReverse > 2 && !isFlashing && !doingCinematic ) {
+			if( RaceManager.midRace && !isIntroOrInit && !_isUnsticking &&  _timeSinceReverse > 2 && !isFlashing && !doingCinematic ) {
 				float posDiff_neat = ( lastNoMovePosition - base.transform.position ).sqrMagnitude;
 				if( posDiff_neat < 0.022f ) {
 					noMoveTime += Time.fixedDeltaTime;
@@ -1569,7 +1569,7 @@ public class Competitor : MonoBehaviour {
 		artificialTurnForce = 4;
 		
 		
-		if( isNotIntroEtc || doingCinematic || _isUnsticking ) {
+		if( isIntroOrInit || doingCinematic || _isUnsticking ) {
 			WantedBrake = 0;
 			WantedAngle = 0;
 			WantedSpeed = 0;
@@ -1864,7 +1864,7 @@ public class Competitor : MonoBehaviour {
 				cm.enabled = false;
 			}
 			
-		_raceFinishTimeoutTime = Time.time + m_raceFinishTimeoutDelay;;
+		_raceFinishTimeoutTime = Time.time + m_raceFinishTimeoutDelay;
 			myHud.hideWeaponIcons();
 		}
 	}
@@ -2274,9 +2274,9 @@ public class Competitor : MonoBehaviour {
 		
 			if( coll != null ) {
 				
-				Motorcycle_Controller myVehicle = coll.rigidbody.GetComponent<Motorcycle_Controller>();
+				Motorcycle_Controller otherVehicle = coll.rigidbody.GetComponent<Motorcycle_Controller>();
 				
-				myVehicle.notifyBreakage( null );
+				otherVehicle.notifyBreakage( null );
 			}
 				
 			if( !doingTimeeffects ) {
