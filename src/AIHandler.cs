@@ -102,7 +102,7 @@ public class AIHandler : MonoBehaviour
     bool cornerOne;
     bool cornerTwo;
 
-    float trgetThresh = 25f;
+    float targetThresh = 25f;
     float sqrDistanceToPoint1 = 25f;
     float sqrDistanceToDest = 25f;
 
@@ -246,21 +246,21 @@ public class AIHandler : MonoBehaviour
             cornerTwo = true;
         }
 
-        trgetThresh = 400f;
+        targetThresh = 400f;
 
         if(!aggressiveDriving)
         {
-            trgetThresh = 25f;
+            targetThresh = 25f;
         }
 
         float sqrThresh = 50 * 50;
 
         sqrDistanceToPoint1 = (point1 - _transform.position).sqrMagnitude;
-        nearPoint1 = sqrDistanceToPoint1 < trgetThresh;
+        nearPoint1 = sqrDistanceToPoint1 < targetThresh;
         slowPoint1 = sqrDistanceToPoint1 < sqrThresh;
 
         sqrDistanceToDest = (StoredDestination - _transform.position).sqrMagnitude;
-        nearDestination = sqrDistanceToDest < trgetThresh;
+        nearDestination = sqrDistanceToDest < targetThresh;
 
         float relAngleP1 = relativeAngleToPoint(point1);
         float relAngleP2 = relativeAngleToPoint(point2);
@@ -286,7 +286,6 @@ public class AIHandler : MonoBehaviour
                 ra = 6 * Mathf.Sign(ra);
             }
             point1 = transform.position + transform.right * ra + transform.forward * ra;
-            point2 = point2;
         }
     }
 
@@ -484,7 +483,7 @@ public class AIHandler : MonoBehaviour
             {
                 if (!isReversing && canReverse && !onMesh)
                 {
-                    float pt = offMeshTime;
+                    float previousOffMeshTime = offMeshTime;
                     offMeshTime += Time.fixedDeltaTime;
 
                     if (offMeshTime > 1)
@@ -497,7 +496,7 @@ public class AIHandler : MonoBehaviour
                         }
                         else
                         {
-                            if (pt <= 1 && debugMode)
+                            if (previousOffMeshTime <= 1 && debugMode)
                             {
                                 Debug.Log("OFFMESH SHORT");
                             }

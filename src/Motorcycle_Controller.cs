@@ -1477,9 +1477,7 @@ public class Motorcycle_Controller : MonoBehaviour {
           
           //-------------------------- straight
           float forwardness = Mathf.Abs(Vector3.Dot(transform.forward, body.velocity.normalized) * 2) - 1;
-          float goodForward;
-          goodForward = forwardness;
-          _vControl.tireFriction = 1 + goodForward + Mathf.Clamp01(Mathf.Abs(cachedInSteer));
+          _vControl.tireFriction = 1 + forwardness + Mathf.Clamp01(Mathf.Abs(cachedInSteer));
           
           
           //------------------------- down and more crazyy corners
@@ -1764,13 +1762,13 @@ public class Motorcycle_Controller : MonoBehaviour {
     }
     
     if (obj.tag == "CannonTrigger" && !stay) {
-      float myNumber = float.Parse (obj.name);
+      float launchSpeed = float.Parse (obj.name);
       
       if (CarMain.Instance != null) {
-        myNumber = myNumber * 0.7488f;
+        launchSpeed = launchSpeed * 0.7488f;
       }
       
-      GetComponent<Rigidbody>().velocity = obj.transform.forward * myNumber;
+      GetComponent<Rigidbody>().velocity = obj.transform.forward * launchSpeed;
       GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
     }
     
