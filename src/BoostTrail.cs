@@ -38,9 +38,9 @@ public class BoostTrail : MonoBehaviour {
 	}
 
 	public static GameObject addTo (Motorcycle_Controller inController, Transform inTransform) {
-		GameObject newInnerManager = GameObject.Instantiate(VehicleManager.self.BoostTrailPrefab);
-		newInnerManager.GetComponent<BoostTrail>().init(inController, inTransform);
-		return newInnerManager;
+		GameObject trail = GameObject.Instantiate(VehicleManager.self.BoostTrailPrefab);
+		trail.GetComponent<BoostTrail>().init(inController, inTransform);
+		return trail;
 	}
 
 	public void init (Motorcycle_Controller inController, Transform inTransform) {

@@ -152,9 +152,9 @@ public class CZombie : CObject
 			return false;
 		}
 
-		float num2 = Vector3.Dot(CamEffects.currentCamera.transform.forward, (_thisTransform.position - CamEffects.currentCamera.transform.position).normalized);
+		float facingDot = Vector3.Dot(CamEffects.currentCamera.transform.forward, (_thisTransform.position - CamEffects.currentCamera.transform.position).normalized);
 		
-		if (num2 < 0.8)
+		if (facingDot < 0.8)
 		{
 			return false;
 		}

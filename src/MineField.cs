@@ -96,14 +96,14 @@ public void newSpawn(){
 		createdObject.transform.position = source_object.transform.position;
 		spawnList.Add(createdObject);
 
-		bool ret = false;
+		bool placed = false;
 		cachedPos = source_object.transform.position;
 
 		for (int n = 0; n < numTries; n++){
-			if (ret == false){
-				ret = tryPos(i);
+			if (placed == false){
+				placed = tryPos(i);
 
-				if (ret == true){
+				if (placed == true){
 					createdObject.transform.position = cachedPos;
 				}
 			}
@@ -120,10 +120,10 @@ public void playerHit(GameObject sourceObj){
 	Instructor.flash(TT.red("Hit a mine!  Total: ") + TT.white(""+numHits));
 	if (Motorcycle_Controller.playerCar != null){
      	Motorcycle_Controller.playerCar.hitMine();
-        Vector3 tempT = (transform.position - Motorcycle_Controller.playerCar.transform.position);
-        tempT.y = 20;
-        tempT = tempT.normalized * 20f;
-        Motorcycle_Controller.playerCar.body.velocity = tempT;
+        Vector3 knockback = (transform.position - Motorcycle_Controller.playerCar.transform.position);
+        knockback.y = 20;
+        knockback = knockback.normalized * 20f;
+        Motorcycle_Controller.playerCar.body.velocity = knockback;
 	}
 }
 	
@@ -139,8 +139,7 @@ public void collided(bool isStartTrigger){
 		if (gameInProgress) {
 			gameInProgress = false;
 
-			int minePref = -1;
-			minePref = PlayerPrefs.GetInt("best_mine_score", -1);
+			int minePref = PlayerPrefs.GetInt("best_mine_score", -1);
 
 			if (numHits < minePref || minePref == -1){
 

@@ -33,7 +33,7 @@ public class SimpleBonusHandler : MonoBehaviour {
     }
 
     List<StatLabel> labels = new List<StatLabel>();
-    string startBit = "best_stunt_val_";
+    string prefsKeyPrefix = "best_stunt_val_";
     float inSpeed = 10;
     float outSpeed = 10;
     float timeoutVal = 2;
@@ -164,11 +164,11 @@ public class SimpleBonusHandler : MonoBehaviour {
             {
                 
                 if (labelID == 0)
-                    targ.text = "Best Jump: " + TT.blue(PlayerPrefs.GetFloat(startBit + "0", 0).ToString("F2")) + "m";
+                    targ.text = "Best Jump: " + TT.blue(PlayerPrefs.GetFloat(prefsKeyPrefix + "0", 0).ToString("F2")) + "m";
                 if (labelID == 1)
-                    targ.text = "Best Air: " + TT.blue(PlayerPrefs.GetFloat(startBit + "1", 0).ToString("F2")) + "m";
+                    targ.text = "Best Air: " + TT.blue(PlayerPrefs.GetFloat(prefsKeyPrefix + "1", 0).ToString("F2")) + "m";
                 if (labelID == 2)
-                    targ.text = "Most Flips: " + TT.blue(((int)PlayerPrefs.GetFloat(startBit + "2", 0)).ToString());
+                    targ.text = "Most Flips: " + TT.blue(((int)PlayerPrefs.GetFloat(prefsKeyPrefix + "2", 0)).ToString());
             }
             else if (Motorcycle_Controller.playerCar != null && Motorcycle_Controller.playerCar.canFly)
             {
@@ -200,7 +200,7 @@ public class SimpleBonusHandler : MonoBehaviour {
         if (!initialised) return;
         if (labels == null || labels.Count <= labelID) return;
         float curVal = labels[labelID].currentValue;
-        float previousVal = PlayerPrefs.GetFloat(startBit + labelID.ToString(), 0);
+        float previousVal = PlayerPrefs.GetFloat(prefsKeyPrefix + labelID.ToString(), 0);
         bool isNewRecord = (curVal > previousVal);
 
         if (Motorcycle_Controller.playerCar != null && Motorcycle_Controller.playerCar.canFly)
@@ -210,7 +210,7 @@ public class SimpleBonusHandler : MonoBehaviour {
         if (isNewRecord)
         {
             doFlash(labels[labelID]);
-            PlayerPrefs.SetFloat(startBit + labelID.ToString(), curVal);
+            PlayerPrefs.SetFloat(prefsKeyPrefix + labelID.ToString(), curVal);
             PlayerPrefs.Save();
             Debug.Log("PPSave");
         }
