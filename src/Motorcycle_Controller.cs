@@ -674,7 +674,7 @@ public class Motorcycle_Controller : MonoBehaviour {
       competitor = gameObject.AddComponent<Competitor>();
       
       // HUD Shizzle
-      GameObject hud = (GameObject)GameObject.Instantiate (VehicleManager.self.CarHudPrefab);
+      GameObject hud = GameObject.Instantiate (VehicleManager.self.CarHudPrefab);
       hudObject = hud.GetComponent<CarHud> ();
       hudObject.myController = this;
       hudObject.transform.localEulerAngles = Vector3.zero;
@@ -1477,9 +1477,7 @@ public class Motorcycle_Controller : MonoBehaviour {
           
           //-------------------------- straight
           float forwardness = Mathf.Abs(Vector3.Dot(transform.forward, body.velocity.normalized) * 2) - 1;
-          float goodForward;
-          goodForward = forwardness;
-          _vControl.tireFriction = 1 + goodForward + Mathf.Clamp01(Mathf.Abs(cachedInSteer));
+          _vControl.tireFriction = 1 + forwardness + Mathf.Clamp01(Mathf.Abs(cachedInSteer));
           
           
           //------------------------- down and more crazyy corners
@@ -1498,7 +1496,7 @@ public class Motorcycle_Controller : MonoBehaviour {
             levelFac = 0.24f;
           }
           
-          _vControl.maxDriveForce = initialPower * (1f + (((float)levelFac)));
+          _vControl.maxDriveForce = initialPower * (1f + levelFac);
         }
       }
 
@@ -1764,13 +1762,13 @@ public class Motorcycle_Controller : MonoBehaviour {
     }
     
     if (obj.tag == "CannonTrigger" && !stay) {
-      float myNumber = float.Parse (obj.name);
+      float launchSpeed = float.Parse (obj.name);
       
       if (CarMain.Instance != null) {
-        myNumber = myNumber * 0.7488f;
+        launchSpeed = launchSpeed * 0.7488f;
       }
       
-      GetComponent<Rigidbody>().velocity = obj.transform.forward * myNumber;
+      GetComponent<Rigidbody>().velocity = obj.transform.forward * launchSpeed;
       GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
     }
     
